@@ -1,0 +1,28 @@
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+using EZObjectPools;
+
+public class firstBossWeakpoint : MonoBehaviour
+{
+    private firstBoss bossScript;
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (bossScript == null)
+        {
+            GameObject go = transform.root.gameObject;
+            bossScript = go.GetComponent<firstBoss>();
+        }
+    }
+
+    void OnTriggerEnter2D(Collider2D collision)
+    {
+        bossScript.headTriggered(collision);
+    }
+}
