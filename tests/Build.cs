@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Builds objects the way a scene would, for the tests.
+public abstract class SceneTest
+{
+    protected SceneTest() { Host.Reset(); }
+
+    protected static GameObject Make(string name, float x = 0f, float y = 0f, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.position = new Vector3(x, y, 0f);
+        return go;
+    }
+
+    protected static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    {
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        foreach (var (field, value) in fields) Host.Set(c, field, value);
+        go.SetActive(true);
+        return c;
+    }
+
+    protected static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
+    {
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(w, h);
+        box.isTrigger = trigger;
+        return box;
+    }
+
+    protected static object Get(object target, string field)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}
