@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -36,6 +37,11 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Transform parent) { return Clone(original, null, null, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation, null); }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
+        }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
