@@ -86,7 +86,7 @@ namespace UnityEngine
             if (c.m_Live) { c.m_Live = false; Send(c, "OnDisable"); }
             if (c.m_Awoken) Send(c, "OnDestroy");
             c.m_Destroyed = true;
-            c.m_GameObject.m_Components.Remove(c);
+            if (!(c is Transform)) c.m_GameObject.m_Components.Remove(c);
             if (c is Collider2D col) Physics2D.Forget(col);
         }
 
