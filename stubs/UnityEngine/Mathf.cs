@@ -205,6 +205,12 @@ namespace UnityEngine
         public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
         public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
 
+        /// <summary>Grows (or, with a negative amount, shrinks) the size by the amount.</summary>
+        public void Expand(float amount)
+        {
+            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
+        }
+
         public void SetMinMax(Vector3 min, Vector3 max)
         {
             m_Extents = (max - min) * 0.5f;

@@ -24,7 +24,7 @@ public static class AppMaster
     private static int weapon;
     private static int armor;
     private static int hp;
-    private static int mp;
+    private static float mp;
 
     private static void MakeAudio()
     {
@@ -118,7 +118,7 @@ public static class AppMaster
     public static void UpdateWeapon(int newWeapon) { weapon = newWeapon; }
     public static void UpdateArmor(int newArmor) { armor = newArmor; }
     public static void UpdateHP(int newHP) { hp = newHP; }
-    public static void UpdateMP(int newMP) { mp = newMP; }
+    public static void UpdateMP(float newMP) { mp = newMP; }
 
     // Per-frame hook: keeps the sound object there after scene loads.
     public static void FakeUpdate()

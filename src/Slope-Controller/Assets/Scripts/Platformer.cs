@@ -1073,7 +1073,7 @@ public class Platformer : RaycastController {
                     jump = false;
                 }
 
-                if (m_A.IsName("startclimb")  || m_A.IsName("endclimb") || m_Anim.GetBool("ClimbTransition"))
+                if (m_A.IsName("startclimb")  || m_A.IsName("endClimb") || m_Anim.GetBool("ClimbTransition"))
                 {
                     jump = false;
                 }
@@ -3719,7 +3719,7 @@ public class Platformer : RaycastController {
                     }
 
                     // Prevent bugs with wall jump / pogo pain
-                    if (m_A.IsName("startclimb") || m_A.IsName("endclimb") || m_Anim.GetBool("ClimbTransition"))
+                    if (m_A.IsName("startclimb") || m_A.IsName("endClimb") || m_Anim.GetBool("ClimbTransition"))
                     {
                         m_wasJump = false;
                     }
