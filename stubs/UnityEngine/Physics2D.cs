@@ -264,6 +264,7 @@ namespace UnityEngine
         static void Notify((Collider2D, Collider2D) pair, bool trigger, string phase)
         {
             Collider2D a = pair.Item1, b = pair.Item2;
+            if (phase != "Exit" && (!a.Active || !b.Active)) return;
             if (trigger)
             {
                 SendTo(a, "OnTrigger" + phase + "2D", b);

@@ -1,0 +1,165 @@
+using UnityEngine;
+
+// The host's part: the level scene and prefabs, built in code with only the objects, children,
+// tags, layers and field values the scripts look up. No game logic lives here.
+public static class Level
+{
+    public const string Name = "stage1";
+
+    public static int Ground { get { return LayerMask.NameToLayer("AnyGrounds"); } }
+    public static int Walls { get { return LayerMask.NameToLayer("Walls"); } }
+
+    public static GameObject Make(string name, float x, float y, Transform parent = null, string tag = "Untagged")
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.localPosition = new Vector3(x, y, 0f);
+        go.tag = tag;
+        return go;
+    }
+
+    public static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
+    {
+        var box = go.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(w, h);
+        box.isTrigger = trigger;
+        return box;
+    }
+
+    static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    {
+        T c = go.AddComponent<T>();
+        foreach (var (field, value) in fields) Host.Set(c, field, value);
+        return c;
+    }
+
+    // A block of ground (or wall) on its layer.
+    public static GameObject Block(string name, float x, float y, float w, float h, int layer, string tag = "Untagged")
+    {
+        GameObject go = Make(name, x, y, null, tag);
+        go.layer = layer;
+        Box(go, w, h);
+        go.SetActive(true);
+        return go;
+    }
+
+    // Registers the prefabs the level's scripts load by path.
+    public static void Prefabs()
+    {
+        for (int n = 1; n <= 21; n++)
+        {
+            var wep = new GameObject("ThrowWep" + n);
+            Resources.Add("ThrowWep" + n, wep);
+            wep.tag = "WeaponThrown";
+            wep.AddComponent<SpriteRenderer>();
+            Box(wep, 0.5f, 0.5f, true);
+            wep.AddComponent<Rigidbody2D>().isKinematic = true;
+            wep.AddComponent<WeaponThrown>();
+
+            var pickup = new GameObject("WepPickup" + n);
+            Resources.Add("Pickups/WepPickup" + n, pickup);
+            pickup.tag = "Pickup";
+            pickup.AddComponent<SpriteRenderer>();
+            Box(pickup, 0.8f, 0.8f, true);
+            pickup.AddComponent<Rigidbody2D>();
+            Add<WeaponPickup>(pickup, ("m_WepNum", n));
+        }
+        foreach (string wand in new[] { "Wand1Projectile", "Wand2Projectile", "Wand3Projectile", "Doge1Projectile", "Doge2Projectile", "Doge3Projectile" })
+        {
+            var shot = new GameObject(wand);
+            Resources.Add(wand, shot);
+            shot.tag = "Projectile";
+            shot.AddComponent<SpriteRenderer>();
+            Box(shot, 0.5f, 0.5f, true);
+            shot.AddComponent<Rigidbody2D>().isKinematic = true;
+            shot.AddComponent<Projectile>();
+        }
+    }
+
+    // Maddi as her prefab is laid out: the children Platformer finds, on the layers it rays against.
+    public static Platformer Maddi(float x, float y, DogeScript fritzy, GameObject keyHud)
+    {
+        GameObject maddi = Make("Maddi", x, y, null, "Player");
+        maddi.AddComponent<Animator>();
+        Box(maddi, 1f, 2f).offset = new Vector2(0f, 1f);
+        maddi.AddComponent<Rigidbody2D>().isKinematic = true;
+        Transform character = Make("Character", 0f, 0f, maddi.transform).transform;
+        foreach (string child in new[] { "GroundCheck", "CeilingCheck", "Hand", "jumpFX", "RessurectLightningBro" })
+            Make(child, 0f, child == "Hand" ? 1f : 0f, character);
+        GameObject cape = Make("MaddiCape01", 0f, 0f, character);
+        cape.AddComponent<SpriteRenderer>();
+        cape.AddComponent<Animator>();
+        cape.AddComponent<CapeDiem>();
+        Box(Make("PushBlock", 0.5f, 1f, character), 0.5f, 1.5f, true);
+        for (int i = 0; i < 7; i++) Make("Armor" + i, 0f, 0f, character).AddComponent<SpriteRenderer>();
+        foreach (string melee in new[] { "Sword1", "MorningStar1", "Wand1", "Sword2", "Wand2", "Sword3", "Wand3" })
+        {
+            GameObject wep = Make(melee, 0.8f, 1f, character);
+            wep.AddComponent<SpriteRenderer>();
+            Box(wep, 1f, 0.5f, true);
+            wep.AddComponent<MeleeWeaponReport>();
+        }
+        foreach (Transform t in character.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
+        var platformer = Add<Platformer>(maddi, ("m_Num_Armor", 7), ("m_Fritzy", fritzy), ("m_KeyHud", keyHud),
+            ("collisionMask", (LayerMask)((1 << Ground) | (1 << Walls))), ("levelList", new System.Collections.Generic.List<string> { Name }));
+        maddi.AddComponent<MaddiInput>();
+        return platformer;
+    }
+
+    // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup, a camera.
+    public static void Build()
+    {
+        if (GameObject.FindWithTag("GameMaster") == null)
+        {
+            GameObject master = Make("GameMaster", 0f, 0f, null, "GameMaster");
+            master.AddComponent<GameMaster>();
+            master.SetActive(true);
+        }
+        Block("Ground", 0f, -0.5f, 60f, 1f, Ground);
+        Block("WallLeft", -10.5f, 3f, 1f, 8f, Walls);
+        Block("WallRight", 20.5f, 3f, 1f, 8f, Walls);
+        Block("JumpThrough", 6f, 2.75f, 3f, 0.5f, Ground, "JumpThrough");
+
+        GameObject spikes = Make("Spikes", -7f, 0.25f, null, "Trap");
+        Box(spikes, 1f, 0.5f, true);
+        spikes.SetActive(true);
+
+        GameObject spawn = Make("PlayerSpawn", 0f, 0f, null, "PlayerSpawn");
+        spawn.AddComponent<PlayerSpawn>();
+        spawn.SetActive(true);
+
+        GameObject keyHud = Make("KeyHUD", 0f, 0f);
+        GameObject doge = Make("Fritzy", -1f, 0.5f, null, "Doge");
+        var fritzy = doge.AddComponent<DogeScript>();
+        doge.SetActive(true);
+        keyHud.SetActive(true);
+
+        Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
+        GameObject cam = Make("Main Camera", 0f, 1f, maddi.transform, "MainCamera");
+        cam.AddComponent<Camera>();
+        cam.SetActive(true);
+
+        for (int i = 0; i < 3; i++) Coin("Coin" + i, 3f + i, 0.5f);
+        GameObject wepPickup = (GameObject)Object.Instantiate(Resources.Load("Pickups/WepPickup2"), new Vector3(12f, 0.5f, 0f), Quaternion.identity);
+        wepPickup.name = "WepPickup2";
+
+        maddi.gameObject.SetActive(true);
+    }
+
+    // A coin as its prefab is laid out: the script on the parent, the "Coin" trigger on a child.
+    public static CoinPickup Coin(string name, float x, float y)
+    {
+        GameObject coin = Make(name, x, y);
+        coin.AddComponent<SpriteRenderer>();
+        coin.AddComponent<Animator>();
+        coin.AddComponent<Rigidbody2D>();
+        Box(coin, 0.5f, 0.5f);
+        var script = coin.AddComponent<CoinPickup>();
+        GameObject hit = Make("CoinHit", 0f, 0f, coin.transform, "Coin");
+        Box(hit, 0.5f, 0.5f, true);
+        hit.SetActive(true);
+        coin.SetActive(true);
+        return script;
+    }
+}

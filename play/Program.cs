@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: registers the game's scenes (built in code), loads the first and runs frames
+// from typed commands, printing after each what changed.
+public static class Program
+{
+    static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, wait N, quit" };
+
+    public static void Main()
+    {
+        Host.Scene(Level.Name, Level.Build);
+        Level.Prefabs();
+        TextWriter console = Console.Out;
+        var heard = new StringWriter();
+        Console.SetOut(heard);
+        Host.Load(Level.Name);
+        Host.Step();
+        Console.SetOut(console);
+        Console.WriteLine(Help[0]);
+        Report(heard.ToString());
+
+        string line;
+        while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            int frames = words.Length > 1 && int.TryParse(words[1], out int n) ? n : 1;
+            heard = new StringWriter();
+            Console.SetOut(heard);
+            switch (words[0])
+            {
+                case "right": Hold("Horizontal", 1f, frames); break;
+                case "left": Hold("Horizontal", -1f, frames); break;
+                case "up": Hold("Vertical", 1f, frames); break;
+                case "down": Hold("Vertical", -1f, frames); break;
+                case "jump": Press("Jump", frames); break;
+                case "attack": Press("Attack", frames); break;
+                case "wait": Host.Step(frames); break;
+                case "quit": Application.Quit(); break;
+                default: console.WriteLine(Help[0]); break;
+            }
+            Console.SetOut(console);
+            Report(heard.ToString());
+        }
+    }
+
+    static void Hold(string axis, float value, int frames)
+    {
+        Input.SetAxis(axis, value);
+        Host.Step(frames);
+        Input.SetAxis(axis, 0f);
+    }
+
+    static void Press(string button, int frames)
+    {
+        Input.SetButton(button, true);
+        Host.Step(1);
+        Input.SetButton(button, false);
+        Host.Step(Math.Max(0, frames - 1));
+    }
+
+    static void Report(string heard)
+    {
+        string[] sounds = heard.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[audio] ")).Select(l => l.Substring(8)).ToArray();
+        GameObject maddiObj = GameObject.FindWithTag("Player");
+        string maddi = "Maddi: none";
+        if (maddiObj != null)
+        {
+            Platformer p = maddiObj.GetComponent<Platformer>();
+            Vector3 pos = maddiObj.transform.position;
+            maddi = string.Format("Maddi at ({0:0.00}, {1:0.00}) HP {2} MP {3:0} score {4} weapon {5} armour {6}",
+                pos.x, pos.y, p.getHP(), p.getMP(), p.getScore(), p.getWeapon(), p.getArmor());
+        }
+        Console.WriteLine("[" + SceneManager.GetActiveScene().name + "] " + maddi);
+        if (sounds.Length > 0) Console.WriteLine("  sounds: " + string.Join(", ", sounds));
+        foreach (string other in heard.Split('\n').Select(l => l.TrimEnd()).Where(l => l.Length > 0 && !l.StartsWith("[audio] ")).Distinct().Take(5))
+            Console.WriteLine("  log: " + other);
+    }
+}
