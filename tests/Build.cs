@@ -26,13 +26,7 @@ public abstract class SceneTest
         return c;
     }
 
-    protected static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false)
-    {
-        var box = go.AddComponent<BoxCollider2D>();
-        box.size = new Vector2(w, h);
-        box.isTrigger = trigger;
-        return box;
-    }
+    protected static BoxCollider2D Box(GameObject go, float w, float h, bool trigger = false) { return Level.Box(go, w, h, trigger); }
 
     protected static object Get(object target, string field)
     {
