@@ -62,6 +62,7 @@ public static class Level
             pickup.tag = "Pickup";
             pickup.AddComponent<SpriteRenderer>();
             Box(pickup, 0.8f, 0.8f, true);
+            Box(pickup, 0.8f, 0.8f);
             pickup.AddComponent<Rigidbody2D>();
             Add<WeaponPickup>(pickup, ("m_WepNum", n));
         }
@@ -143,6 +144,8 @@ public static class Level
         for (int i = 0; i < 3; i++) Coin("Coin" + i, 3f + i, 0.5f);
         GameObject wepPickup = (GameObject)Object.Instantiate(Resources.Load("Pickups/WepPickup2"), new Vector3(12f, 0.5f, 0f), Quaternion.identity);
         wepPickup.name = "WepPickup2";
+        Host.Set(wepPickup.GetComponent<WeaponPickup>(), "m_FlashWhenDying", false);
+        Host.Set(wepPickup.GetComponent<WeaponPickup>(), "m_DieTime", float.MaxValue);
 
         maddi.gameObject.SetActive(true);
     }
