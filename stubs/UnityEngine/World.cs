@@ -17,7 +17,11 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            foreach (GameObject g in Objects.ToArray()) g.m_Destroyed = true;
+            foreach (GameObject g in Objects.ToArray())
+            {
+                g.m_Destroyed = true;
+                foreach (Component c in g.m_Components) c.m_Destroyed = true;
+            }
             Objects.Clear();
             PendingDestroys.Clear();
             Invokes.Clear();
