@@ -57,6 +57,7 @@ namespace UnityEngine
             c.m_GameObject = this;
             Serializer.FillDefaults(c);
             m_Components.Add(c);
+            World.Components.Add(c);
             World.Refresh(c);
             return c;
         }

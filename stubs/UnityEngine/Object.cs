@@ -102,6 +102,7 @@ namespace UnityEngine
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy.m_GameObject = go;
                 go.m_Components.Add(copy);
+                World.Components.Add(copy);
                 map[c] = copy;
             }
             foreach (Transform child in src.transform.m_Children.ToArray())

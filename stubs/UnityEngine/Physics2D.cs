@@ -144,7 +144,7 @@ namespace UnityEngine
 
         static List<Collider2D> AllColliders()
         {
-            return World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.Active).ToList();
+            return World.Components.OfType<Collider2D>().Where(c => c.Active).ToList();
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }

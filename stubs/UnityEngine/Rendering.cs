@@ -36,7 +36,7 @@ namespace UnityEngine
 
         internal static void UpdateVisibility()
         {
-            foreach (Renderer r in World.Objects.ToArray().SelectMany(g => g.GetComponents<Renderer>()).ToArray())
+            foreach (Renderer r in World.Components.OfType<Renderer>().ToArray())
             {
                 bool visible = r.isVisible;
                 if (visible != r.m_WasVisible)
@@ -150,7 +150,7 @@ namespace UnityEngine
         public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera[] allCameras
         {
-            get { return World.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled).ToArray(); }
+            get { return World.Components.OfType<Camera>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray(); }
         }
         public void Render() { renderCount++; }
     }

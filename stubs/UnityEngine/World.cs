@@ -11,6 +11,7 @@ namespace UnityEngine
         internal class PendingInvoke { public MonoBehaviour target; public string method; public float time; }
 
         internal static readonly List<GameObject> Objects = new List<GameObject>();
+        internal static readonly List<Component> Components = new List<Component>();
         internal static readonly List<KeyValuePair<Object, float>> PendingDestroys = new List<KeyValuePair<Object, float>>();
         internal static readonly List<PendingInvoke> Invokes = new List<PendingInvoke>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
@@ -23,6 +24,7 @@ namespace UnityEngine
                 foreach (Component c in g.m_Components) c.m_Destroyed = true;
             }
             Objects.Clear();
+            Components.Clear();
             PendingDestroys.Clear();
             Invokes.Clear();
         }
@@ -91,12 +93,13 @@ namespace UnityEngine
             if (c.m_Awoken) Send(c, "OnDestroy");
             c.m_Destroyed = true;
             if (!(c is Transform)) c.m_GameObject.m_Components.Remove(c);
+            Components.Remove(c);
             if (c is Collider2D col) Physics2D.Forget(col);
         }
 
         static IEnumerable<MonoBehaviour> LiveBehaviours()
         {
-            return Objects.ToArray().SelectMany(g => g.m_Components.ToArray()).OfType<MonoBehaviour>();
+            return Components.OfType<MonoBehaviour>().ToArray();
         }
 
         internal static void Broadcast(string name, params object[] args)
@@ -125,8 +128,8 @@ namespace UnityEngine
             Physics2D.Simulate();
             Time.BeginFrame(false);
             Update("Update");
-            foreach (GameObject g in Objects.Where(g => g.activeInHierarchy).ToArray())
-                foreach (Animator a in g.GetComponents<Animator>()) a.Advance();
+            foreach (Animator a in Components.OfType<Animator>().ToArray())
+                if (a.gameObject.activeInHierarchy) a.Advance();
             foreach (PendingInvoke i in Invokes.Where(i => i.time <= Time.time).ToArray())
             {
                 Invokes.Remove(i);
