@@ -150,7 +150,7 @@ public static class Level
         maddi.gameObject.SetActive(true);
     }
 
-    // A coin as its prefab is laid out: the script on the parent, the "Coin" trigger on a child.
+    // A coin placed in the level (it hops in place): the script on the parent, the "Coin" trigger on a child.
     public static CoinPickup Coin(string name, float x, float y)
     {
         GameObject coin = Make(name, x, y);
@@ -159,6 +159,7 @@ public static class Level
         coin.AddComponent<Rigidbody2D>();
         Box(coin, 0.5f, 0.5f);
         var script = coin.AddComponent<CoinPickup>();
+        Host.Set(script, "m_SpawnMaxVel", Vector2.zero);
         GameObject hit = Make("CoinHit", 0f, 0f, coin.transform, "Coin");
         Box(hit, 0.5f, 0.5f, true);
         hit.SetActive(true);
