@@ -31,12 +31,8 @@ namespace UnityEngine
         public override int GetHashCode() { return m_InstanceID; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, position, rotation, parent); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, null, null, parent); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation, null); }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly string[] s_BuiltIn = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
 
@@ -37,7 +36,6 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public bool usedByEffector;
 
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
         internal virtual Vector2 LocalSize { get { return Vector2.one; } }
@@ -68,7 +66,6 @@ namespace UnityEngine
 
     public class PlatformEffector2D : Behaviour
     {
-        public bool useOneWay = true;
         public float surfaceArc = 180f;
     }
 
@@ -100,17 +97,13 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public ContactPoint2D[] contacts { get; internal set; }
     }
 
@@ -147,8 +140,6 @@ namespace UnityEngine
             return World.Components.OfType<Collider2D>().Where(c => c.Active).ToList();
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
             var best = new RaycastHit2D();
@@ -181,7 +172,6 @@ namespace UnityEngine
             return tMin <= tMax;
         }
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) { return OverlapCircleAll(point, radius, DefaultRaycastLayers); }
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask)
         {
             return AllColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && Vector2.Distance(point, Closest(c.bounds, point)) <= radius).ToArray();
@@ -282,8 +272,7 @@ namespace UnityEngine
             float dx = s.center.x - o.center.x, dy = s.center.y - o.center.y;
             float px = (s.extents.x + o.extents.x) - Mathf.Abs(dx), py = (s.extents.y + o.extents.y) - Mathf.Abs(dy);
             Vector2 normal = px < py ? new Vector2(Mathf.Sign(dx), 0f) : new Vector2(0f, Mathf.Sign(dy));
-            Vector2 point = Closest(o, s.center);
-            return new Collision2D { collider = other, otherCollider = self, contacts = new[] { new ContactPoint2D { normal = normal, point = point } } };
+            return new Collision2D { collider = other, contacts = new[] { new ContactPoint2D { normal = normal } } };
         }
 
         static void SendTo(Collider2D c, string message, object arg)

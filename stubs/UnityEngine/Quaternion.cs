@@ -1,10 +1,9 @@
 // Part of the plain stand-in for the Unity engine (Unity is not rebuilt): the Quaternion rotation type and the Matrix4x4 type.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float x;
         public float y;
@@ -69,10 +68,6 @@ namespace UnityEngine
                 }
                 return new Vector3(To360(ex), To360(ey), To360(ez));
             }
-            set
-            {
-                this = Euler(value);
-            }
         }
 
         private static float To360(double radians)
@@ -93,8 +88,6 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
         /// <summary>Rotation b followed by rotation a.</summary>
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -113,18 +106,6 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-
-        /// <summary>True when both are (almost) the same rotation; q and -q are the same rotation.</summary>
-        public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(Dot(a, b)) > 1f - 1e-6f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
-        public bool Equals(Quaternion other) =>
-            x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        public override bool Equals(object obj) => obj is Quaternion q && Equals(q);
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-
-        public override string ToString() =>
-            string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
     /// <summary>A 4x4 matrix; mRC is row R, column C.</summary>

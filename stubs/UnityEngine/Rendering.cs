@@ -12,7 +12,6 @@ namespace UnityEngine
         bool m_Enabled = true, m_WasVisible;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public Material sharedMaterial { get; set; }
-        public Material material { get { return sharedMaterial ?? (sharedMaterial = new Material(Shader.Find("Sprites/Default"))); } set { sharedMaterial = value; } }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingLayerID { get; set; }
@@ -147,7 +146,6 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public int renderCount { get; private set; }
         public float aspect { get { return targetTexture != null ? (float)targetTexture.width / targetTexture.height : (float)Screen.width / Screen.height; } }
-        public static Camera main { get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); } }
         public static Camera[] allCameras
         {
             get { return World.Components.OfType<Camera>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToArray(); }

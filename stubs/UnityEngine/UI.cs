@@ -1,12 +1,7 @@
 // Part of the plain stand-in for the Unity engine (Unity is not rebuilt): the UI graphics the scripts use, and the UI-side namespaces they import.
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour
-    {
-        public Color color = Color.white;
-    }
-
-    public class MaskableGraphic : Graphic
+    public class MaskableGraphic : Behaviour
     {
         Material m_Material;
         public Material defaultMaterial { get; } = new Material(Shader.Find("UI/Default"));
