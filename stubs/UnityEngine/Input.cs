@@ -9,13 +9,13 @@ namespace UnityEngine
     {
         class Switches
         {
-            public readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>();
+            public readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
             public void Set(string name, bool pressed)
             {
                 if (pressed && held.Add(name)) down.Add(name);
-                if (!pressed) held.Remove(name);
+                if (!pressed && held.Remove(name)) up.Add(name);
             }
-            public void EndFrame() { down.Clear(); }
+            public void EndFrame() { down.Clear(); up.Clear(); }
         }
         static readonly Switches s_Keys = new Switches(), s_Buttons = new Switches();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
@@ -23,14 +23,20 @@ namespace UnityEngine
         static string Name(KeyCode key) { return key.ToString().ToLowerInvariant(); }
 
         public static bool GetKey(string name) { return s_Keys.held.Contains(name); }
+        public static bool GetKey(KeyCode key) { return GetKey(Name(key)); }
         public static bool GetKeyDown(string name) { return s_Keys.down.Contains(name); }
         public static bool GetKeyDown(KeyCode key) { return GetKeyDown(Name(key)); }
+        public static bool GetKeyUp(string name) { return s_Keys.up.Contains(name); }
+        public static bool GetKeyUp(KeyCode key) { return GetKeyUp(Name(key)); }
         public static float GetAxis(string name) { return s_Axes.TryGetValue(name, out float v) ? v : 0f; }
+        public static float GetAxisRaw(string name) { return GetAxis(name); }
         public static bool GetButton(string name) { return s_Buttons.held.Contains(name); }
         public static bool GetButtonDown(string name) { return s_Buttons.down.Contains(name); }
+        public static bool GetButtonUp(string name) { return s_Buttons.up.Contains(name); }
 
         // The host's part.
         public static void SetKey(string name, bool down) { s_Keys.Set(name, down); }
+        public static void SetKey(KeyCode key, bool down) { SetKey(Name(key), down); }
         public static void SetButton(string name, bool down) { s_Buttons.Set(name, down); }
         public static void SetAxis(string name, float value) { s_Axes[name] = value; }
 

@@ -81,6 +81,9 @@ namespace UnityEngine
     {
         private static System.Random s_Random = new System.Random();
 
+        /// <summary>Starts the sequence again from a seed.</summary>
+        public static void InitState(int seed) { s_Random = new System.Random(seed); }
+
         /// <summary>A random number in 0..1, both ends included.</summary>
         public static float value => s_Random.Next(0x1000001) / (float)0x1000000;
 

@@ -25,6 +25,7 @@ namespace UnityEngine.SceneManagement
         }
         public static bool SetActiveScene(Scene scene) { return scene.IsValid() && scene.name == s_Active.name; }
         public static void LoadScene(string sceneName) { s_Pending = sceneName; }
+        public static void LoadScene(int sceneBuildIndex) { s_Pending = Builders[sceneBuildIndex].Key; }
 
         internal static void LoadPending()
         {

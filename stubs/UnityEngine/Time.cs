@@ -7,6 +7,7 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float fixedDeltaTime = Frame;
         public static float deltaTime { get; private set; } = Frame;
+        public static float unscaledDeltaTime { get { return Frame; } }
         public static float time { get; private set; }
         public static int frameCount { get; private set; }
 

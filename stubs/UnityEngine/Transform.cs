@@ -61,7 +61,8 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
-        public Transform parent { get { return m_Parent; } }
+        public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
@@ -80,6 +81,8 @@ namespace UnityEngine
         }
 
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
+        public int childCount { get { return m_Children.Count; } }
+        public Transform GetChild(int index) { return m_Children[index]; }
         public Transform Find(string path)
         {
             Transform t = this;
@@ -95,5 +98,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; }
+        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
     }
 }

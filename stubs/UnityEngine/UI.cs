@@ -1,7 +1,12 @@
 // Part of the plain stand-in for the Unity engine (Unity is not rebuilt): the UI graphics the scripts use, and the UI-side namespaces they import.
 namespace UnityEngine.UI
 {
-    public class MaskableGraphic : Behaviour
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class MaskableGraphic : Graphic
     {
         Material m_Material;
         public Material defaultMaterial { get; } = new Material(Shader.Find("UI/Default"));

@@ -128,6 +128,8 @@ namespace UnityEngine
             Physics2D.Simulate();
             Time.BeginFrame(false);
             Update("Update");
+            foreach (Animator a in Components.OfType<Animator>().ToArray())
+                if (a.gameObject.activeInHierarchy) a.Advance();
             foreach (PendingInvoke i in Invokes.Where(i => i.time <= Time.time).ToArray())
             {
                 Invokes.Remove(i);
