@@ -16,3 +16,24 @@ public class MaddiTests : MaddiTest
         Assert.Equal(0f, At.y, 2);
     }
 }
+
+public class PlatformerWeaponTests : SceneTest
+{
+    [Fact]
+    public void AProjectileHandsItsRollToPlatformerWeaponWhichFallsOntoTheGroundAndRollsAlongIt()
+    {
+        EZObjectPools.EZObjectPool.setPaused(false); EZObjectPools.EZObjectPool.setCutscene(false); EZObjectPools.EZObjectPool.setSlowMo(false);
+        Level.Block("Ground", 0f, -0.5f, 40f, 1f, Level.Ground);
+        var boulder = Make("Boulder", 0f, 3f);
+        boulder.SetActive(false);
+        boulder.AddComponent<SpriteRenderer>();
+        Box(boulder, 1f, 1f, trigger: true);
+        var motor = boulder.AddComponent<PlatformerWeapon>();
+        Host.Set(motor, "collisionMask", (LayerMask)(1 << Level.Ground));
+        Add<Projectile>(boulder, ("m_Dir", 0), ("m_SpawnBrokenOnDie", false));
+        Host.Step(120);
+        Assert.Equal(0.5f, boulder.transform.position.y, 2);
+        Assert.True(boulder.transform.position.x > 15f, "rolled right to " + boulder.transform.position.x);
+        Assert.True(motor.enabled);
+    }
+}
