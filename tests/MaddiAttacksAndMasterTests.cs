@@ -305,7 +305,7 @@ public class MaddiAttacksAndMasterTests : MaddiTest
         Hold("Horizontal", -1f, 2);
         Host.Step(20);
         Attack();
-        GameObject left = Assert.Single(Live("ThrowWep9").Where(w => w != first));
+        GameObject left = Assert.Single(Live("ThrowWep9"), w => w != first);
         float x = left.transform.position.x;
         Host.Step(3);
         Assert.True(left.transform.position.x < x - 0.5f, "flew left to " + left.transform.position.x);
