@@ -39,7 +39,6 @@ namespace UnityEngine
         // A serialized field that is null gets an empty value, as when Unity loads the component.
         internal static void FillDefaults(object target)
         {
-            if (target.GetType().Assembly == typeof(Object).Assembly) return;
             for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (IsSerialized(f) && f.GetValue(target) == null)

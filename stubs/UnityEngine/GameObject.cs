@@ -13,8 +13,7 @@ namespace UnityEngine
         internal bool m_Inert;
         string m_Tag = "Untagged";
 
-        public GameObject(string name) : this(name, true) { }
-        internal GameObject(string name, bool live)
+        public GameObject(string name)
         {
             this.name = name;
             var t = new Transform();
@@ -111,8 +110,7 @@ namespace UnityEngine
         {
             if (m_Destroyed) return;
             foreach (Transform child in transform.m_Children.ToArray()) child.gameObject.DestroyNow();
-            bool wasActive = activeInHierarchy;
-            for (int i = m_Components.Count - 1; i >= 0; i--) World.Kill(m_Components[i], wasActive);
+            for (int i = m_Components.Count - 1; i >= 0; i--) World.Kill(m_Components[i]);
             if (transform.m_Parent != null) transform.m_Parent.m_Children.Remove(transform);
             m_Destroyed = true;
             World.Objects.Remove(this);
@@ -134,14 +132,13 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 
-        // Engine components hear of their object's activity and copies here.
+        // Engine components hear of their object's activity here.
         internal virtual void OnActiveChanged(bool active) { }
-        internal virtual void OnCloned(Component original) { }
         internal override void DestroyNow()
         {
             if (m_Destroyed) return;
             if (this is Transform) { m_GameObject.DestroyNow(); return; }
-            World.Kill(this, m_GameObject.activeInHierarchy);
+            World.Kill(this);
         }
     }
 

@@ -85,7 +85,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, false);
+            var go = new GameObject(src.name);
             go.m_Inert = true;
             map[src] = go;
             go.tag = src.tag;
@@ -123,7 +123,6 @@ namespace UnityEngine
                     f.SetValue(dst, CloneValue(f.GetValue(src), map));
                 }
             }
-            dst.OnCloned(src);
         }
 
         static object CloneValue(object v, Dictionary<Object, Object> map)

@@ -210,16 +210,17 @@ namespace UnityEngine
         {
             float dt = Time.deltaTime;
             List<Collider2D> all = AllColliders();
-            foreach (Rigidbody2D body in all.Select(c => c.attachedRigidbody).Where(r => r != null && !r.isKinematic).Distinct().ToList())
+            Dictionary<Collider2D, Rigidbody2D> bodyOf = all.ToDictionary(c => c, c => c.attachedRigidbody);
+            foreach (Rigidbody2D body in bodyOf.Values.Where(r => r != null && !r.isKinematic).Distinct().ToList())
             {
                 body.velocity += new Vector2(0f, Gravity * body.gravityScale * dt);
                 Vector3 move = body.velocity * dt;
-                foreach (Collider2D own in all.Where(c => c.attachedRigidbody == body && !c.isTrigger))
+                foreach (Collider2D own in all.Where(c => bodyOf[c] == body && !c.isTrigger))
                 {
                     Bounds b = own.bounds;
                     foreach (Collider2D other in all)
                     {
-                        if (other.isTrigger || other.attachedRigidbody == body || Ignored(own, other)) continue;
+                        if (other.isTrigger || bodyOf[other] == body || Ignored(own, other)) continue;
                         Bounds o = other.bounds;
                         bool above = b.min.y >= o.max.y - Touch;
                         bool across = b.min.x + move.x < o.max.x && o.min.x < b.max.x + move.x;
@@ -234,12 +235,11 @@ namespace UnityEngine
             }
 
             var now = new Dictionary<(Collider2D, Collider2D), bool>();
-            all = AllColliders();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody2D ra = bodyOf[a], rb = bodyOf[b];
                     if ((ra == null && rb == null) || ra == rb || Ignored(a, b)) continue;
                     if (Overlap(a.bounds, b.bounds, Touch)) now[(a, b)] = a.isTrigger || b.isTrigger;
                 }

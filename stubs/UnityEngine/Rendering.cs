@@ -17,27 +17,27 @@ namespace UnityEngine
         public int sortingLayerID { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
-        public bool isVisible
+        public bool isVisible { get { return VisibleTo(Camera.allCameras); } }
+
+        bool VisibleTo(Camera[] cameras)
         {
-            get
+            if (!m_Enabled || m_Destroyed || !gameObject.activeInHierarchy) return false;
+            Bounds b = bounds;
+            foreach (Camera cam in cameras)
             {
-                if (!m_Enabled || m_Destroyed || !gameObject.activeInHierarchy) return false;
-                Bounds b = bounds;
-                foreach (Camera cam in Camera.allCameras)
-                {
-                    Vector3 c = cam.transform.position;
-                    float h = cam.orthographicSize, w = h * cam.aspect;
-                    if (b.min.x <= c.x + w && b.max.x >= c.x - w && b.min.y <= c.y + h && b.max.y >= c.y - h) return true;
-                }
-                return false;
+                Vector3 c = cam.transform.position;
+                float h = cam.orthographicSize, w = h * cam.aspect;
+                if (b.min.x <= c.x + w && b.max.x >= c.x - w && b.min.y <= c.y + h && b.max.y >= c.y - h) return true;
             }
+            return false;
         }
 
         internal static void UpdateVisibility()
         {
+            Camera[] cameras = Camera.allCameras;
             foreach (Renderer r in World.Components.OfType<Renderer>().ToArray())
             {
-                bool visible = r.isVisible;
+                bool visible = r.VisibleTo(cameras);
                 if (visible != r.m_WasVisible)
                 {
                     r.m_WasVisible = visible;

@@ -86,7 +86,7 @@ namespace UnityEngine
             foreach (Transform child in go.transform.m_Children.ToArray()) RefreshActive(child.gameObject);
         }
 
-        internal static void Kill(Component c, bool wasActive)
+        internal static void Kill(Component c)
         {
             if (c.m_Destroyed) return;
             if (c.m_Live) { c.m_Live = false; Send(c, "OnDisable"); }
