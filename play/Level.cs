@@ -49,13 +49,7 @@ public static class Level
     {
         for (int n = 1; n <= 21; n++)
         {
-            var wep = new GameObject("ThrowWep" + n);
-            Resources.Add("ThrowWep" + n, wep);
-            wep.tag = "WeaponThrown";
-            wep.AddComponent<SpriteRenderer>();
-            Box(wep, 0.5f, 0.5f, true);
-            wep.AddComponent<Rigidbody2D>().isKinematic = true;
-            wep.AddComponent<WeaponThrown>();
+            Shot<WeaponThrown>("ThrowWep" + n, "WeaponThrown");
 
             var pickup = new GameObject("WepPickup" + n);
             Resources.Add("Pickups/WepPickup" + n, pickup);
@@ -67,15 +61,19 @@ public static class Level
             Add<WeaponPickup>(pickup, ("m_WepNum", n));
         }
         foreach (string wand in new[] { "Wand1Projectile", "Wand2Projectile", "Wand3Projectile", "Doge1Projectile", "Doge2Projectile", "Doge3Projectile" })
-        {
-            var shot = new GameObject(wand);
-            Resources.Add(wand, shot);
-            shot.tag = "Projectile";
-            shot.AddComponent<SpriteRenderer>();
-            Box(shot, 0.5f, 0.5f, true);
-            shot.AddComponent<Rigidbody2D>().isKinematic = true;
-            shot.AddComponent<Projectile>();
-        }
+            Shot<Projectile>(wand, "Projectile");
+    }
+
+    // A flying prefab: a sprite with a trigger on a kinematic body, moved by its script.
+    static void Shot<T>(string path, string tag) where T : Component
+    {
+        var shot = new GameObject(path);
+        Resources.Add(path, shot);
+        shot.tag = tag;
+        shot.AddComponent<SpriteRenderer>();
+        Box(shot, 0.5f, 0.5f, true);
+        shot.AddComponent<Rigidbody2D>().isKinematic = true;
+        shot.AddComponent<T>();
     }
 
     // Maddi as her prefab is laid out: the children Platformer finds, on the layers it rays against.

@@ -48,7 +48,7 @@ public static class Program
         }
     }
 
-    static void Hold(string axis, float value, int frames)
+    public static void Hold(string axis, float value, int frames)
     {
         Input.SetAxis(axis, value);
         Host.Step(frames);
@@ -63,9 +63,15 @@ public static class Program
         Host.Step(Math.Max(0, frames - 1));
     }
 
+    // The named sound and music events in what the stand-in printed.
+    public static string[] Sounds(string heard)
+    {
+        return heard.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[audio] ")).Select(l => l.Substring(8)).ToArray();
+    }
+
     static void Report(string heard)
     {
-        string[] sounds = heard.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("[audio] ")).Select(l => l.Substring(8)).ToArray();
+        string[] sounds = Sounds(heard);
         GameObject maddiObj = GameObject.FindWithTag("Player");
         string maddi = "Maddi: none";
         if (maddiObj != null)

@@ -26,12 +26,7 @@ public abstract class MaddiTest : SceneTest, IDisposable
 
     protected Vector3 At { get { return maddi.transform.position; } }
 
-    protected void Hold(string axis, float value, int frames)
-    {
-        Input.SetAxis(axis, value);
-        Host.Step(frames);
-        Input.SetAxis(axis, 0f);
-    }
+    protected void Hold(string axis, float value, int frames) { Program.Hold(axis, value, frames); }
 
     protected void Press(string button, int framesAfter = 1)
     {
@@ -45,9 +40,9 @@ public abstract class MaddiTest : SceneTest, IDisposable
     protected string[] Sounds()
     {
         Console.Out.Flush();
-        string[] lines = heard.ToString().Split('\n');
+        string[] sounds = Program.Sounds(heard.ToString());
         heard.GetStringBuilder().Clear();
-        return Array.ConvertAll(Array.FindAll(lines, l => l.StartsWith("[audio] ")), l => l.Substring(8).Trim());
+        return sounds;
     }
 
     public void Dispose() { Console.SetOut(console); }
