@@ -8,6 +8,9 @@ using UnityEngine.SceneManagement;
 // from typed commands, printing after each what changed.
 public static class Program
 {
+    // The host's part for Maddi's Animator (her controller asset in Unity), in frames of the start's choosing.
+    const int AttackThrowFrame = 6, AttackFrames = 18, DieFrames = 40;
+
     static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, wait N, quit" };
 
     public static void Main()
@@ -39,7 +42,7 @@ public static class Program
                 case "down": Hold("Vertical", -1f, frames); break;
                 case "jump": Press("Jump", frames); break;
                 case "attack": Press("Attack", frames); break;
-                case "wait": Host.Step(frames); break;
+                case "wait": Step(frames); break;
                 case "quit": Application.Quit(); break;
                 default: console.WriteLine(Help[0]); break;
             }
@@ -51,16 +54,54 @@ public static class Program
     public static void Hold(string axis, float value, int frames)
     {
         Input.SetAxis(axis, value);
-        Host.Step(frames);
+        Step(frames);
         Input.SetAxis(axis, 0f);
     }
 
-    static void Press(string button, int frames)
+    public static void Press(string button, int frames)
     {
         Input.SetButton(button, true);
-        Host.Step(1);
+        Step(1);
         Input.SetButton(button, false);
-        Host.Step(Math.Max(0, frames - 1));
+        Step(Math.Max(0, frames - 1));
+    }
+
+    // Runs frames, after each playing Maddi's attack and death states as her animator controller would.
+    public static void Step(int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            Host.Step();
+            GameObject maddiObj = GameObject.FindWithTag("Player");
+            Platformer maddi = maddiObj == null ? null : maddiObj.GetComponent<Platformer>();
+            if (maddi == null) continue;
+            Animator anim = maddi.GetComponent<Animator>();
+            AnimatorStateInfo state = anim.GetCurrentAnimatorStateInfo(0);
+            int frame = Mathf.RoundToInt(state.normalizedTime * 60f);
+            if (anim.GetBool("Dead"))
+            {
+                if (!state.IsTag("dead")) Enter(anim, "die", "dead");
+                else if (frame >= DieFrames) Host.Set(maddi, "m_Anim_Finished", true);
+            }
+            else if (state.IsTag("dead"))
+            {
+                anim.Play("Idle");
+                Host.Set(maddi, "m_Anim_Finished", false);
+            }
+            else if (anim.GetBool("Attack") && !state.IsTag("atk")) Enter(anim, "shootRegular", "atk");
+            else if (state.IsName("shootRegular") && frame >= AttackFrames)
+            {
+                anim.Play("Idle");
+                Host.Set(maddi, "m_Can_Throw", false);
+            }
+            else if (state.IsName("shootRegular") && frame >= AttackThrowFrame) Host.Set(maddi, "m_Can_Throw", true);
+        }
+    }
+
+    static void Enter(Animator anim, string state, string tag)
+    {
+        anim.SetStateTag(state, tag);
+        anim.Play(state);
     }
 
     // The named sound and music events in what the stand-in printed.
@@ -78,8 +119,9 @@ public static class Program
         {
             Platformer p = maddiObj.GetComponent<Platformer>();
             Vector3 pos = maddiObj.transform.position;
-            maddi = string.Format("Maddi at ({0:0.00}, {1:0.00}) HP {2} MP {3:0} score {4} weapon {5} armour {6}",
-                pos.x, pos.y, p.getHP(), p.getMP(), p.getScore(), p.getWeapon(), p.getArmor());
+            maddi = string.Format("Maddi at ({0:0.00}, {1:0.00}) HP {2} MP {3:0} score {4} weapon {5} armour {6} thrown {7} wand shots {8}",
+                pos.x, pos.y, p.getHP(), p.getMP(), p.getScore(), p.getWeapon(), p.getArmor(),
+                UnityEngine.Object.FindObjectsOfType<WeaponThrown>().Length, UnityEngine.Object.FindObjectsOfType<Projectile>().Count(s => s.name.StartsWith("Wand")));
         }
         Console.WriteLine("[" + SceneManager.GetActiveScene().name + "] " + maddi);
         if (sounds.Length > 0) Console.WriteLine("  sounds: " + string.Join(", ", sounds));

@@ -15,6 +15,22 @@ public class MaddiTests : MaddiTest
         Assert.Equal(-10f + 0.5f, At.x, 1);
         Assert.Equal(0f, At.y, 2);
     }
+
+    [Fact]
+    public void TheStartPlaysHerAttackAndDeathStatesSoATypedAttackThrowsAndADeathRevives()
+    {
+        Program.Press("Attack", 10);
+        Assert.Contains("MaddiAttack", Sounds());
+        Assert.Single(Object.FindObjectsOfType<WeaponThrown>());
+        maddi.forceHP(1);
+        maddi.setInvincibleTime(0f);
+        GameObject enemy = Level.Make("Enemy", At.x, 1f, null, "Enemy");
+        Level.Box(enemy, 1f, 1f, true);
+        enemy.SetActive(true);
+        Program.Step(200);
+        Assert.Equal(new[] { "MaddiDie", "MaddiSpawn" }, Sounds().Where(s => s == "MaddiDie" || s == "MaddiSpawn"));
+        Assert.Equal(2, maddi.getHP());
+    }
 }
 
 public class PlatformerWeaponTests : SceneTest
