@@ -1,4 +1,4 @@
-// Part of the plain stand-in for the Unity engine (Unity is not rebuilt): GameObject, Component, Behaviour and MonoBehaviour.
+// Part of the plain stand-in for the Unity engine (Unity is not rebuilt): GameObject, Component, Behaviour, MonoBehaviour and ScriptableObject.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -158,6 +158,11 @@ namespace UnityEngine
         {
             World.Invokes.Add(new World.PendingInvoke { target = this, method = methodName, time = Time.time + time });
         }
+    }
+
+    // A script's data asset: no GameObject, no messages; the host makes it and hands it to the scripts.
+    public class ScriptableObject : Object
+    {
     }
 
 }

@@ -168,10 +168,12 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_Properties[name] = value; }
         public void SetVector(string name, Vector4 value) { m_Properties[name] = value; }
         public void SetColor(string name, Color value) { m_Properties[name] = value; }
+        public void SetMatrix(string name, Matrix4x4 value) { m_Properties[name] = value; }
         public int GetInt(string name) { return (int)GetFloat(name); }
         public float GetFloat(string name) { return m_Properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public Vector4 GetVector(string name) { return m_Properties.TryGetValue(name, out object v) ? (v is Color c ? (Vector4)c : (Vector4)v) : Vector4.zero; }
         public Color GetColor(string name) { return m_Properties.TryGetValue(name, out object v) ? (v is Vector4 q ? new Color(q.x, q.y, q.z, q.w) : (Color)v) : Color.clear; }
+        public Matrix4x4 GetMatrix(string name) { return m_Properties.TryGetValue(name, out object v) ? (Matrix4x4)v : Matrix4x4.identity; }
     }
 
     public static class Graphics

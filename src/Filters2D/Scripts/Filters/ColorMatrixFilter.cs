@@ -143,7 +143,7 @@ namespace DorviRo.Filters2D
                     }
                     else
                     {
-                        ColorMatrix4x5.Multiply(adjustment.colorMatrix, this.colorMatrix, this.colorMatrix);
+                        this.colorMatrix = ColorMatrix4x5.Multiply(adjustment.colorMatrix, this.colorMatrix);
                     }
 
                     adjustmentCount++;
