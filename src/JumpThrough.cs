@@ -5,7 +5,7 @@ namespace UnityStandardAssets._2D
 	public class JumpThrough : MonoBehaviour {
 		private bool playerWasOnTop;
 		private PlatformEffector2D m_PE2D;
-		private PlatformerCharacter2D p_PC2D;
+		private PlatformerCharacter2D2 p_PC2D;
 		private Vector2 pointOfContact;
 		
 		[SerializeField] private bool m_JumpThrough = true;
@@ -33,7 +33,7 @@ namespace UnityStandardAssets._2D
 			if (collision.collider.tag == "Player")
 			{
 				if (p_PC2D == null){
-					p_PC2D = collision.gameObject.GetComponent<PlatformerCharacter2D>();
+					p_PC2D = collision.gameObject.GetComponent<PlatformerCharacter2D2>();
 				}
 				// Compare y component of normal with x component of normal to find the side
 				// of the object we are on and also check if the value of angle of collision

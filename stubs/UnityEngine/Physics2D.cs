@@ -66,6 +66,7 @@ namespace UnityEngine
 
     public class PlatformEffector2D : Behaviour
     {
+        public bool useColliderMask = true;
         public float surfaceArc = 180f;
     }
 

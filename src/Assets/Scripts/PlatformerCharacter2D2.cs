@@ -898,6 +898,8 @@ namespace UnityStandardAssets._2D
             transform.localScale = theScale;
         }
 
+        public void CanJumpThrough(bool canJump, PlatformEffector2D effector = null) { m_CanJumpThrough = canJump; }
+
         private void OnTriggerExit2D(Collider2D collision)
         {
             if (collision.tag == "JumpThrough")
