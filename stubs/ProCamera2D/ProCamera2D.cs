@@ -6,8 +6,8 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 {
     public class ProCamera2D : MonoBehaviour
     {
-        const float k_FollowTime = 0.15f;                   // Seconds the camera takes to close the gap to its targets.
-        [SerializeField] private List<Transform> m_Targets; // The transforms the camera follows, set by the scene.
+        const float k_FollowTime = 0.15f;   // Each move closes deltaTime / k_FollowTime of the gap.
+        [SerializeField] private List<Transform> m_Targets = new List<Transform>();   // The transforms followed, set by the scene.
 
         // Moves the camera's x and y toward the average position of the targets, keeping its z.
         public void Move(float deltaTime)

@@ -212,7 +212,7 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             List<Collider2D> all = AllColliders();
             Dictionary<Collider2D, Rigidbody2D> bodyOf = all.ToDictionary(c => c, c => c.attachedRigidbody);
-            foreach (Rigidbody2D body in bodyOf.Values.Where(r => r != null && !r.isKinematic).Distinct().ToList())
+            foreach (Rigidbody2D body in World.Components.OfType<Rigidbody2D>().Where(r => !r.isKinematic && r.gameObject.activeInHierarchy).ToList())
             {
                 body.velocity += new Vector2(0f, Gravity * body.gravityScale * dt);
                 Vector3 move = body.velocity * dt;
