@@ -25,7 +25,8 @@ public class OlderMotorsTests : SceneTest
     Animator Anim { get { return hero.GetComponent<Animator>(); } }
     static int Mask { get { return (1 << Level.Ground) | (1 << PlatformLayer); } }
 
-    // The scene: ground, Fritzy, the character as its prefab is laid out (the children it finds, its box), and a camera whose ProCamera2D follows the character.
+    // The scene: ground, Fritzy, the character as its prefab is laid out (its box and the children it finds)
+    // and a camera whose ProCamera2D follows it.
     void Build()
     {
         Level.Block("Ground", 0f, -0.5f, 60f, 1f, Level.Ground);
@@ -58,14 +59,6 @@ public class OlderMotorsTests : SceneTest
         return Add<JumpThrough>(go, ("m_JumpThrough", allow));
     }
 
-    static GameObject Trigger(string tag, float x, float y)
-    {
-        GameObject go = Level.Make(tag, x, y, null, tag);
-        Level.Box(go, 1f, 2f, true).offset = new Vector2(0f, 1f);
-        go.SetActive(true);
-        return go;
-    }
-
     // A WinterZomb1 as its prefab is laid out: the children PlatformerEnemy2D finds, its "Enemy" hit zone.
     PlatformerEnemy2D Zombie(float x, params (string field, object value)[] enemyFields)
     {
@@ -75,8 +68,7 @@ public class OlderMotorsTests : SceneTest
         go.AddComponent<Rigidbody2D>();
         Level.Box(go, 1f, 2f).offset = new Vector2(0f, 1f);
         foreach (string child in new[] { "GroundCheck", "CeilingCheck", "Hand" }) Level.Make(child, 0f, 0f, go.transform).SetActive(true);
-        Level.Box(Level.Make("EnemyHitZone", 0f, 0f, go.transform, "Enemy"), 1f, 2f, true).offset = new Vector2(0f, 1f);
-        go.transform.Find("EnemyHitZone").gameObject.SetActive(true);
+        Level.Box(Level.Make("EnemyHitZone", 0f, 1f, go.transform, "Enemy"), 1f, 2f, true).gameObject.SetActive(true);
         var enemy = go.AddComponent<PlatformerEnemy2D>();
         Host.Set(enemy, "m_WhatIsGround", (LayerMask)(1 << Level.Ground));
         foreach (var (field, value) in enemyFields) Host.Set(enemy, field, value);
@@ -228,8 +220,7 @@ public class OlderMotorsTests : SceneTest
         Host.Step();
         PlatformerEnemy2D zombie = Zombie(-8f);
         Host.Step(20);
-        float x = zombie.transform.position.x;
-        Assert.InRange(x, -7f, -3f);
+        Assert.InRange(zombie.transform.position.x, -7f, -3f);
         Assert.Equal(-1f, zombie.transform.localScale.x);
         Host.Step(30);
         Assert.InRange(zombie.transform.position.x, -3f, -2f);
@@ -255,7 +246,7 @@ public class OlderMotorsTests : SceneTest
     {
         Host.Step();
         PlatformerEnemy2D zombie = Zombie(4f);
-        Trigger("Weapon", 4f, 0f);
+        Level.Box(Level.Make("Sword", 4f, 1f, null, "Weapon"), 1f, 0.5f, true).gameObject.SetActive(true);
         Host.Step(2);
         Assert.True(zombie == null);
     }
