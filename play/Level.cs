@@ -27,7 +27,7 @@ public static class Level
         return box;
     }
 
-    static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
     {
         T c = go.AddComponent<T>();
         foreach (var (field, value) in fields) Host.Set(c, field, value);
@@ -106,15 +106,19 @@ public static class Level
         return platformer;
     }
 
+    // The GameMaster, made by the first scene that finds none; it keeps itself across loads.
+    public static void Master()
+    {
+        if (GameObject.FindWithTag("GameMaster") != null) return;
+        GameObject master = Make("GameMaster", 0f, 0f, null, "GameMaster");
+        master.AddComponent<GameMaster>();
+        master.SetActive(true);
+    }
+
     // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup, a camera.
     public static void Build()
     {
-        if (GameObject.FindWithTag("GameMaster") == null)
-        {
-            GameObject master = Make("GameMaster", 0f, 0f, null, "GameMaster");
-            master.AddComponent<GameMaster>();
-            master.SetActive(true);
-        }
+        Master();
         Block("Ground", 0f, -0.5f, 60f, 1f, Ground);
         Block("WallLeft", -10.5f, 3f, 1f, 8f, Walls);
         Block("WallRight", 20.5f, 3f, 1f, 8f, Walls);

@@ -13,6 +13,7 @@ public static class Program
     public static void Main()
     {
         Host.Scene(Level.Name, Level.Build);
+        Host.Scene(Map.Name, Map.Build);
         Level.Prefabs();
         TextWriter console = Console.Out;
         var heard = new StringWriter();
