@@ -17,6 +17,7 @@ public class CutsceneController : MonoBehaviour
     private bool m_Activated;
     private bool m_Opened;
     private int m_OpenedFrame;
+    private int m_ClosedFrame = -1;
 
     public void AddStage(CutSceneStage stage)
     {
@@ -43,7 +44,7 @@ public class CutsceneController : MonoBehaviour
 
     public bool isOpened()
     {
-        return m_Opened;
+        return m_Opened || Time.frameCount == m_ClosedFrame; // the press that closes it is the box's too
     }
 
     public bool isActivated()
@@ -71,6 +72,7 @@ public class CutsceneController : MonoBehaviour
             else
             {
                 m_Opened = false;
+                m_ClosedFrame = Time.frameCount;
                 m_Activated = false;
                 m_Box.SetActive(false);
                 EZObjectPool.setCutscene(false);
