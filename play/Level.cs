@@ -27,7 +27,7 @@ public static class Level
         return box;
     }
 
-    static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
     {
         T c = go.AddComponent<T>();
         foreach (var (field, value) in fields) Host.Set(c, field, value);
@@ -76,8 +76,27 @@ public static class Level
         shot.AddComponent<T>();
     }
 
-    // Maddi as her prefab is laid out: the children Platformer finds, on the layers it rays against.
-    public static Platformer Maddi(float x, float y, DogeScript fritzy, GameObject keyHud)
+    // A UI element: a RectTransform of a width, one unit high, at a height in its parent.
+    public static RectTransform Rect(string name, float y, float width, Transform parent)
+    {
+        var rect = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
+        rect.SetParent(parent, false);
+        rect.anchoredPosition = new Vector2(0f, y);
+        rect.sizeDelta = new Vector2(width, 1f);
+        return rect;
+    }
+
+    // A switch to the named scene.
+    public static CutsceneLevelSwitch Switch(string name, string scene, Transform parent)
+    {
+        GameObject go = Make(name, 0f, 0f, parent);
+        var levelSwitch = Add<CutsceneLevelSwitch>(go, ("m_SceneName", scene));
+        go.SetActive(true);
+        return levelSwitch;
+    }
+
+    // Maddi as her prefab is laid out: the children Platformer finds, on the layers it rays against; read by MaddiInput unless a scene drives her.
+    public static Platformer Maddi(float x, float y, DogeScript fritzy, GameObject keyHud, bool input = true)
     {
         GameObject maddi = Make("Maddi", x, y, null, "Player");
         maddi.AddComponent<Animator>();
@@ -102,11 +121,11 @@ public static class Level
         foreach (Transform t in character.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
         var platformer = Add<Platformer>(maddi, ("m_Num_Armor", 7), ("m_Fritzy", fritzy), ("m_KeyHud", keyHud),
             ("collisionMask", (LayerMask)((1 << Ground) | (1 << Walls))), ("levelList", new System.Collections.Generic.List<string> { Name }));
-        maddi.AddComponent<MaddiInput>();
+        if (input) maddi.AddComponent<MaddiInput>();
         return platformer;
     }
 
-    // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup, a camera.
+    // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup, a camera, the pause menu.
     public static void Build()
     {
         if (GameObject.FindWithTag("GameMaster") == null)
@@ -134,7 +153,9 @@ public static class Level
         doge.SetActive(true);
         keyHud.SetActive(true);
 
+        GameObject pauseMenu = PauseMenu();
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
+        Host.Set(maddi, "m_PauseMenu", pauseMenu);
         GameObject cam = Make("Main Camera", 0f, 1f, maddi.transform, "MainCamera");
         cam.AddComponent<Camera>();
         cam.SetActive(true);
@@ -146,6 +167,22 @@ public static class Level
         Host.Set(wepPickup.GetComponent<WeaponPickup>(), "m_DieTime", float.MaxValue);
 
         maddi.gameObject.SetActive(true);
+    }
+
+    // The pause menu Maddi's pause opens: its items, the switches to the map and the title, and the map
+    // allowed once stage 1 is complete. Built before Maddi, it reads the Pause button first on the frame it closes.
+    static GameObject PauseMenu()
+    {
+        GameObject menu = Make("PauseMenu", 0f, 0f);
+        GameObject allow = Make("AllowReturnToMap", 0f, 0f, menu.transform);
+        var bools = Add<QuestGetSetter>(allow, ("m_BoolNames", new System.Collections.Generic.List<string> { "Stg1-1Cmplt" }));
+        allow.SetActive(true);
+        Add<PauseMenu>(menu, ("rectPausePatcher", Rect("PausePatcher", 0f, 4f, menu.transform)),
+            ("rectResume", Rect("Resume", 1f, 3f, menu.transform)), ("rectReturnMap", Rect("ReturnMap", 0f, 5f, menu.transform)),
+            ("rectQuitTitle", Rect("QuitTitle", -1f, 4f, menu.transform)), ("rectQuitDesktop", Rect("QuitDesktop", -2f, 6f, menu.transform)),
+            ("m_GoToMap", Switch("GoToMap", "map", menu.transform)), ("m_GoToTitle", Switch("GoToTitle", Title.Name, menu.transform)),
+            ("m_BlockReturnToMap", true), ("m_AllowReturnToMapIfBools", bools));
+        return menu;
     }
 
     // A coin placed in the level (it hops in place): the script on the parent, the "Coin" trigger on a child.

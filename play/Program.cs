@@ -8,16 +8,18 @@ using UnityEngine.SceneManagement;
 // from typed commands, printing after each what changed.
 public static class Program
 {
-    static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, wait N, quit" };
+    static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, pause, wait N, quit" };
 
     public static void Main()
     {
+        Host.Scene(Title.Name, Title.Build);
         Host.Scene(Level.Name, Level.Build);
+        Title.Prefabs();
         Level.Prefabs();
         TextWriter console = Console.Out;
         var heard = new StringWriter();
         Console.SetOut(heard);
-        Host.Load(Level.Name);
+        Host.Load(Title.Name);
         Host.Step();
         Console.SetOut(console);
         Console.WriteLine(Help[0]);
@@ -39,6 +41,7 @@ public static class Program
                 case "down": Hold("Vertical", -1f, frames); break;
                 case "jump": Press("Jump", frames); break;
                 case "attack": Press("Attack", frames); break;
+                case "pause": Press("Pause", frames); break;
                 case "wait": Host.Step(frames); break;
                 case "quit": Application.Quit(); break;
                 default: console.WriteLine(Help[0]); break;

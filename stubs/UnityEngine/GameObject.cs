@@ -13,13 +13,15 @@ namespace UnityEngine
         internal bool m_Inert;
         string m_Tag = "Untagged";
 
-        public GameObject(string name)
+        // A RectTransform among the components takes the Transform's place, as Unity's UI objects have.
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
-            var t = new Transform();
+            var t = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
             t.m_GameObject = this;
             m_Components.Add(t);
             World.Objects.Add(this);
+            foreach (Type c in components) if (c != typeof(RectTransform)) AddComponent(c);
         }
 
         public Transform transform { get { return (Transform)m_Components[0]; } }

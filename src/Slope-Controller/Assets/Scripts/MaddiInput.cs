@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
+using EZObjectPools;
 
 /*
  * Reads the player's input each frame and hands it to Maddi's Platformer,
@@ -9,6 +10,7 @@ using UnityStandardAssets.CrossPlatformInput;
 public class MaddiInput : MonoBehaviour
 {
     private Platformer m_Maddi;
+    private bool m_WasPaused;
 
     void Awake()
     {
@@ -17,6 +19,13 @@ public class MaddiInput : MonoBehaviour
 
     void Update()
     {
+        // While the game is paused (or was last frame: the pause menu, read first, may have just closed), the menu has the buttons.
+        bool wasPaused = m_WasPaused;
+        m_WasPaused = EZObjectPool.isPaused();
+        if (wasPaused)
+        {
+            return;
+        }
         Vector2 move = new Vector2(CrossPlatformInputManager.GetAxis("Horizontal"), CrossPlatformInputManager.GetAxis("Vertical"));
         m_Maddi.Input(move,
             CrossPlatformInputManager.GetButtonDown("Jump"),
@@ -25,5 +34,9 @@ public class MaddiInput : MonoBehaviour
             CrossPlatformInputManager.GetButton("Attack"),
             CrossPlatformInputManager.GetButtonDown("LB"),
             CrossPlatformInputManager.GetButtonDown("RB"));
+        if (CrossPlatformInputManager.GetButtonDown("Pause"))
+        {
+            m_Maddi.activatePauseObj();
+        }
     }
 }
