@@ -58,7 +58,7 @@ public static class Program
         Input.SetAxis(axis, 0f);
     }
 
-    static void Press(string button, int frames)
+    public static void Press(string button, int frames)
     {
         Input.SetButton(button, true);
         Host.Step(1);
