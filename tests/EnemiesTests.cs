@@ -40,8 +40,11 @@ public class EnemiesTests : MaddiTest
         Press("Attack", 0); Anim.SetStateTag("shootRegular", "atk"); Anim.Play("shootRegular"); Host.Set(maddi, "m_Can_Throw", true); Host.Step();
     }
 
-    // How many copies a pool has handed out and are live (the pool's own object carries the name too).
-    static int Out(string name) { return Object.FindObjectsOfType<Transform>().Count(t => t.name == name && t.gameObject.activeInHierarchy && t.GetComponent<EZObjectPool>() == null); }
+    // The live copies a pool has handed out (the pool's own object carries the name too).
+    static Transform[] Out(string name)
+    {
+        return Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy && t.GetComponent<EZObjectPool>() == null).ToArray();
+    }
 
     [Theory]
     [InlineData(typeof(RegularFlyer), 15f)]  // wakes when she comes within 14 across
@@ -76,7 +79,132 @@ public class EnemiesTests : MaddiTest
         Assert.False(bat.gameObject.activeSelf);
         Assert.Equal(score + 100, maddi.getScore());
         Assert.Equal(new[] { "SpawnSouls", "EnemyDie" }, Sounds());
-        Assert.Equal(1, Out("Soul1"));
-        Assert.InRange(Out("Coin101"), 1, 3);
+        Assert.Single(Out("Soul1"));
+        Assert.InRange(Out("Coin101").Length, 1, 3);
+    }
+
+    [Fact]
+    public void MovingDamageEnemyMovesOnceSeenAndNearFlashesAndLosesHPPerHitAndDiesAfterItsDeathTime()
+    {
+        var ghost = Foe<MovingDamageEnemy>("Ghost", 11.5f, 1f, null, ("m_HP", 2), ("m_DeathTime", 0.5f), ("m_Flash_Time", 0.5f),
+            ("m_HasMoveSine", false), ("m_Disable_At_Distance", true), ("m_Sleep_Distance", 11f));
+        Host.Set(ghost.GetComponent<MoveAngle>(), "m_Angle", 180f);
+        SpriteRenderer sprite = ghost.GetComponent<SpriteRenderer>();
+        Host.Step(10);
+        Assert.Equal(11.5f, ghost.transform.position.x); // not yet seen
+        Hold("Horizontal", 1f, 20);
+        Host.Step(10);
+        Assert.True(ghost.transform.position.x < 11.45f, "moves toward her from " + ghost.transform.position.x);
+        Sounds();
+        Throw();
+        Host.Step(25);
+        Assert.Equal(1, Get(ghost, "m_HP"));
+        Assert.Equal("Untagged", ghost.tag);
+        Assert.Equal(new[] { "MaddiAttack", "EnemyHit" }, Sounds());
+        var alphas = new System.Collections.Generic.HashSet<float>();
+        for (int i = 0; i < 20; i++) { Host.Step(); alphas.Add(sprite.color.a); }
+        Assert.Equal(new[] { 0f, 1f }, alphas.OrderBy(a => a)); // flashing
+        Host.Step(20);
+        Assert.Equal("Enemy", ghost.tag);
+        Assert.Equal(1f, sprite.color.a);
+        int score = maddi.getScore();
+        Throw(20);
+        Host.Step(25);
+        Assert.Equal(0, Get(ghost, "m_HP"));
+        Assert.True(ghost.GetComponent<Animator>().GetBool("Death"));
+        Assert.False(ghost.GetComponent<MoveAngle>().isMoving());
+        Assert.Contains("EnemyDying", Sounds());
+        Host.Step(30); // its death time, 0.5 s
+        Assert.False(ghost.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Equal(new[] { "SpawnSouls", "EnemyDie" }, Sounds());
+    }
+
+    [Fact]
+    public void DieAnimEndOrDamageDiesAtOnceToAHitWithItsExplosionOrVanishesAtItsAnimationsEnd()
+    {
+        var pop = Foe<DieAnimEndOrDamage>("Pop", 3f, 1f, null);
+        var puff = Foe<DieAnimEndOrDamage>("Puff", -3f, 1f, null);
+        Host.Step(2);
+        int score = maddi.getScore();
+        Sounds();
+        Throw();
+        Host.Step(8);
+        Assert.False(pop.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Equal(new[] { "MaddiAttack", "SpawnSouls", "EnemyDie" }, Sounds());
+        Transform boom = Assert.Single(Out("explode1"));
+        Assert.Equal(new Vector3(3f, 0.5f, 0f), boom.position);
+        Assert.True(puff.gameObject.activeSelf);
+        Host.Set(puff, "m_Anim_Finished", true);
+        Host.Step();
+        Assert.False(puff.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Empty(Sounds());
+    }
+
+    [Fact]
+    public void PlanterShooterUncoilsWhenMaddiIsInRangeTurnsToHerAndFiresItsPooledShotAtItsAngle()
+    {
+        GameObject shotPrefab = Level.Make("stg1PlantShot", 0f, 0f);
+        Level.Box(shotPrefab, 0.5f, 0.5f, true);
+        shotPrefab.AddComponent<Rigidbody2D>().isKinematic = true;
+        foreach (Type t in new[] { typeof(SpriteRenderer), typeof(EnemyProjectile) }) shotPrefab.AddComponent(t);
+        Resources.Add("stg1PlantShot", shotPrefab);
+        var plant = Foe<PlanterShooter1>("Plant", -5f, 0.5f, "ShootOrigin", ("m_Disable_At_Distance", true), ("m_Sleep_Distance", 4.5f));
+        StaticShooter shooter = plant.GetComponent<StaticShooter>();
+        Host.Set(shooter, "m_Atk_Spawn_Weapon", true);
+        Animator anim = plant.GetComponent<Animator>();
+        Host.Step(2);
+        Assert.True(anim.GetBool("Coiled"));
+        Hold("Horizontal", -1f, 10);
+        Host.Step(10);
+        Assert.False(anim.GetBool("Coiled"));
+        anim.Play("left");
+        Host.Step(3);
+        Assert.True(shooter.facingRight());
+        Assert.False(anim.GetBool("FacingLeft"));
+        Assert.Equal(315f, shooter.getAngle());
+        Host.Step(115);
+        Assert.False(anim.GetBool("Shoot")); // its uncoil delay is 2.5 s
+        Host.Step(30);
+        Assert.True(anim.GetBool("Shoot"));
+        anim.SetStateTag("shoot", "atk");
+        anim.Play("shoot");
+        Host.Step();
+        Assert.False(anim.GetBool("Shoot"));
+        Sounds();
+        Host.Set(shooter, "m_Can_Throw", true);
+        Host.Step();
+        Transform shot = Assert.Single(Out("stg1PlantShot"));
+        Assert.Equal(new Vector3(-5f, 1f, 0f), shot.position);
+        Assert.Equal(new[] { "EnemyShoot" }, Sounds());
+        Host.Step(3);
+        Assert.True(shot.position.x > -4.8f && shot.position.y < 0.8f, "flies down to her right: " + shot.position);
+    }
+
+    [Fact]
+    public void TheWormBobsGrabsMaddiInReachHoldsHerInItsMouthAndKillsHerWhenItDives()
+    {
+        Host.Step();
+        var worm = Foe<stg1Worm>("Worm", -4.5f, 0f, "Mouth", ("m_PlayerLayer", (LayerMask)(1 << maddi.gameObject.layer)));
+        MoveSine sine = worm.GetComponent<MoveSine>();
+        Host.Set(sine, "m_MoveHorizontal", false);
+        Host.Set(sine, "m_MoveAtStart", true);
+        Host.Set(sine, "m_Period", 2f);
+        Transform mouth = worm.transform.Find("Mouth");
+        Host.Step(15);
+        Assert.True(worm.transform.position.y > 0.3f, "bobs up to " + worm.transform.position.y);
+        Assert.False(maddi.isOverrided());
+        Hold("Horizontal", -1f, 25);
+        Assert.True(maddi.isOverrided());
+        Assert.True(worm.GetComponent<Animator>().GetBool("HasPlayer"));
+        Host.Step(25);
+        Assert.Equal(mouth.position, At);
+        Assert.True(worm.transform.position.y < 0f, "going down with her");
+        Host.Step(25);
+        Assert.False(maddi.isOverrided());
+        Assert.Equal(0, maddi.getHP());
+        Assert.True(Anim.GetBool("Dead"));
     }
 }
