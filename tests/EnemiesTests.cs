@@ -21,7 +21,8 @@ public class EnemiesTests : MaddiTest
         go.AddComponent<DamageStatus>();
         if (child != null) Level.Make(child, 0f, 0.5f, go.transform).SetActive(true);
         Component c = go.AddComponent(script);
-        if (script != typeof(DieAnimEndOrDamage)) Host.Set(c, "m_Player", GameObject.FindWithTag("Player"));
+        if (script.GetField("m_Player", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
+            Host.Set(c, "m_Player", GameObject.FindWithTag("Player"));
         foreach (var (field, value) in fields) Host.Set(c, field, value);
         go.SetActive(true);
         return c;
@@ -206,5 +207,108 @@ public class EnemiesTests : MaddiTest
         Assert.False(maddi.isOverrided());
         Assert.Equal(0, maddi.getHP());
         Assert.True(Anim.GetBool("Dead"));
+    }
+
+    // The rules the jobs rest on.
+
+    [Fact]
+    public void AHitDuringTheFlashCountsOnlyWhenItEndsAndAnInvincibleEnemyKeepsItsHP()
+    {
+        var ghost = Foe<MovingDamageEnemy>("Ghost", 3.5f, 1f, null, ("m_HP", 3), ("m_HasMoveSine", false), ("m_Flash_Time", 1f));
+        Host.Set(ghost.GetComponent<MoveAngle>(), "m_Speed", 0f);
+        var wall = Foe<StaticShooter>("Stump", -3f, 1f, null, ("m_Invincible", true));
+        Host.Step();
+        Throw();
+        Host.Step(15);
+        Assert.Equal(2, Get(ghost, "m_HP"));
+        Throw(20);
+        Host.Step(15);
+        Assert.Equal(2, Get(ghost, "m_HP")); // hit again while flashing
+        Host.Step(30);
+        Assert.Equal(1, Get(ghost, "m_HP")); // counted once the flash ended
+        Assert.Equal("Untagged", ghost.tag); // and flashing again
+
+        wall.GetComponent<DamageStatus>().setChomped(true, 3);
+        wall.GetComponent<DamageStatus>().setPogod(true);
+        Host.Step();
+        Assert.Equal(1, Get(wall, "m_HP"));
+        Assert.False(wall.isDead());
+        Assert.True(wall.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DeathRewardsOnceAfterItsTimeAFlyerLeavingHerRangeGoesWithoutRewardAndAOneHitEnemyWaitsForItsReset()
+    {
+        var bat = Foe<RegularFlyer>("Bat", 5f, 1f, "LaunchOffset", ("m_DeathTime", 0.5f));
+        var stray = Foe<RegularFlyer>("Stray", -5f, 1f, "LaunchOffset", ("m_LaunchTime", 0.05f), ("m_SwoopTime", 0.05f), ("m_Speed", 2000f));
+        var puff = Foe<DieAnimEndOrDamage>("Puff", 3f, 3f, null, ("m_Anim_Finished", true));
+        Host.Step();
+        Assert.True(puff.gameObject.activeSelf); // its animator is only now told to reset
+        Host.Step();
+        Assert.False(puff.gameObject.activeSelf);
+
+        int score = maddi.getScore();
+        Sounds();
+        bat.GetComponent<DamageStatus>().setChomped(true, 3);
+        Host.Step();
+        Assert.Equal(new[] { "EnemyDying" }, Sounds());
+        Host.Step(25);
+        Assert.True(bat.gameObject.activeSelf);
+        Host.Step(5); // its death time, 0.5 s
+        Assert.False(bat.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Equal(new[] { "SpawnSouls", "EnemyDie" }, Sounds());
+
+        Animator anim = stray.GetComponent<Animator>();
+        anim.Play("launch");
+        Host.Step(5);
+        anim.Play("fly");
+        Host.Step(10);
+        Assert.True(stray.transform.position.x > 95f, "flew off to " + stray.transform.position.x); // flipped toward her, then on past
+        Host.Step(45);
+        Assert.False(stray.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Empty(Sounds());
+    }
+
+    [Fact]
+    public void OnlyMagicHurtsTheWormWhichFadesAsItDies()
+    {
+        var worm = Foe<stg1Worm>("Worm", 7f, 0.5f, "Mouth", ("m_HP", 2), ("m_DeathTime", 0.5f), ("m_Flash_Time", 0.2f));
+        Host.Set(worm.GetComponent<MoveSine>(), "m_Magnitude", 0f);
+        Host.Step(2);
+        Throw();
+        Host.Step(25);
+        Assert.Equal(2, Get(worm, "m_HP"));
+        Assert.Empty(Out("ThrowWep" + maddi.getWeapon())); // taken off its body
+        maddi.setWeapon(7);
+        for (int hp = 1; hp >= 0; hp--)
+        {
+            Throw(20);
+            foreach (Transform shot in Out("Wand2Projectile")) shot.GetComponent<Projectile>().setMagic(true); // as the wand's prefab has it
+            Host.Step(15);
+            Assert.Equal(hp, Get(worm, "m_HP"));
+        }
+        Assert.True(worm.GetComponent<Animator>().GetBool("Death"));
+        Assert.True(worm.GetComponent<SpriteRenderer>().color.r < 1f, "fading");
+        Assert.False(worm.GetComponent<MoveSine>().enabled);
+        int score = maddi.getScore();
+        Host.Step(30);
+        Assert.False(worm.gameObject.activeSelf);
+        Assert.Equal(score + 100, maddi.getScore());
+        Assert.Equal(new[] { "EnemyHit", "EnemyDying", "SpawnSouls", "EnemyDie" }, Sounds().Where(n => n.StartsWith("Enemy") || n == "SpawnSouls"));
+    }
+
+    [Fact]
+    public void AWormGoingAwayWhileItHoldsMaddiKillsHer()
+    {
+        Host.Step();
+        var worm = Foe<stg1Worm>("Worm", -2.5f, 0f, "Mouth", ("m_PlayerLayer", (LayerMask)(1 << maddi.gameObject.layer)), ("m_Start_On_Screen", false));
+        Host.Step(5);
+        Assert.True(maddi.isOverrided());
+        worm.gameObject.SetActive(false);
+        Assert.False(maddi.isOverrided());
+        Assert.Equal(0, maddi.getHP());
+        Assert.True(maddi.isInKillZone());
     }
 }
