@@ -30,8 +30,14 @@ public static class Level
     public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
     {
         T c = go.AddComponent<T>();
-        foreach (var (field, value) in fields) Host.Set(c, field, value);
+        Set(c, fields);
         return c;
+    }
+
+    // Sets serialized fields by name, as a scene file would.
+    public static void Set(Component c, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields) Host.Set(c, field, value);
     }
 
     // A block of ground (or wall) on its layer.
@@ -125,6 +131,17 @@ public static class Level
         return platformer;
     }
 
+    // Fritzy, and the key HUD Maddi shows her key on.
+    public static DogeScript Fritzy(out GameObject keyHud)
+    {
+        keyHud = Make("KeyHUD", 0f, 0f);
+        GameObject doge = Make("Fritzy", -1f, 0.5f, null, "Doge");
+        var fritzy = doge.AddComponent<DogeScript>();
+        doge.SetActive(true);
+        keyHud.SetActive(true);
+        return fritzy;
+    }
+
     // The GameMaster, made by the first scene that finds none; it keeps itself across loads.
     public static void Master()
     {
@@ -151,12 +168,7 @@ public static class Level
         spawn.AddComponent<PlayerSpawn>();
         spawn.SetActive(true);
 
-        GameObject keyHud = Make("KeyHUD", 0f, 0f);
-        GameObject doge = Make("Fritzy", -1f, 0.5f, null, "Doge");
-        var fritzy = doge.AddComponent<DogeScript>();
-        doge.SetActive(true);
-        keyHud.SetActive(true);
-
+        DogeScript fritzy = Fritzy(out GameObject keyHud);
         GameObject pauseMenu = PauseMenu();
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
         Host.Set(maddi, "m_PauseMenu", pauseMenu);

@@ -15,11 +15,6 @@ public static class Map
         return Level.Add<MapNode>(Level.Make(name, x, y, holder.transform), ("m_NodeNumber", number), ("m_isSubNode", true));
     }
 
-    static void Set(Component c, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields) Host.Set(c, field, value);
-    }
-
     // The map: GameMaster (kept across loads), the nodes under one holder (a gate; the stage's node, which loads the
     // level; a bridge locked until the level is cleared; a path that walks the cursor on by itself up a hill; a warp pipe),
     // the map cursor with its Maddi character, and the box showing the level's name.
@@ -33,13 +28,13 @@ public static class Map
         MapNode path = Node(holder, "Path", 3, 8f, 0f);
         MapNode hill = Node(holder, "Hill", 4, 8f, 4f);
         MapNode pipe = Node(holder, "Pipe", 5, 4f, -20f);
-        Set(gate, ("m_RightDir", stage));
-        Set(stage, ("m_isSubNode", false), ("m_LevelName", "Graveyard"), ("m_LeftDir", gate), ("m_UpDir", bridge), ("m_RightDir", path), ("m_DownDir", pipe),
+        Level.Set(gate, ("m_RightDir", stage));
+        Level.Set(stage, ("m_isSubNode", false), ("m_LevelName", "Graveyard"), ("m_LeftDir", gate), ("m_UpDir", bridge), ("m_RightDir", path), ("m_DownDir", pipe),
             ("m_ThisStage", Level.Add<CutsceneLevelSwitch>(stage.gameObject, ("m_SceneName", Level.Name))));
-        Set(bridge, ("m_IsLocked", true), ("m_UnlockIfQuestBools", new List<string> { BridgeQuest }), ("m_DownDir", stage));
-        Set(path, ("m_AutoMoveMaddi", true), ("m_NextNodeFromRight", hill), ("m_NextDirFromRight", 0), ("m_NextNodeFromDown", stage), ("m_NextDirFromDown", 2));
-        Set(hill, ("m_DownDir", path));
-        Set(pipe, ("m_IsWarpPipe", true), ("m_UpDir", stage));
+        Level.Set(bridge, ("m_IsLocked", true), ("m_UnlockIfQuestBools", new List<string> { BridgeQuest }), ("m_DownDir", stage));
+        Level.Set(path, ("m_AutoMoveMaddi", true), ("m_NextNodeFromRight", hill), ("m_NextDirFromRight", 0), ("m_NextNodeFromDown", stage), ("m_NextDirFromDown", 2));
+        Level.Set(hill, ("m_DownDir", path));
+        Level.Set(pipe, ("m_IsWarpPipe", true), ("m_UpDir", stage));
 
         GameObject nameBox = Level.Make("LevelName", 0f, 0f);
         Text text = nameBox.AddComponent<Text>();

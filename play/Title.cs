@@ -20,11 +20,7 @@ public static class Title
     // menus and the switches to the first level and the map.
     public static void Build()
     {
-        GameObject keyHud = Level.Make("KeyHUD", 0f, 0f);
-        GameObject doge = Level.Make("Fritzy", -1f, 0.5f, null, "Doge");
-        var fritzy = doge.AddComponent<DogeScript>();
-        doge.SetActive(true);
-        keyHud.SetActive(true);
+        DogeScript fritzy = Level.Fritzy(out GameObject keyHud);
         Level.Maddi(0f, 0f, fritzy, keyHud, false).gameObject.SetActive(true);
 
         GameObject title = Level.Make("TitleScreen", 0f, 0f);
