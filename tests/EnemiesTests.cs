@@ -8,7 +8,6 @@ using Xunit;
 // RegularFlyer, SwoopingFlyer, MovingDamageEnemy, DieAnimEndOrDamage, PlanterShooter1 with StaticShooter, stg1Worm.
 public class EnemiesTests : MaddiTest
 {
-    Animator Anim { get { return maddi.GetComponent<Animator>(); } }
 
     // An enemy as its prefab is laid out beside her: tagged "Enemy", a sprite, an animator, a trigger, its DamageStatus,
     // the child its script looks up, then the script with Maddi as its player and its fields.
@@ -38,14 +37,9 @@ public class EnemiesTests : MaddiTest
     void Throw(int idleFrames = 0)
     {
         Anim.Play("Idle"); Host.Step(idleFrames);
-        Press("Attack", 0); Anim.SetStateTag("shootRegular", "atk"); Anim.Play("shootRegular"); Host.Set(maddi, "m_Can_Throw", true); Host.Step();
+        Attack();
     }
 
-    // The live copies a pool has handed out (the pool's own object carries the name too).
-    static Transform[] Out(string name)
-    {
-        return Object.FindObjectsOfType<Transform>().Where(t => t.name == name && t.gameObject.activeInHierarchy && t.GetComponent<EZObjectPool>() == null).ToArray();
-    }
 
     [Theory]
     [InlineData(typeof(RegularFlyer), 15f)]  // wakes when she comes within 14 across
@@ -80,8 +74,8 @@ public class EnemiesTests : MaddiTest
         Assert.False(bat.gameObject.activeSelf);
         Assert.Equal(score + 100, maddi.getScore());
         Assert.Equal(new[] { "SpawnSouls", "EnemyDie" }, Sounds());
-        Assert.Single(Out("Soul1"));
-        Assert.InRange(Out("Coin101").Length, 1, 3);
+        Assert.Single(Live("Soul1"));
+        Assert.InRange(Live("Coin101").Length, 1, 3);
     }
 
     [Fact]
@@ -134,7 +128,7 @@ public class EnemiesTests : MaddiTest
         Assert.False(pop.gameObject.activeSelf);
         Assert.Equal(score + 100, maddi.getScore());
         Assert.Equal(new[] { "MaddiAttack", "SpawnSouls", "EnemyDie" }, Sounds());
-        Transform boom = Assert.Single(Out("explode1"));
+        Transform boom = Assert.Single(Live("explode1")).transform;
         Assert.Equal(new Vector3(3f, 0.5f, 0f), boom.position);
         Assert.True(puff.gameObject.activeSelf);
         Host.Set(puff, "m_Anim_Finished", true);
@@ -177,7 +171,7 @@ public class EnemiesTests : MaddiTest
         Sounds();
         Host.Set(shooter, "m_Can_Throw", true);
         Host.Step();
-        Transform shot = Assert.Single(Out("stg1PlantShot"));
+        Transform shot = Assert.Single(Live("stg1PlantShot")).transform;
         Assert.Equal(new Vector3(-5f, 1f, 0f), shot.position);
         Assert.Equal(new[] { "EnemyShoot" }, Sounds());
         Host.Step(3);
@@ -280,12 +274,12 @@ public class EnemiesTests : MaddiTest
         Throw();
         Host.Step(25);
         Assert.Equal(2, Get(worm, "m_HP"));
-        Assert.Empty(Out("ThrowWep" + maddi.getWeapon())); // taken off its body
+        Assert.Empty(Live("ThrowWep" + maddi.getWeapon())); // taken off its body
         maddi.setWeapon(7);
         for (int hp = 1; hp >= 0; hp--)
         {
             Throw(20);
-            foreach (Transform shot in Out("Wand2Projectile")) shot.GetComponent<Projectile>().setMagic(true); // as the wand's prefab has it
+            foreach (GameObject shot in Live("Wand2Projectile")) shot.GetComponent<Projectile>().setMagic(true); // as the wand's prefab has it
             Host.Step(15);
             Assert.Equal(hp, Get(worm, "m_HP"));
         }

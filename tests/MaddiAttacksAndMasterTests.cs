@@ -11,18 +11,7 @@ using Xunit;
 // the MP HUD, ProjectileShooter and the GameMaster's pools, save file, treasure and debug level skipping.
 public class MaddiAttacksAndMasterTests : MaddiTest
 {
-    Animator Anim { get { return maddi.GetComponent<Animator>(); } }
-    DogeScript Fritzy { get { return GameObject.FindWithTag("Doge").GetComponent<DogeScript>(); } }
 
-    // Presses Attack and enters the attack state as its animation would, up to its throw frame if asked.
-    void Attack(bool throwFrame = true)
-    {
-        Press("Attack", 0);
-        Anim.SetStateTag("shootRegular", "atk");
-        Anim.Play("shootRegular");
-        Host.Set(maddi, "m_Can_Throw", throwFrame);
-        Host.Step();
-    }
 
     // With the wand, jumps past the top, holds down and Attack, and enters the pogo as its animation would,
     // the wand held under her feet; then an enemy appears just under the wand.
@@ -39,12 +28,6 @@ public class MaddiAttacksAndMasterTests : MaddiTest
         return Enemy(enemy, At.x, At.y - 0.6f, 0.6f);
     }
 
-    // The live copies a pool has handed out (the pool's own object carries its name too).
-    static GameObject[] Live(string pool)
-    {
-        return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-            .Where(g => g.name == pool && g.GetComponent<EZObjectPool>() == null).ToArray();
-    }
 
     // An enemy as its prefab is laid out: tagged "Enemy", its trigger, its DamageStatus, and the script that lets it die if asked.
     static DamageStatus Enemy(string name, float x, float y, float h = 1f, bool dies = false)

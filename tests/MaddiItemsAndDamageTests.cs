@@ -8,8 +8,6 @@ public class MaddiItemsAndDamageTests : MaddiTest
 {
     const int StartInvincible = 181;   // m_Fade_Invincible_Time (3 s) and a frame
 
-    Animator Anim { get { return maddi.GetComponent<Animator>(); } }
-    DogeScript Fritzy { get { return GameObject.FindWithTag("Doge").GetComponent<DogeScript>(); } }
 
     static GameObject Trigger(string name, string tag, float x, float y, float w = 1f, float h = 1f)
     {

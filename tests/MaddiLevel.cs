@@ -1,39 +1,20 @@
 using System;
 using System.IO;
+using System.Linq;
 using EZObjectPools;
 using UnityEngine;
 
-// Loads the start's level (play/Level.cs) for a test and holds on to Maddi, as the start joins her.
-public abstract class MaddiTest : SceneTest, IDisposable
+// A fresh save folder, and the sounds the stand-in prints kept for the test to read.
+public abstract class HeardTest : SceneTest, IDisposable
 {
-    protected readonly Platformer maddi;
-    protected readonly GameMaster master;
     protected readonly StringWriter heard = new StringWriter();
     readonly TextWriter console = Console.Out;
 
-    protected MaddiTest()
+    protected HeardTest()
     {
-        EZObjectPool.setPaused(false); EZObjectPool.setCutscene(false); EZObjectPool.setSlowMo(false); EZObjectPool.setEnemyPaused(false);
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "maddi-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
-        Host.Scene(Level.Name, Level.Build);
-        Level.Prefabs();
         Console.SetOut(heard);
-        Host.Load(Level.Name);
-        maddi = GameObject.FindWithTag("Player").GetComponent<Platformer>();
-        master = GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>();
-    }
-
-    protected Vector3 At { get { return maddi.transform.position; } }
-
-    protected void Hold(string axis, float value, int frames) { Program.Hold(axis, value, frames); }
-
-    protected void Press(string button, int framesAfter = 1)
-    {
-        Input.SetButton(button, true);
-        Host.Step();
-        Input.SetButton(button, false);
-        Host.Step(framesAfter);
     }
 
     // The named sound events heard so far, then forgotten.
@@ -46,4 +27,52 @@ public abstract class MaddiTest : SceneTest, IDisposable
     }
 
     public void Dispose() { Console.SetOut(console); }
+}
+
+// Loads the start's level (play/Level.cs) for a test and holds on to Maddi, as the start joins her.
+public abstract class MaddiTest : HeardTest
+{
+    protected readonly Platformer maddi;
+    protected readonly GameMaster master;
+
+    protected MaddiTest()
+    {
+        EZObjectPool.setPaused(false); EZObjectPool.setCutscene(false); EZObjectPool.setSlowMo(false); EZObjectPool.setEnemyPaused(false);
+        Host.Scene(Level.Name, Level.Build);
+        Level.Prefabs();
+        Host.Load(Level.Name);
+        maddi = GameObject.FindWithTag("Player").GetComponent<Platformer>();
+        master = GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>();
+    }
+
+    protected Vector3 At { get { return maddi.transform.position; } }
+    protected Animator Anim { get { return maddi.GetComponent<Animator>(); } }
+    protected DogeScript Fritzy { get { return GameObject.FindWithTag("Doge").GetComponent<DogeScript>(); } }
+
+    protected void Hold(string axis, float value, int frames) { Program.Hold(axis, value, frames); }
+
+    protected void Press(string button, int framesAfter = 1)
+    {
+        Input.SetButton(button, true);
+        Host.Step();
+        Input.SetButton(button, false);
+        Host.Step(framesAfter);
+    }
+
+    // Presses Attack and enters the attack state as its animation would, up to its throw frame if asked.
+    protected void Attack(bool throwFrame = true)
+    {
+        Press("Attack", 0);
+        Anim.SetStateTag("shootRegular", "atk");
+        Anim.Play("shootRegular");
+        Host.Set(maddi, "m_Can_Throw", throwFrame);
+        Host.Step();
+    }
+
+    // The live copies a pool has handed out (the pool's own object carries its name too).
+    protected static GameObject[] Live(string pool)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+            .Where(g => g.name == pool && g.GetComponent<EZObjectPool>() == null).ToArray();
+    }
 }

@@ -8,32 +8,19 @@ using UnityEngine.UI;
 using Xunit;
 
 // The start's scenes registered as the start does, a fresh save folder, and the sounds heard kept.
-public abstract class TitleTest : SceneTest, IDisposable
+public abstract class TitleTest : HeardTest
 {
-    readonly StringWriter heard = new StringWriter();
-    readonly TextWriter console = Console.Out;
-
     protected TitleTest()
     {
-        Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "maddi-" + Guid.NewGuid().ToString("N"))).FullName;
         Host.Scene(Title.Name, Title.Build);
         Host.Scene(Level.Name, Level.Build);
         Title.Prefabs();
         Level.Prefabs();
-        Console.SetOut(heard);
     }
 
     protected static GameMaster Master { get { return GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>(); } }
     protected static string Scene { get { return SceneManager.GetActiveScene().name; } }
     protected static string Save { get { return Path.Combine(Application.persistentDataPath, "bpm.rom"); } }
-
-    // The named sound events heard so far, then forgotten.
-    protected string[] Sounds()
-    {
-        string[] sounds = Program.Sounds(heard.ToString());
-        heard.GetStringBuilder().Clear();
-        return sounds;
-    }
 
     // Holds a direction for a frame, then lets go for a frame.
     protected static void Tap(string axis, float value)
@@ -58,7 +45,6 @@ public abstract class TitleTest : SceneTest, IDisposable
         return master;
     }
 
-    public void Dispose() { Console.SetOut(console); }
 }
 
 // The title screen as the start opens it (play/Title.cs).
