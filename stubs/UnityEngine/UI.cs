@@ -19,8 +19,20 @@ namespace UnityEngine.UI
     }
 }
 
+namespace UnityEngine.Events
+{
+    // A list of calls, set in the scene, that Invoke makes in order.
+    public class UnityEvent
+    {
+        private System.Action m_Calls;
+
+        public void AddListener(System.Action call) { m_Calls += call; }
+
+        public void Invoke() { m_Calls?.Invoke(); }
+    }
+}
+
 // Imported by scripts that use nothing from them; a namespace exists only with a type in it.
-namespace UnityEngine.Events { internal static class Imported { } }
 namespace UnityEngine.Assertions { internal static class Imported { } }
 namespace UnityEngine.Video { internal static class Imported { } }
 namespace UnityEngine.EventSystems { internal static class Imported { } }
