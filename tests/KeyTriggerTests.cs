@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using EZObjectPools;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+// A key trigger where Maddi stands in the start's level, the conditions and actions it carries, and the
+// zones and events it sets off.
+public class KeyTriggerTests : DialogueTest
+{
+    // A door around Maddi: hold up in it for half a second, after half a second of her standing there.
+    KeyTrigger Door(params (string field, object value)[] fields)
+    {
+        GameObject door = Make("Door", 0f, 1f);
+        Box(door, 2f, 2f, true);
+        var all = new List<(string, object)> { ("m_CheckForTags", new List<string> { "Player" }), ("m_LevelStartDelay", 0.5f),
+            ("m_HoldTime", 0.5f), ("m_ButtonsHeld", new List<string> { "UP" }) };
+        all.AddRange(fields);
+        return Add<KeyTrigger>(door, all.ToArray());
+    }
+
+    // A generic trigger whose event counts its calls.
+    static GenericTrigger Counter(int[] count)
+    {
+        var trigger = Add<GenericTrigger>(Make("Counter"));
+        ((UnityEvent)Get(trigger, "m_OnTrigger")).AddListener(() => count[0]++);
+        return trigger;
+    }
+
+    static void Pool(string name)
+    {
+        var prefab = new GameObject(name);
+        Resources.Add(name, prefab);
+        EZObjectPool.CreateObjectPool(prefab, name, 4, false, true, true);
+    }
+
+    void HoldUp(int frames) { Input.SetAxis("Vertical", 1f); Host.Step(frames); }
+
+    [Fact]
+    public void HoldingUpInTheDoorForItsTimeAfterItsDelayFiresWhatItIsJoinedTo()
+    {
+        Pool("Bat"); Pool("Rat");
+        var spawn = Add<TriggerSpawn>(Make("BatCave", 5f, 1f), ("m_SpawnFromSharedPool", "Bat"));
+        var interact = Add<InteractionTrigger>(Make("Bell", 5f, 5f), ("m_OnTagsOverlap", new List<string> { "Nobody" }), ("m_PlaySound", true), ("m_SoundToPlay", "Chime"));
+        GameObject lid = Make("Lid", 8f, 1f);
+        Box(lid, 1f, 1f, true);
+        lid.AddComponent<Animator>();
+        var anim = Add<TriggerAnimation>(lid, ("m_CheckForTags", new List<string> { "Nobody" }));
+        var notify = Add<NotifyAppMaster>(Make("Jingle", 30f, 0f), ("m_EventName", "Jingle"));
+        Host.Set(notify, "m_Notified", true);
+        GameObject nest = Make("Nest", -5f, 1f);
+        Box(nest, 1f, 1f, true);
+        var rats = Add<RandSpawnTrigger>(nest, ("m_SharedPools", new List<string> { "Rat" }), ("m_MinWaitTime", 0f), ("m_MaxWaitTime", 0f));
+        var frenzy = Add<ArenaFrenzy>(Make("Arena"));
+        var exit = Add<LevelSwitch>(Make("Exit", 15f, 0f), ("m_ActivatedByKeyTrigger", true));
+        GameObject gate = Make("Gate", 2f, 1f);
+        gate.SetActive(false);
+        int[] calls = { 0 };
+        Door(("m_TrigSpawn", spawn), ("m_InteracTrig", interact), ("m_AnimTrig", anim), ("m_NotifyApMasTrig", notify),
+            ("m_RandomSpawner", rats), ("m_FrenzyActivate", frenzy), ("m_ActivateLevelTrigger", exit),
+            ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
+            ("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { enableObjects = { gate } } }),
+            ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
+        Host.Step();
+        Sounds();
+
+        HoldUp(55);
+        Assert.Equal(0, calls[0]);
+        Assert.False(frenzy.isActivated() || exit.getActivated() || gate.activeSelf);
+        HoldUp(10);
+        Input.SetAxis("Vertical", 0f);
+        Host.Step();
+        Assert.Equal(1, calls[0]);
+        Assert.Single(Live("Bat"));
+        Assert.NotEmpty(Live("Rat"));
+        Assert.True(lid.GetComponent<Animator>().enabled);
+        Assert.False((bool)Get(notify, "m_Notified"));
+        Assert.True(frenzy.isActivated() && exit.getActivated() && gate.activeSelf);
+        Assert.Equal(new[] { "DoorOpen", "Chime" }, Sounds());
+    }
+}
