@@ -79,4 +79,70 @@ public class KeyTriggerTests : DialogueTest
         Assert.True(frenzy.isActivated() && exit.getActivated() && gate.activeSelf);
         Assert.Equal(new[] { "DoorOpen", "Chime" }, Sounds());
     }
+
+    static bool Holds(Action<ConditionalGeneric> set)
+    {
+        var condition = new ConditionalGeneric();
+        set(condition);
+        return condition.checkResult();
+    }
+
+    // A townsperson standing in the level with its lines, and its talk icon hidden.
+    TownFolk Folk(params CutSceneStage[] stages)
+    {
+        GameObject folk = Make("Villager", 4f, 1f);
+        folk.SetActive(false);
+        folk.AddComponent<SpriteRenderer>();
+        folk.AddComponent<Animator>();
+        return Add<TownFolk>(folk, ("m_TalkIcon", Make("TalkIcon", 4f, 3f, folk.transform)), ("m_Cutscene", box), ("m_NPCStages", new List<CutSceneStage>(stages)));
+    }
+
+    [Fact]
+    public void AConditionChecksMaddisHPMPGearQuestBoolsAndWhatFritzyCarries()
+    {
+        Host.Step();
+        int hp = maddi.getHP(), weapon = maddi.getWeapon(), armour = maddi.getArmor();
+        float mp = maddi.getMP();
+        Assert.True(Holds(c => { c.checkHP = true; c.greaterOrEqualHP = hp; c.lessOrEqualHP = hp; }));
+        Assert.False(Holds(c => { c.checkHP = true; c.greaterOrEqualHP = hp + 1; c.lessOrEqualHP = 99; }));
+        Assert.True(Holds(c => { c.checkMP = true; c.greaterOrEqualMP = mp - 1f; c.lessOrEqualMP = mp; }));
+        Assert.False(Holds(c => { c.checkMP = true; c.greaterOrEqualMP = mp + 1f; c.lessOrEqualMP = mp + 9f; }));
+        Assert.True(Holds(c => { c.allowedWeapons.Add(weapon); c.allowedArmors.Add(armour); }));
+        Assert.False(Holds(c => c.allowedWeapons.Add(weapon + 1)));
+        Assert.False(Holds(c => c.disallowedWeapons.Add(weapon)));
+        Assert.False(Holds(c => c.allowedArmors.Add(armour + 1)));
+        Assert.False(Holds(c => c.disallowedArmors.Add(armour)));
+        Assert.True(Holds(c => c.m_QuestBoolFalseOrNoExist.Add("BossBeaten")));
+        master.setQuestBool("BossBeaten", true);
+        Assert.False(Holds(c => c.m_QuestBoolFalseOrNoExist.Add("BossBeaten")));
+        GameObject bone = Make("Bone");
+        Assert.False(Holds(c => c.dogeCarryingOneOf.Add(bone)));
+        maddi.tryGiveDogeObj(bone);
+        Assert.True(Holds(c => c.dogeCarryingOneOf.Add(bone)));
+        Assert.False(Holds(c => c.dogeNotCarryingOneOf.Add(bone)));
+    }
+
+    [Fact]
+    public void AConditionChecksObjectsAnAnimatorAndTalkingTownsfolk()
+    {
+        GameObject on = Make("On"), off = Make("Off");
+        off.SetActive(false);
+        Animator lever = Make("Lever").AddComponent<Animator>();
+        lever.SetStateTag("Pulled", "down");
+        lever.Play("Pulled");
+        lever.SetBool("Lit", true);
+        TownFolk folk = Folk(Stage("Hi", "Hi."));
+        Host.Step();
+        Assert.True(Holds(c => { c.isActiveObjects.Add(on); c.isInactiveObjects.Add(off); }));
+        Assert.False(Holds(c => { c.allActive = true; c.isActiveObjects.AddRange(new[] { on, off }); }));
+        Assert.False(Holds(c => { c.allInactive = true; c.isInactiveObjects.AddRange(new[] { on, off }); }));
+        Assert.True(Holds(c => { c.anim = lever; c.isAnimName.Add("Pulled"); c.isAnimTag.Add("down"); c.isAnimBools.Add("Lit"); c.isNotAnimBools.Add("Stuck"); }));
+        Assert.False(Holds(c => { c.anim = lever; c.isAnimName.Add("Idle"); }));
+        Assert.False(Holds(c => { c.anim = lever; c.isAnimTag.Add("up"); }));
+        Assert.False(Holds(c => { c.anim = lever; c.isAnimBools.Add("Stuck"); }));
+        Assert.False(Holds(c => { c.anim = lever; c.isNotAnimBools.Add("Lit"); }));
+        Assert.True(Holds(c => c.m_NotTalkingNPCs.Add(folk)));
+        folk.doTalk(true);
+        Assert.False(Holds(c => c.m_NotTalkingNPCs.Add(folk)));
+    }
 }

@@ -85,7 +85,7 @@ public class ConditionalGeneric
         if (maddiScript == null)
         {
             //if any of these items are true, then we will need a maddi script to use for these functions
-            if (checkHP || checkMP || allowedArmors.Count > 0 || allowedWeapons.Count > 0 || disallowedArmors.Count > 0 || disallowedWeapons.Count > 0 || dogeCarryingOneOf.Count > 0)
+            if (checkHP || checkMP || allowedArmors.Count > 0 || allowedWeapons.Count > 0 || disallowedArmors.Count > 0 || disallowedWeapons.Count > 0 || dogeCarryingOneOf.Count > 0 || dogeNotCarryingOneOf.Count > 0 || m_QuestBoolFalseOrNoExist.Count > 0)
             {
                 //find Maddi, and get her script
                 GameObject maddi = GameObject.FindWithTag("Player");
@@ -267,6 +267,7 @@ public class ConditionalGeneric
         }
 
         //if one of our checks failed, and this is not an OR group, then exit out here
+        checkItOut &= !oneFailed;
         if (oneFailed && !m_OrBlock && !m_InverseBlock)
         {
             return false;
@@ -369,6 +370,7 @@ public class ConditionalGeneric
         }
 
         //if one of our checks failed, and this is not an OR group, then exit out here
+        checkItOut &= !oneFailed;
         if (oneFailed && !m_OrBlock && !m_InverseBlock)
         {
             return false;
@@ -398,6 +400,7 @@ public class ConditionalGeneric
         }
 
         //if one of our checks failed, and this is not an OR group, or not an inverse group, then exit out here
+        checkItOut &= !oneFailed;
         if (oneFailed && !m_OrBlock && !m_InverseBlock)
         {
             return false;
@@ -422,6 +425,7 @@ public class ConditionalGeneric
         {
             orTrue = false;
         }
+        checkItOut &= !oneFailed;
 
         //now check NPCs
         oneFailed = false;
@@ -446,6 +450,7 @@ public class ConditionalGeneric
         }
 
         //if one of our checks failed, and this is not an OR group, then exit out here
+        checkItOut &= !oneFailed;
         if (oneFailed && !m_OrBlock && !m_InverseBlock)
         {
             return false;
