@@ -145,4 +145,58 @@ public class KeyTriggerTests : DialogueTest
         folk.doTalk(true);
         Assert.False(Holds(c => c.m_NotTalkingNPCs.Add(folk)));
     }
+
+    [Fact]
+    public void AnActionChangesMaddisHPMPGearKeyDollAndQuestBoolsAndGivesFritzyAnObject()
+    {
+        Host.Step();
+        maddi.forceHP(1);
+        float mp = maddi.getMP();
+        GameObject bone = Make("Bone");
+        new ActionGeneric { addHP = true, minAddHP = 1, maxAddHP = 1, addMP = true, minAddMP = -1f, maxAddMP = -1f,
+            setWeapon = true, randomWeapon = { 3 }, setArmor = true, randomArmor = { 2 }, giveKey = true, giveDoll = true,
+            setQuestBools = true, questBoolNames = { "GateOpen", "MetGuk" }, questBoolValues = { false }, dogeHoldObj = bone }.performAction();
+        Assert.Equal(2, maddi.getHP());
+        Assert.Equal(mp - 1f, maddi.getMP());
+        Assert.Equal(3, maddi.getWeapon());
+        Assert.Equal(2, maddi.getArmor());
+        Assert.True(master.getQuestBool("HasDoll1"));
+        Assert.True(master.questBoolExists("GateOpen") && !master.getQuestBool("GateOpen") && master.getQuestBool("MetGuk"));
+        Assert.Equal(bone.GetInstanceID(), maddi.getDogeHoldID());
+        Assert.False(maddi.hasKey());
+        Anim.Play("armorOn");
+        Host.Step();
+        Assert.True(maddi.hasKey());
+        Assert.Contains("GotKey", Sounds());
+    }
+
+    [Fact]
+    public void AnActionSwitchesAndMovesObjectsSetsAnimatorBoolsBreaksTilesAndMakesATownspersonTalk()
+    {
+        GameObject on = Make("On"), off = Make("Off"), crate = Make("Crate"), post = Make("Post", 7f, 2f);
+        off.SetActive(false);
+        Animator lever = Make("Lever").AddComponent<Animator>();
+        lever.SetBool("Down", true);
+        GameObject tile = Make("Tile", 9f, 0.5f);
+        Box(tile, 1f, 1f);
+        foreach (string stage in new[] { "1-2breakable01", "1-2breakable02" }) Make(stage, 0f, 0f, tile.transform);
+        var breakable = Add<TileDestruct>(tile);
+        TownFolk folk = Folk(Stage("First", "Hello."), Stage("Second", "You again."));
+        Host.Step();
+        var action = new ActionGeneric { enableObjects = { off }, disableObjects = { on }, moveObjects = { crate }, randomPosition = { new Vector3(4f, 2f, 0f) },
+            anim = lever, setAnimBoolsTrue = { "Lit" }, setAnimBoolsFalse = { "Down" }, tileBreak = true, tileDestructs = { breakable },
+            npcScript = folk, npcShowQuestIcon = true, npcSetCutStg = true, npcSetCutNum = 1, npcForceTalk = true };
+        action.performAction();
+        Assert.True(off.activeSelf && !on.activeSelf);
+        Assert.Equal(new Vector3(4f, 2f, 0f), crate.transform.position);
+        Assert.True(lever.GetBool("Lit") && !lever.GetBool("Down"));
+        Assert.True(folk.transform.Find("TalkIcon").gameObject.activeSelf);
+        Host.Step();
+        Assert.False(tile.GetComponent<BoxCollider2D>().enabled);
+        ReadsThrough("You again.");
+        new ActionGeneric { moveObjects = { crate }, moveToObjsInstead = true, moveObjsTo = { post.transform }, tileRegrow = true, tileDestructs = { breakable } }.performAction();
+        Host.Step();
+        Assert.Equal(post.transform.position, crate.transform.position);
+        Assert.True(tile.GetComponent<BoxCollider2D>().enabled);
+    }
 }
