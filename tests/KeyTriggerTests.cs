@@ -199,4 +199,22 @@ public class KeyTriggerTests : DialogueTest
         Assert.Equal(post.transform.position, crate.transform.position);
         Assert.True(tile.GetComponent<BoxCollider2D>().enabled);
     }
+
+    [Fact]
+    public void AZoneSendsItsEventOnceWhenMaddiEntersAndAgainOnceReset()
+    {
+        GameObject zone = Make("JingleZone", 3f, 1f);
+        Box(zone, 1f, 2f, true);
+        var notify = Add<NotifyAppMaster>(zone, ("m_EventName", "Jingle"));
+        Host.Step(30);
+        Sounds();
+        Hold("Horizontal", 1f, 40);
+        Assert.True(At.x > 4f, "Maddi at " + At.x);
+        Hold("Horizontal", -1f, 40);
+        Hold("Horizontal", 1f, 40);
+        Assert.Single(Sounds(), "Jingle");
+        notify.Reset();
+        Hold("Horizontal", -1f, 40);
+        Assert.Single(Sounds(), "Jingle");
+    }
 }
