@@ -35,6 +35,11 @@ public class KeyTriggerTests : DialogueTest
         EZObjectPool.CreateObjectPool(prefab, name, 4, false, true, true);
     }
 
+    static QuestGetSetter Quest(string name, bool value)
+    {
+        return Add<QuestGetSetter>(Make(name), ("m_BoolNames", new List<string> { name }), ("m_BoolValues", new List<bool> { value }));
+    }
+
     void HoldUp(int frames) { Input.SetAxis("Vertical", 1f); Host.Step(frames); }
 
     [Fact]
@@ -61,7 +66,7 @@ public class KeyTriggerTests : DialogueTest
             ("m_RandomSpawner", rats), ("m_FrenzyActivate", frenzy), ("m_ActivateLevelTrigger", exit),
             ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
             ("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { enableObjects = { gate } } }),
-            ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
+            ("m_SetQuestBools", Quest("DoorOpened", true)), ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
         Host.Step();
         Sounds();
 
@@ -76,7 +81,7 @@ public class KeyTriggerTests : DialogueTest
         Assert.NotEmpty(Live("Rat"));
         Assert.True(lid.GetComponent<Animator>().enabled);
         Assert.False((bool)Get(notify, "m_Notified"));
-        Assert.True(frenzy.isActivated() && exit.getActivated() && gate.activeSelf);
+        Assert.True(frenzy.isActivated() && exit.getActivated() && gate.activeSelf && master.getQuestBool("DoorOpened"));
         Assert.Equal(new[] { "DoorOpen", "Chime" }, Sounds());
     }
 
@@ -216,5 +221,98 @@ public class KeyTriggerTests : DialogueTest
         notify.Reset();
         Hold("Horizontal", -1f, 40);
         Assert.Single(Sounds(), "Jingle");
+    }
+
+    List<GenericTrigger> Counted(int[] calls) { return new List<GenericTrigger> { Counter(calls) }; }
+
+    [Fact]
+    public void WithoutTheKeyItNeedsTheDoorStaysShutAndOnceSheHasItTheKeyIsUsedUp()
+    {
+        int[] calls = { 0 };
+        Door(("m_RequiresMaddiKey", true), ("m_GenericTriggers", Counted(calls)));
+        HoldUp(90);
+        Assert.Equal(0, calls[0]);
+        maddi.giveKey();
+        Anim.Play("armorOn");
+        HoldUp(2);
+        Assert.Equal(1, calls[0]);
+        Assert.False(maddi.hasKey());
+    }
+
+    [Fact]
+    public void ADoorForbiddingTheKeyWaitsTillItIsGoneAndOneNotRemovingItLeavesItWithHer()
+    {
+        int[] kept = { 0 }, forbidding = { 0 };
+        maddi.giveKey();
+        Anim.Play("armorOn");
+        Door(("m_RequiresMaddiKey", true), ("m_RemoveKey", false), ("m_GenericTriggers", Counted(kept)));
+        Door(("m_AntiReqMaddiKey", true), ("m_GenericTriggers", Counted(forbidding)));
+        HoldUp(90);
+        Assert.Equal((1, 0), (kept[0], forbidding[0]));
+        Assert.True(maddi.hasKey());
+        maddi.useKey();
+        HoldUp(2);
+        Assert.Equal(1, forbidding[0]);
+    }
+
+    [Fact]
+    public void AOneTimeDoorFiresOnceTillResetAndAnotherFiresAgainAfterItsCooldown()
+    {
+        int[] once = { 0 }, again = { 0 };
+        KeyTrigger oneTime = Door(("m_GenericTriggers", Counted(once)));
+        Door(("m_OneTime", false), ("m_CooldownTime", 0.5f), ("m_GenericTriggers", Counted(again)));
+        HoldUp(65);
+        Assert.Equal((1, 1), (once[0], again[0]));
+        HoldUp(50);
+        Assert.Equal((1, 1), (once[0], again[0]));
+        HoldUp(15);
+        Assert.Equal((1, 2), (once[0], again[0]));
+        oneTime.Reset();
+        HoldUp(65);
+        Assert.Equal(2, once[0]);
+    }
+
+    [Fact]
+    public void ADoorWantsAllItsButtonsUnlessAnyWillDoAndMaddiInItUnlessNotRequired()
+    {
+        int[] all = { 0 }, any = { 0 }, away = { 0 }, anywhere = { 0 };
+        var buttons = new List<string> { "UP", "Action" };
+        Door(("m_ButtonsHeld", buttons), ("m_GenericTriggers", Counted(all)));
+        Door(("m_ButtonsHeld", buttons), ("m_HoldAnyButton", true), ("m_GenericTriggers", Counted(any)));
+        KeyTrigger far = Door(("m_GenericTriggers", Counted(away)));
+        KeyTrigger free = Door(("m_CollisionRequired", false), ("m_GenericTriggers", Counted(anywhere)));
+        far.transform.position = free.transform.position = new Vector3(15f, 1f, 0f);
+        HoldUp(90);
+        Assert.Equal((0, 1, 0, 1), (all[0], any[0], away[0], anywhere[0]));
+        Input.SetButton("Action", true);
+        HoldUp(40);
+        Input.SetButton("Action", false);
+        Assert.Equal(1, all[0]);
+    }
+
+    [Fact]
+    public void ConditionsHoldAllOrAnyInOrModeABlockCanBeAnOrOrTurnedOverAndQuestBoolsGateTheDoor()
+    {
+        Host.Step();
+        int hp = maddi.getHP(), weapon = maddi.getWeapon();
+        Action<ConditionalGeneric> hpFails = c => { c.checkHP = true; c.greaterOrEqualHP = hp + 1; c.lessOrEqualHP = 99; };
+        Assert.True(Holds(c => { hpFails(c); c.allowedWeapons.Add(weapon); c.m_OrBlock = true; }));
+        Assert.False(Holds(c => { hpFails(c); c.allowedWeapons.Add(weapon + 1); c.m_OrBlock = true; }));
+        Assert.True(Holds(c => { hpFails(c); c.m_InverseBlock = true; }));
+        Assert.False(Holds(c => { c.allowedWeapons.Add(weapon); c.m_InverseBlock = true; }));
+
+        int[] and = { 0 }, or = { 0 };
+        var held = new ConditionalGeneric { allowedWeapons = { weapon } };
+        var failed = new ConditionalGeneric { allowedWeapons = { weapon + 1 } };
+        Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_GenericTriggers", Counted(and)));
+        Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_CondGenIsOR", true), ("m_GenericTriggers", Counted(or)));
+        int[] quest = { 0 };
+        Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Quest("LeverPulled", true), m_OnAllBoolsTrue = true } }),
+            ("m_GenericTriggers", Counted(quest)));
+        HoldUp(90);
+        Assert.Equal((0, 1, 0), (and[0], or[0], quest[0]));
+        master.setQuestBool("LeverPulled", true);
+        HoldUp(2);
+        Assert.Equal(1, quest[0]);
     }
 }
