@@ -5,6 +5,7 @@ using UnityEngine;
 public static class Level
 {
     public const string Name = "stage1";
+    public const string Second = "stage1b"; // the scene behind the level's door
 
     public static int Ground { get { return LayerMask.NameToLayer("AnyGrounds"); } }
     public static int Walls { get { return LayerMask.NameToLayer("Walls"); } }
@@ -151,7 +152,8 @@ public static class Level
         master.SetActive(true);
     }
 
-    // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup, a camera, the pause menu.
+    // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup,
+    // a camera with the screen fader, the pause menu, and a door at the right wall to the second scene.
     public static void Build()
     {
         Master();
@@ -164,17 +166,14 @@ public static class Level
         Box(spikes, 1f, 0.5f, true);
         spikes.SetActive(true);
 
-        GameObject spawn = Make("PlayerSpawn", 0f, 0f, null, "PlayerSpawn");
-        spawn.AddComponent<PlayerSpawn>();
-        spawn.SetActive(true);
+        Spawn(0f, 0f, 0);
+        Spawn(17f, 0f, 1);
 
         DogeScript fritzy = Fritzy(out GameObject keyHud);
         GameObject pauseMenu = PauseMenu();
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
         Host.Set(maddi, "m_PauseMenu", pauseMenu);
-        GameObject cam = Make("Main Camera", 0f, 1f, maddi.transform, "MainCamera");
-        cam.AddComponent<Camera>();
-        cam.SetActive(true);
+        Door(19.5f, Second, 1, Cam(maddi));
 
         for (int i = 0; i < 3; i++) Coin("Coin" + i, 3f + i, 0.5f);
         GameObject wepPickup = (GameObject)Object.Instantiate(Resources.Load("Pickups/WepPickup2"), new Vector3(12f, 0.5f, 0f), Quaternion.identity);
@@ -183,6 +182,51 @@ public static class Level
         Host.Set(wepPickup.GetComponent<WeaponPickup>(), "m_DieTime", float.MaxValue);
 
         maddi.gameObject.SetActive(true);
+    }
+
+    // The scene behind the door: GameMaster, ground, Maddi and Fritzy at spawn point 1, the camera with the fader,
+    // and a door back to the level's spawn point 1 beside its door.
+    public static void BuildSecond()
+    {
+        Master();
+        Block("Ground", 0f, -0.5f, 30f, 1f, Ground);
+        Spawn(2f, 0f, 1);
+        DogeScript fritzy = Fritzy(out GameObject keyHud);
+        Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
+        Door(-4f, Name, 1, Cam(maddi));
+        maddi.gameObject.SetActive(true);
+    }
+
+    // A spawn point: Maddi, come in with its number, appears there.
+    public static void Spawn(float x, float y, int number)
+    {
+        GameObject spawn = Make("PlayerSpawn" + number, x, y, null, "PlayerSpawn");
+        Add<PlayerSpawn>(spawn, ("m_SpawnNumber", number));
+        spawn.SetActive(true);
+    }
+
+    // The camera on Maddi, and its full-screen black sprite whose ScreenFader fades the level in.
+    public static ScreenFader Cam(Platformer maddi)
+    {
+        GameObject cam = Make("Main Camera", 0f, 1f, maddi.transform, "MainCamera");
+        cam.AddComponent<Camera>();
+        GameObject screen = Make("ScreenFader", 0f, 0f, cam.transform);
+        screen.transform.localScale = new Vector3(20f, 12f, 1f);
+        screen.AddComponent<SpriteRenderer>().color = new Color(0f, 0f, 0f, 1f);
+        var fader = screen.AddComponent<ScreenFader>();
+        screen.SetActive(true);
+        cam.SetActive(true);
+        return fader;
+    }
+
+    // A door on the ground: a trigger that, once Maddi is in it, fades out and loads the scene, sending her to its spawn point there.
+    public static LevelSwitch Door(float x, string scene, int spawnPoint, ScreenFader fader)
+    {
+        GameObject door = Make("Door", x, 1f);
+        Box(door, 1f, 2f, true);
+        var levelSwitch = Add<LevelSwitch>(door, ("levelName", scene), ("LevelScreenFader", fader), ("GoToSpawnPoint", spawnPoint));
+        door.SetActive(true);
+        return levelSwitch;
     }
 
     // The pause menu Maddi's pause opens: its items, the switches to the map and the title, and the map

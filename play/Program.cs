@@ -18,6 +18,7 @@ public static class Program
         Host.Scene(Title.Name, Title.Build);
         Host.Scene(Level.Name, Level.Build);
         Host.Scene(Map.Name, Map.Build);
+        Host.Scene(Level.Second, Level.BuildSecond);
         Title.Prefabs();
         Level.Prefabs();
         TextWriter console = Console.Out;
