@@ -167,7 +167,7 @@ public static class Level
         spikes.SetActive(true);
 
         Spawn(0f, 0f, 0);
-        Spawn(17f, 0f, 1);
+        Spawn(17f, 0f, 2);
 
         DogeScript fritzy = Fritzy(out GameObject keyHud);
         GameObject pauseMenu = PauseMenu();
@@ -185,7 +185,7 @@ public static class Level
     }
 
     // The scene behind the door: GameMaster, ground, Maddi and Fritzy at spawn point 1, the camera with the fader,
-    // and a door back to the level's spawn point 1 beside its door.
+    // and a door back to the level's spawn point 2 beside its door.
     public static void BuildSecond()
     {
         Master();
@@ -193,7 +193,7 @@ public static class Level
         Spawn(2f, 0f, 1);
         DogeScript fritzy = Fritzy(out GameObject keyHud);
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
-        Door(-4f, Name, 1, Cam(maddi));
+        Door(-4f, Name, 2, Cam(maddi));
         maddi.gameObject.SetActive(true);
     }
 
