@@ -111,4 +111,90 @@ public class TilesAndSpawnersTests : MaddiTest
         Assert.Equal((1, true), Shown(tile));
         Assert.False(reward.activeSelf);
     }
+
+    [Fact]
+    public void WalkingIntoTheArenaSetsItsSpawnersGoingTillItsNumberHasComeAndIsBeaten()
+    {
+        Pool("Skele", "Skele1", 8);
+        var spawners = new List<GenericSpawner>();
+        foreach (float x in new[] { 8f, 10f })
+        {
+            GameObject go = Level.Make("Spawner", x, 0.5f);
+            spawners.Add(Level.Add<PeekSpawner>(go, ("m_Interval", x / 16f)));
+        }
+        GameObject arenaObj = Level.Make("Arena", 0f, 0f);
+        var arena = Level.Add<ArenaFrenzy>(arenaObj, ("m_Spawners", spawners), ("m_NumEnemies", 3), ("m_EnemyPoolTag", "Enemy"));
+        arenaObj.SetActive(true);
+        Zone(3f, ("m_FrenzyActivate", arena));
+        Host.Step(60);
+        Assert.False(arena.isActivated());
+        Assert.Empty(Live("Skele"));
+        Hold("Horizontal", 1f, 30);
+        Assert.True(arena.isActivated());
+        Assert.All(spawners, s => Assert.True(s.gameObject.activeSelf));
+        Host.Step(120);
+        Assert.Equal(3, Live("Skele").Length);
+        Assert.All(spawners, s => Assert.False(s.gameObject.activeSelf));
+        Assert.False(arena.isCompleted());
+        foreach (GameObject skele in Live("Skele")) skele.SetActive(false);
+        Assert.True(arena.isCompleted());
+        Hold("Horizontal", -1f, 30);
+        Hold("Horizontal", 1f, 30); // back in: the finished arena starts over
+        Assert.False(arena.isCompleted());
+        Host.Step(120);
+        Assert.Equal(3, Live("Skele").Length);
+    }
+
+    [Fact]
+    public void WalkingIntoItsZoneLetsARandSpawnTriggerSpawnInItsBoxAtRandomIntervals()
+    {
+        Pool("Bat", "Bats", 20);
+        GameObject area = Level.Make("BatArea", 8f, 4f);
+        Level.Box(area, 4f, 2f, true);
+        var bats = Level.Add<RandSpawnTrigger>(area, ("m_SharedPools", new List<string> { "Bats" }), ("m_MinWaitTime", 0.5f), ("m_MaxWaitTime", 1f));
+        area.SetActive(true);
+        Zone(3f, ("m_RandomSpawner", bats));
+        Host.Step(120);
+        Assert.Empty(Live("Bat"));
+        Hold("Horizontal", 1f, 30);
+        Host.Step(240);
+        GameObject[] live = Live("Bat");
+        Assert.InRange(live.Length, 4, 8);
+        Assert.All(live, b => Assert.True(Mathf.Abs(b.transform.position.x - 8f) <= 2f && Mathf.Abs(b.transform.position.y - 4f) <= 1f, "outside at " + b.transform.position));
+        Assert.True(live.Select(b => b.transform.position).Distinct().Count() > 1);
+    }
+
+    [Fact]
+    public void ATimedTriggerSetsOffAnExplosionLootSpawnerOnce()
+    {
+        GameObject chest = Level.Make("Chest", 5f, 1f);
+        var loot = Level.Add<ExplosionLootSpawner>(chest, ("m_CoinAmount", 3));
+        chest.SetActive(true);
+        GameObject fuse = Level.Make("Fuse", 5f, 1f);
+        Level.Add<TimedTrigger>(fuse, ("m_MinWaitTime", 1f), ("m_MaxWaitTime", 1f), ("m_ExplosionLoots", new List<ExplosionLootSpawner> { loot }));
+        fuse.SetActive(true);
+        Host.Step(30);
+        Assert.Empty(Live("Coin101"));
+        Host.Step(40);
+        Assert.Equal(3, Live("Coin101").Length);
+        Assert.All(Live("Coin101"), c => Assert.Equal(chest.transform.position, c.transform.position));
+        Assert.Single(Live("smallExplode"));
+        Host.Step(180); // the trigger fires again; the loot came once
+        Assert.Equal(3, Live("Coin101").Length);
+        Assert.Single(Live("smallExplode"));
+    }
+
+    [Fact]
+    public void DifficultyMasterAIFindsTheGameMasterAndSpawnAreas()
+    {
+        GameObject area = Level.Make("SpawnArea", 10f, 1f, null, "randspawnarea");
+        Level.Box(area, 4f, 1f, true);
+        area.SetActive(true);
+        GameObject ai = Level.Make("DifficultyMaster", 0f, 0f);
+        var difficulty = Level.Add<DifficultyMasterAI>(ai, ("m_Player", maddi.gameObject));
+        ai.SetActive(true);
+        Host.Step(60);
+        Assert.Same(master, Get(difficulty, "masterScript"));
+        Assert.Equal(new[] { area }, (List<GameObject>)Get(difficulty, "spawnerAreas"));
+    }
 }

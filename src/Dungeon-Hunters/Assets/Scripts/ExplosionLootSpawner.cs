@@ -4,7 +4,7 @@ using EZObjectPools;
 // Once activated, spawns its treasure through the GameMaster and an explosion from its pool at its position, once.
 public class ExplosionLootSpawner : MonoBehaviour
 {
-    [SerializeField] private string m_ExplosionPool = "Explosion";
+    [SerializeField] private string m_ExplosionPool = "SmallExplode1";
     [SerializeField] private int m_CoinType = 1;
     [SerializeField] private int m_CoinAmount = 3;
 
