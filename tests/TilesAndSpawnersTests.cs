@@ -37,6 +37,29 @@ public class TilesAndSpawnersTests : MaddiTest
         EZObjectPool.CreateObjectPool(p, pool, size, false, true, true);
     }
 
+    // An arena of its number of enemies (those tagged "Enemy"), with spawners that spawn at their intervals.
+    static ArenaFrenzy Arena(int enemies, out List<GenericSpawner> spawners, params float[] intervals)
+    {
+        Pool("Skele", "Skele1", 8);
+        spawners = new List<GenericSpawner>();
+        foreach (float interval in intervals) spawners.Add(Level.Add<PeekSpawner>(Level.Make("Spawner", 8f, 0.5f), ("m_Interval", interval)));
+        GameObject arena = Level.Make("Arena", 0f, 0f);
+        var script = Level.Add<ArenaFrenzy>(arena, ("m_Spawners", spawners), ("m_NumEnemies", enemies), ("m_EnemyPoolTag", "Enemy"));
+        arena.SetActive(true);
+        return script;
+    }
+
+    // A bat area: a box of RandSpawnTrigger spawning from the "Bats" pool.
+    static RandSpawnTrigger BatArea()
+    {
+        Pool("Bat", "Bats", 20);
+        GameObject area = Level.Make("BatArea", 8f, 4f);
+        Level.Box(area, 4f, 2f, true);
+        var bats = Level.Add<RandSpawnTrigger>(area, ("m_SharedPools", new List<string> { "Bats" }), ("m_MinWaitTime", 0.5f), ("m_MaxWaitTime", 1f));
+        area.SetActive(true);
+        return bats;
+    }
+
     // A breakable tile as its prefab is laid out: a solid block with one sprite child a stage, named as TileDestruct finds them.
     static TileDestruct Tile(float x, params (string field, object value)[] fields)
     {
@@ -115,16 +138,7 @@ public class TilesAndSpawnersTests : MaddiTest
     [Fact]
     public void WalkingIntoTheArenaSetsItsSpawnersGoingTillItsNumberHasComeAndIsBeaten()
     {
-        Pool("Skele", "Skele1", 8);
-        var spawners = new List<GenericSpawner>();
-        foreach (float x in new[] { 8f, 10f })
-        {
-            GameObject go = Level.Make("Spawner", x, 0.5f);
-            spawners.Add(Level.Add<PeekSpawner>(go, ("m_Interval", x / 16f)));
-        }
-        GameObject arenaObj = Level.Make("Arena", 0f, 0f);
-        var arena = Level.Add<ArenaFrenzy>(arenaObj, ("m_Spawners", spawners), ("m_NumEnemies", 3), ("m_EnemyPoolTag", "Enemy"));
-        arenaObj.SetActive(true);
+        ArenaFrenzy arena = Arena(3, out List<GenericSpawner> spawners, 0.5f, 0.6f);
         Zone(3f, ("m_FrenzyActivate", arena));
         Host.Step(60);
         Assert.False(arena.isActivated());
@@ -148,12 +162,7 @@ public class TilesAndSpawnersTests : MaddiTest
     [Fact]
     public void WalkingIntoItsZoneLetsARandSpawnTriggerSpawnInItsBoxAtRandomIntervals()
     {
-        Pool("Bat", "Bats", 20);
-        GameObject area = Level.Make("BatArea", 8f, 4f);
-        Level.Box(area, 4f, 2f, true);
-        var bats = Level.Add<RandSpawnTrigger>(area, ("m_SharedPools", new List<string> { "Bats" }), ("m_MinWaitTime", 0.5f), ("m_MaxWaitTime", 1f));
-        area.SetActive(true);
-        Zone(3f, ("m_RandomSpawner", bats));
+        Zone(3f, ("m_RandomSpawner", BatArea()));
         Host.Step(120);
         Assert.Empty(Live("Bat"));
         Hold("Horizontal", 1f, 30);
@@ -196,5 +205,89 @@ public class TilesAndSpawnersTests : MaddiTest
         Host.Step(60);
         Assert.Same(master, Get(difficulty, "masterScript"));
         Assert.Equal(new[] { area }, (List<GameObject>)Get(difficulty, "spawnerAreas"));
+    }
+
+    // A blast (tagged "radiusDamage", as thrown damage is) landing on a tile.
+    static GameObject Blast(TileDestruct tile)
+    {
+        GameObject blast = Level.Make("Blast", tile.transform.position.x, 0.5f, null, "radiusDamage");
+        Level.Box(blast, 0.5f, 0.5f, true);
+        blast.AddComponent<Rigidbody2D>().isKinematic = true;
+        blast.SetActive(true);
+        Host.Step();
+        return blast;
+    }
+
+    [Fact]
+    public void ThrownHitsTakeOneHPEachAndAreUsedUpButAnInvincibleTileHolds()
+    {
+        TileDestruct tile = Tile(5f, ("m_HPPerStage", 2)), rock = Tile(8f, ("m_Invincible", true));
+        Host.Step();
+        Assert.False(Blast(tile).activeSelf);
+        Assert.Equal((1, true), Shown(tile));
+        Blast(tile);
+        Assert.Equal((2, true), Shown(tile));
+        Assert.False(Blast(rock).activeSelf);
+        Assert.Equal((1, true), Shown(rock));
+    }
+
+    [Fact]
+    public void ActionsBreakAndRestoreATileWithItsBreakAndGrowActions()
+    {
+        GameObject reward = Level.Make("Reward", 0f, 5f);
+        TileDestruct tile = Tile(5f, ("m_Regrow", false), ("m_GenericActionsOnBreak", new List<ActionGeneric> { Shows(reward, true) }),
+            ("m_GenericActionsOnGrow", new List<ActionGeneric> { Shows(reward, false) }));
+        var tiles = new List<TileDestruct> { tile };
+        Host.Step();
+        new ActionGeneric { tileBreak = true, tileDestructs = tiles }.performAction();
+        Host.Step();
+        Assert.Equal((0, false), Shown(tile));
+        Assert.True(reward.activeSelf);
+        new ActionGeneric { tileRegrow = true, tileDestructs = tiles }.performAction();
+        Host.Step();
+        Assert.Equal((1, true), Shown(tile));
+        Assert.False(reward.activeSelf);
+    }
+
+    [Fact]
+    public void ATileStartingBrokenWaitsToRegrowWhileMaddiStandsInIt()
+    {
+        TileDestruct tile = Tile(0f, ("m_StartDestroyed", true));
+        Host.Step(180);
+        Assert.Equal((0, false), Shown(tile));
+        Hold("Horizontal", 1f, 30);
+        Host.Step(70);
+        Assert.Equal((2, true), Shown(tile));
+    }
+
+    [Fact]
+    public void ATimedTriggerStartsAnArenaOnceAndLeavesItFinished()
+    {
+        ArenaFrenzy arena = Arena(1, out List<GenericSpawner> spawners, 0.5f);
+        GameObject timer = Level.Make("Timer", 0f, 0f);
+        Level.Add<TimedTrigger>(timer, ("m_MinWaitTime", 0.5f), ("m_MaxWaitTime", 0.5f), ("m_ArenaFrenzy", arena));
+        timer.SetActive(true);
+        Host.Step(20);
+        Assert.False(arena.isActivated());
+        Host.Step(80);
+        GameObject skele = Assert.Single(Live("Skele"));
+        skele.SetActive(false);
+        Host.Step(120);
+        Assert.True(arena.isCompleted());
+        Assert.Empty(Live("Skele"));
+        Assert.False(spawners[0].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ARandSpawnTriggerHoldsItsSpawnsWhileTheGameIsPaused()
+    {
+        RandSpawnTrigger bats = BatArea();
+        bats.AllowSpawn(true);
+        Press("Pause");
+        Host.Step(120);
+        Assert.Empty(Live("Bat"));
+        Press("Pause");
+        Host.Step(60);
+        Assert.NotEmpty(Live("Bat"));
     }
 }
