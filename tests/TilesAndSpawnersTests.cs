@@ -60,15 +60,15 @@ public class TilesAndSpawnersTests : MaddiTest
         return bats;
     }
 
-    // A breakable tile as its prefab is laid out: a solid block with one sprite child a stage, named as TileDestruct finds them.
+    // A breakable tile as its prefab is laid out: a solid block with one sprite child a stage, named as TileDestruct finds them,
+    // and its default effects from the GameMaster's pools.
     static TileDestruct Tile(float x, params (string field, object value)[] fields)
     {
         GameObject tile = Level.Make("Tile", x, 0.5f);
         tile.layer = Level.Walls;
         Level.Box(tile, 1f, 1f);
         for (int i = 1; i <= 2; i++) Level.Make("1-2breakable0" + i, 0f, 0f, tile.transform).AddComponent<SpriteRenderer>();
-        var td = Level.Add<TileDestruct>(tile, ("m_Regrow", true), ("m_MinRegrowTime", 1f), ("m_MaxRegrowTime", 1f),
-            ("m_SpawnOnHit", new List<string> { "blockSmash" }), ("m_SpawnOnDie", new List<string> { "SmallExplode1" }));
+        var td = Level.Add<TileDestruct>(tile, ("m_Regrow", true), ("m_MinRegrowTime", 1f), ("m_MaxRegrowTime", 1f));
         Level.Set(td, fields);
         tile.SetActive(true);
         return td;

@@ -97,7 +97,7 @@ public class TileDestruct : MonoBehaviour
 
         if(m_DefaultBlockFallback && m_SpawnOnDie.Count <= 0 && m_SpawnOnHit.Count <= 0)
         {
-            m_SpawnOnHit.Add("BlockSmash");
+            m_SpawnOnHit.Add("blockSmash");
             m_SpawnOnDie.Add("SmallExplode1");
         }
     }
