@@ -22,7 +22,7 @@ public class InteractionTriggerTests : DialogueTest
     {
         GameObject go = Make(sound, x, 1f);
         Box(go, 3f, 2f, true);
-        var all = fields.Concat(new (string, object)[] { ("m_OnTagsOverlap", Tags("Player")), ("m_PlaySound", true), ("m_SoundToPlay", sound) });
+        var all = new (string, object)[] { ("m_OnTagsOverlap", Tags("Player")), ("m_PlaySound", true), ("m_SoundToPlay", sound) }.Concat(fields);
         return Add<InteractionTrigger>(go, all.ToArray());
     }
 
@@ -99,5 +99,94 @@ public class InteractionTriggerTests : DialogueTest
         Assert.True(master.getQuestBool("GateOpen"));
         Assert.True(master.questBoolExists("BossSeen"));
         Assert.Equal(new[] { "Gate", "Gate-Orchestral" }, Sounds());
+    }
+
+    [Fact]
+    public void ItSpawnsAtTheTriggeredObjectAnotherAndSeveralThenDeactivatesTheTriggered()
+    {
+        Pool("Spark");
+        GameObject crate = Make("Crate", 10f, 0.5f);
+        crate.tag = "Crate";
+        Box(crate, 0.5f, 0.5f);
+        crate.AddComponent<Rigidbody2D>().isKinematic = true;
+        GameObject hidden = Make("Hidden", 16f, 0f);
+        hidden.SetActive(false);
+        Zone("Press", 10f, ("m_OnTagsOverlap", Tags("Crate")), ("m_SpawnFromSharedPool", "Spark"), ("m_SpawnAtTriggered", true),
+            ("m_SpawnAtOther", Make("Other", 12f, 0f)), ("m_SpawnAtMulti", new List<GameObject> { Make("Multi", 14f, 0f), hidden }),
+            ("m_SpawnOffset", new Vector3(0f, 1f, 0f)), ("m_DestroyTriggered", true));
+        Host.Step(2);
+        Assert.Equal(new[] { new Vector3(10f, 1.5f, 0f), new Vector3(12f, 1f, 0f), new Vector3(14f, 1f, 0f) },
+            Live("Spark").Select(s => s.transform.position).OrderBy(p => p.x));
+        Assert.False(crate.activeSelf);
+        Assert.Equal(new[] { "Press" }, Sounds());
+    }
+
+    [Fact]
+    public void ItFiresAfterItsDelayAndRepeatsItsNumberOfTimes()
+    {
+        Zone("Chime", 0f, ("m_DelayEffectTime", 0.5f), ("m_RepeatsEffect", true), ("m_RepeatsNTimes", 2), ("m_RepeatEveryNSeconds", 1f));
+        Assert.Equal(new List<int> { 30, 91, 152 }, Heard(300)["Chime"]);
+    }
+
+    [Fact]
+    public void ItFiresOncePerEntryAndRepeatsWhileSheStaysUnlessOneTimeWithoutStopOnLeave()
+    {
+        var repeat = new (string, object)[] { ("m_RepeatsEffect", true), ("m_InfiniteRepeat", true), ("m_RepeatEveryNSeconds", 0.5f) };
+        Zone("Door", -4f);
+        Zone("Plain", -4f, repeat);
+        Zone("Once", -4f, repeat.Append(("m_OneTime", true)).ToArray());
+        Zone("OnceStop", -4f, repeat.Concat(new (string, object)[] { ("m_OneTime", true), ("m_PickFirstObject", true), ("m_StopOnTriggeredLeave", true) }).ToArray());
+        WalkIn();
+        Dictionary<string, List<int>> inside = Heard(60);
+        Assert.Equal(new[] { "Once", "OnceStop", "Plain" }, inside.Keys.OrderBy(k => k));
+        Assert.All(inside.Values, frames => Assert.Equal(2, frames.Count));
+        WalkOut();
+        Assert.Equal(new[] { "Once" }, Heard(60).Keys);
+        WalkIn();
+        Assert.Single(Sounds(), "Door");
+    }
+
+    [Fact]
+    public void ItNeedsTheKeyItRequiresAndUsesItWhileAnAntiKeyZoneFiresOnlyWithout()
+    {
+        Zone("Locked", -4f, ("m_RequiresMaddiKey", true));
+        Zone("Open", -2f, ("m_AntiReqMaddiKey", true)).GetComponent<BoxCollider2D>().size = new Vector2(1f, 2f); // she passes it first
+        WalkIn();
+        Assert.Equal(new[] { "Open" }, Sounds());
+        maddi.giveKey();
+        Anim.Play("armorOn");
+        Host.Step();
+        Assert.True(maddi.hasKey());
+        Anim.Play("Idle");
+        WalkOut();
+        Sounds();
+        WalkIn();
+        Assert.Equal(new[] { "Locked" }, Sounds());
+        Assert.False(maddi.hasKey());
+    }
+
+    [Fact]
+    public void ItFiresOnlyWhenItsQuestBoolAndGenericConditionsHold()
+    {
+        master.setQuestBool("A", true);
+        master.setQuestBool("B", false);
+        ConditionalQuestBool Cond(string[] names, bool allTrue = false, bool noneExist = false, bool or = false)
+        {
+            return new ConditionalQuestBool { m_CheckAgainstBools = Bools(names), m_OnAllBoolsTrue = allTrue, m_OnNoBoolsExist = noneExist, m_OrBlock = or };
+        }
+        (string, object) Conds(params ConditionalQuestBool[] c) { return ("m_ConditionalBools", c.ToList()); }
+        (string, object) Gens(params int[] hpFrom) { return ("m_ConditionalGenerics", hpFrom.Select(hp => new ConditionalGeneric { checkHP = true, greaterOrEqualHP = hp, lessOrEqualHP = 100 }).ToList()); }
+        Zone("AllTrue", 0f, Conds(Cond(new[] { "A" }, allTrue: true)));
+        Zone("NotAllTrue", 0f, Conds(Cond(new[] { "A" }, allTrue: true), Cond(new[] { "A", "B" }, allTrue: true)));
+        Zone("NoneExist", 0f, Conds(Cond(new[] { "C" }, noneExist: true)));
+        Zone("SomeExist", 0f, Conds(Cond(new[] { "C", "B" }, noneExist: true)));
+        Zone("OrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true)));
+        Zone("NoSetter", 0f, Conds(new ConditionalQuestBool { m_OnAllBoolsTrue = true }));
+        Zone("HP", 0f, Gens(0, 1));
+        Zone("NotHP", 0f, Gens(0, 50));
+        Zone("OrHP", 0f, Gens(50, 0), ("m_CondGenIsOR", true));
+        Zone("OrNotHP", 0f, Gens(50, 60), ("m_CondGenIsOR", true));
+        Host.Step(3);
+        Assert.Equal(new[] { "AllTrue", "HP", "NoneExist", "OrBlock", "OrHP" }, Sounds().OrderBy(s => s, StringComparer.Ordinal));
     }
 }

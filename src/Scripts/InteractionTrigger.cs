@@ -402,7 +402,7 @@ public class InteractionTrigger : MonoBehaviour
                     break;
                 }
 
-                if (m_CondGenIsOR)
+                if (m_CondGenIsOR && gen.checkResult())
                 {
                     isOr = true;
                     break;
