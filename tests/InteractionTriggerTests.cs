@@ -189,4 +189,102 @@ public class InteractionTriggerTests : DialogueTest
         Host.Step(3);
         Assert.Equal(new[] { "AllTrue", "HP", "NoneExist", "OrBlock", "OrHP" }, Sounds().OrderBy(s => s, StringComparer.Ordinal));
     }
+
+    // A lever as a scene lays it out: its trigger box 3 wide, its Animator, its TriggerAnimation.
+    static TriggerAnimation Lever(string sound, float x, params (string field, object value)[] fields)
+    {
+        GameObject go = Make(sound, x, 1f);
+        Box(go, 3f, 2f, true);
+        go.AddComponent<Animator>();
+        var all = new (string, object)[] { ("m_CheckForTags", Tags("Player")), ("m_PlaySound", true), ("m_SoundToPlay", sound) }.Concat(fields);
+        return Add<TriggerAnimation>(go, all.ToArray());
+    }
+
+    // A timed trigger that waits between its least and most seconds, named after the sound it plays.
+    static TimedTrigger Timer(string sound, float least, float most, params (string field, object value)[] fields)
+    {
+        var all = new (string, object)[] { ("m_MinWaitTime", least), ("m_MaxWaitTime", most), ("m_PlaySound", true), ("m_SoundToPlay", sound) }.Concat(fields);
+        return Add<TimedTrigger>(Make(sound), all.ToArray());
+    }
+
+    [Fact]
+    public void TriggerAnimationTurnsItsAnimatorOnAndReArmsAfterItsResetTime()
+    {
+        Animator anim = Lever("Lever", -4f, ("m_TriggerOnce", false), ("m_ResetAfterTimer", true), ("m_TriggerResetTime", 1f)).GetComponent<Animator>();
+        Host.Step();
+        Assert.False(anim.enabled);
+        WalkIn();
+        Assert.True(anim.enabled);
+        Assert.Equal(new[] { "Lever" }, Sounds());
+        WalkOut();
+        Host.Step(30);
+        Assert.True(anim.GetBool("Reset"));
+        anim.Play("NullAnim");
+        Host.Step();
+        Assert.False(anim.enabled);
+        WalkIn();
+        Assert.True(anim.enabled);
+        Assert.Equal(new[] { "Lever" }, Sounds());
+    }
+
+    [Fact]
+    public void TimedTriggerFiresItsTargetsAfterEachRandomWait()
+    {
+        int[] calls = { 0 };
+        Animator lever = Lever("Lever", 30f).GetComponent<Animator>();
+        Timer("Tick", 1f, 2f, ("m_GenericTriggers", new List<GenericTrigger> { Counting(calls) }),
+            ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f) }), ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
+        Dictionary<string, List<int>> heard = Heard(300);
+        List<int> ticks = heard["Tick"];
+        Assert.InRange(ticks.Count, 3, 5);
+        Assert.All(ticks.Zip(ticks.Prepend(0), (later, earlier) => later - earlier), wait => Assert.InRange(wait, 60, 121));
+        Assert.Equal(ticks.Count, calls[0]);
+        Assert.Equal(ticks.Count, heard["Bell"].Count);
+        Assert.True(lever.enabled);
+    }
+
+    [Fact]
+    public void CutSceneTriggerQueuesItsStagesIntoItsOwnBoxAndOpensIt()
+    {
+        var cut = Add<CutSceneTrigger>(Make("Cut"), ("m_Cutscene", box), ("m_Stages", new List<CutSceneStage> { Stage("S1", "Hello", "There"), Stage("S2", "Bye") }));
+        Timer("Tick", 0.5f, 0.5f, ("m_CutSceneTriggers", new List<CutSceneTrigger> { cut }));
+        Host.Step(31);
+        ReadsThrough("Hello", "There", "Bye");
+    }
+
+    [Fact]
+    public void ATriggerWhileTheBoxIsOpenQueuesItsStagesAfterTheOpenOnes()
+    {
+        var cut = Add<CutSceneTrigger>(Make("Cut"), ("m_Cutscene", box), ("m_Stages", new List<CutSceneStage> { Stage("S1", "Hello", "There", "You", "Are"), Stage("S2", "Bye") }));
+        Timer("Tick", 0.5f, 0.5f, ("m_CutSceneTriggers", new List<CutSceneTrigger> { cut }));
+        Host.Step(31);
+        foreach (string line in new[] { "Hello", "There", "You", "Are", "Bye", "Hello" }) // the timer fires again while "You" shows
+        {
+            Assert.Equal(line, text.text);
+            Press("Jump", 10);
+        }
+    }
+
+    [Fact]
+    public void TimedTriggerHoldsItsClockByItsPauseRulesFiresOnceIfToldAndOnlyWhenItsConditionsHold()
+    {
+        string[] Fired() { return Heard(40).Keys.Where(k => !k.StartsWith("Maddi")).OrderBy(k => k).ToArray(); } // timers' sounds only
+        var locked = new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "A" }), m_OnAllBoolsTrue = true };
+        Timer("Always", 0.5f, 0.5f);
+        Timer("Once", 0.5f, 0.5f, ("m_TriggerOnce", true));
+        Timer("NoCutscene", 0.5f, 0.5f, ("m_PlayDuringCutscene", false));
+        Timer("NoEnemyPause", 0.5f, 0.5f, ("m_PlayDuringEnemyPause", false));
+        Timer("Locked", 0.5f, 0.5f, ("m_ConditionalBools", new List<ConditionalQuestBool> { locked }));
+        EZObjectPool.setCutscene(true);
+        EZObjectPool.setEnemyPaused(true);
+        Assert.Equal(new[] { "Always", "Once" }, Fired());
+        EZObjectPool.setCutscene(false);
+        EZObjectPool.setEnemyPaused(false);
+        EZObjectPool.setPaused(true);
+        Assert.Empty(Fired());
+        EZObjectPool.setPaused(false);
+        Assert.Equal(new[] { "Always", "NoCutscene", "NoEnemyPause" }, Fired());
+        master.setQuestBool("A", true);
+        Assert.Contains("Locked", Fired());
+    }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Queues its stages into a dialogue box, its own unless it is given one, and opens the box.
+// Queues its stages into a dialogue box, its own unless it is given one, and opens the box
+// (an open box reads on and shows them after the stages it holds).
 public class CutSceneTrigger : MonoBehaviour
 {
     [SerializeField] private CutsceneController m_Cutscene;
@@ -15,6 +16,9 @@ public class CutSceneTrigger : MonoBehaviour
             cutscene.AddStage(stage);
         }
         cutscene.makeActive();
-        cutscene.boxOpen();
+        if (!cutscene.isOpened())
+        {
+            cutscene.boxOpen();
+        }
     }
 }
