@@ -26,28 +26,6 @@ public class InteractionTriggerTests : DialogueTest
         return Add<InteractionTrigger>(go, all.ToArray());
     }
 
-    // The quest bools a condition or a setter names, with their values.
-    static QuestGetSetter Bools(string[] names, params bool[] values)
-    {
-        return Add<QuestGetSetter>(Make("QuestBools"), ("m_BoolNames", names.ToList()), ("m_BoolValues", values.ToList()));
-    }
-
-    // A shared pool of plain objects, made as the game's code makes one.
-    static void Pool(string name)
-    {
-        var template = new GameObject(name);
-        Resources.Add(name, template);
-        EZObjectPool.CreateObjectPool(template, name, 4, false, true, true);
-    }
-
-    // A trigger's event with a call that counts its calls, as a scene wires it.
-    static GenericTrigger Counting(int[] count)
-    {
-        var ev = new UnityEvent();
-        ev.AddListener(() => count[0]++);
-        return Add<GenericTrigger>(Make("Generic"), ("m_OnTrigger", ev));
-    }
-
     // The frames (counted from 0) on which each named sound was heard, over the given frames.
     Dictionary<string, List<int>> Heard(int frames)
     {
@@ -82,7 +60,7 @@ public class InteractionTriggerTests : DialogueTest
         var gate = Zone("Gate", -4f, ("m_SpawnFromSharedPool", "Spark"), ("m_SetAnimBools", true), ("m_SetAnimBoolsOnSelf", true),
             ("m_SetAnimBoolsOnTriggered", true), ("m_SetAnimBoolsOnOther", other), ("m_SetAnimBoolsOnMulti", new List<Animator> { multi }),
             ("m_AnimBoolNames", Tags("Open", "Shut")), ("m_AnimBoolValues", new List<bool> { true }), ("m_DestroyOther", boss),
-            ("m_PlayMusic", true), ("m_MusicToPlay", "Gate"), ("m_SetQuestBools", sets), ("m_GenericTriggers", new List<GenericTrigger> { Counting(calls) }),
+            ("m_PlayMusic", true), ("m_MusicToPlay", "Gate"), ("m_SetQuestBools", sets), ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
             ("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { enableObjects = { hidden } } }));
         gate.gameObject.AddComponent<Animator>();
         Anim.SetBool("Shut", true);
@@ -232,7 +210,7 @@ public class InteractionTriggerTests : DialogueTest
     {
         int[] calls = { 0 };
         Animator lever = Lever("Lever", 30f).GetComponent<Animator>();
-        Timer("Tick", 1f, 2f, ("m_GenericTriggers", new List<GenericTrigger> { Counting(calls) }),
+        Timer("Tick", 1f, 2f, ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
             ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f) }), ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
         Dictionary<string, List<int>> heard = Heard(300);
         List<int> ticks = heard["Tick"];

@@ -20,26 +20,6 @@ public class KeyTriggerTests : DialogueTest
         return Add<KeyTrigger>(door, all.ToArray());
     }
 
-    // A generic trigger whose event counts its calls.
-    static GenericTrigger Counter(int[] count)
-    {
-        var trigger = Add<GenericTrigger>(Make("Counter"));
-        ((UnityEvent)Get(trigger, "m_OnTrigger")).AddListener(() => count[0]++);
-        return trigger;
-    }
-
-    static void Pool(string name)
-    {
-        var prefab = new GameObject(name);
-        Resources.Add(name, prefab);
-        EZObjectPool.CreateObjectPool(prefab, name, 4, false, true, true);
-    }
-
-    static QuestGetSetter Quest(string name, bool value)
-    {
-        return Add<QuestGetSetter>(Make(name), ("m_BoolNames", new List<string> { name }), ("m_BoolValues", new List<bool> { value }));
-    }
-
     void HoldUp(int frames) { Input.SetAxis("Vertical", 1f); Host.Step(frames); }
 
     [Fact]
@@ -66,7 +46,7 @@ public class KeyTriggerTests : DialogueTest
             ("m_RandomSpawner", rats), ("m_FrenzyActivate", frenzy), ("m_ActivateLevelTrigger", exit),
             ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
             ("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { enableObjects = { gate } } }),
-            ("m_SetQuestBools", Quest("DoorOpened", true)), ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
+            ("m_SetQuestBools", Bools(new[] { "DoorOpened" }, true)), ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
         Host.Step();
         Sounds();
 
@@ -307,7 +287,7 @@ public class KeyTriggerTests : DialogueTest
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_GenericTriggers", Counted(and)));
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_CondGenIsOR", true), ("m_GenericTriggers", Counted(or)));
         int[] quest = { 0 };
-        Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Quest("LeverPulled", true), m_OnAllBoolsTrue = true } }),
+        Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "LeverPulled" }, true), m_OnAllBoolsTrue = true } }),
             ("m_GenericTriggers", Counted(quest)));
         HoldUp(90);
         Assert.Equal((0, 1, 0), (and[0], or[0], quest[0]));

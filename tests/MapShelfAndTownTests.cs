@@ -116,6 +116,28 @@ public abstract class DialogueTest : MaddiTest
         box = Add<CutsceneController>(Make("Cutscene"), ("m_Box", window), ("m_Text", text));
     }
 
+    // A shared pool of plain objects, made as the game's code makes one.
+    protected static void Pool(string name)
+    {
+        var template = new GameObject(name);
+        Resources.Add(name, template);
+        EZObjectPool.CreateObjectPool(template, name, 4, false, true, true);
+    }
+
+    // A trigger's event with a call that counts its calls, as a scene wires it.
+    protected static GenericTrigger Counter(int[] count)
+    {
+        var ev = new UnityEngine.Events.UnityEvent();
+        ev.AddListener(() => count[0]++);
+        return Add<GenericTrigger>(Make("Generic"), ("m_OnTrigger", ev));
+    }
+
+    // The quest bools a condition or a setter names, with their values.
+    protected static QuestGetSetter Bools(string[] names, params bool[] values)
+    {
+        return Add<QuestGetSetter>(Make("QuestBools"), ("m_BoolNames", new List<string>(names)), ("m_BoolValues", new List<bool>(values)));
+    }
+
     protected static CutSceneStage Stage(string name, params string[] lines)
     {
         return Add<CutSceneStage>(Make(name), ("m_Lines", lines));
