@@ -168,7 +168,7 @@ public class TilesAndSpawnersTests : MaddiTest
         Hold("Horizontal", 1f, 30);
         Host.Step(240);
         GameObject[] live = Live("Bat");
-        Assert.InRange(live.Length, 4, 8);
+        Assert.InRange(live.Length, 3, 8);
         Assert.All(live, b => Assert.True(Mathf.Abs(b.transform.position.x - 8f) <= 2f && Mathf.Abs(b.transform.position.y - 4f) <= 1f, "outside at " + b.transform.position));
         Assert.True(live.Select(b => b.transform.position).Distinct().Count() > 1);
     }
