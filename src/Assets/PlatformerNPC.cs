@@ -1535,7 +1535,7 @@ public class PlatformerNPC : RaycastController
                             m_wasJump = true;
                             // Don't play jump animation. Just fall through.
                         }
-                        if (m_A.IsName("startclimb") || m_A.IsName("endclimb") || m_Anim.GetBool("ClimbTransition") == true)
+                        if (m_A.IsName("startclimb") || m_A.IsName("endClimb") || m_Anim.GetBool("ClimbTransition") == true)
                         {
                             m_wasJump = false;
                         }

@@ -3,6 +3,8 @@ using EZObjectPools;
 
 public class EnemyProjectile : MonoBehaviour
 {
+    public enum eWepDir { Right = 0, Left = 1, Up = 2, Down = 3 }   // the dir numbers SetupProjectile uses
+
     [SerializeField] float m_MaxSpeed = 30.0f;
     [SerializeField] int m_WeaponType = 1;         // 1 = straight, 2 = lob, 3 = spin straight, 8 = straight unless crouching
     [SerializeField] bool m_DestroyOnSolid = true;  // destroy object on hit on a wall/ground
@@ -272,6 +274,11 @@ public class EnemyProjectile : MonoBehaviour
                 m_Sprite.flipY = false;
             }
         }
+    }
+
+    public void SetupProjectile(eWepDir dir, bool wasCrouch, float angle = 0.0f)
+    {
+        SetupProjectile((int)dir, wasCrouch, angle);
     }
 
     public void angleMode(bool _tf)

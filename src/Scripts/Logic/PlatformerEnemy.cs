@@ -23,7 +23,7 @@ public class PlatformerEnemy : RaycastController
     public float timeToJumpApex = .4f;
     public float accelerationTimeAirborne = .2f;
     public float accelerationTimeGrounded = .1f;
-    [SerializeField] private float moveSpeed = 8;
+    [SerializeField] protected float moveSpeed = 8;
     public float wallSlideSpeedMax = 3;
     public float wallStickTime = .25f;
 
@@ -84,7 +84,7 @@ public class PlatformerEnemy : RaycastController
     private Animator m_CapeAnim;        // Our Enemy's Cape Animator
     private SpriteRenderer m_CapeSprite;
     private Rigidbody2D m_Rigidbody2D;
-    private bool m_FacingRight = false; // For determining which way the player is currently facing.
+    protected bool m_FacingRight = false; // For determining which way the player is currently facing.
     private bool onLadder = false;  // Whether or not we are on the ladder.
     private bool wasOnLadder = false;
     private bool touchLadderBottom = false;     // Whether or not we are touching the bottom of a ladder.
@@ -1180,7 +1180,7 @@ public class PlatformerEnemy : RaycastController
         collisions.fallingThroughPlatform = false;
     }
 
-    private void Flip()
+    protected void Flip()
     {
         m_FacingRight = !m_FacingRight;
 
@@ -2048,7 +2048,7 @@ public class PlatformerEnemy : RaycastController
                         {
                             m_wasJump = true;
                         }
-                        if (m_A.IsName("startclimb") || m_A.IsName("endclimb") || m_Anim.GetBool("ClimbTransition"))
+                        if (m_A.IsName("startclimb") || m_A.IsName("endClimb") || m_Anim.GetBool("ClimbTransition"))
                         {
                             m_wasJump = false;
                         }
@@ -2244,7 +2244,7 @@ public class PlatformerEnemy : RaycastController
         }
 
     }
-    void OnTriggerEnter2D(Collider2D collision)
+    protected void OnTriggerEnter2D(Collider2D collision)
     {
 
         if (collision.tag == "LadderTop")
