@@ -245,6 +245,25 @@ public static class Level
         return menu;
     }
 
+    // An enemy on the raycast enemy motor (PlatformerEnemy or a body built on it), as its prefab is laid out: the animator, box and
+    // a kinematic body for its triggers on the root; under "Character" the sprite, the children the motor finds, and its hit zone
+    // tagged "Enemy" that hurts Maddi. Left inactive for its brain and fields.
+    public static T Enemy<T>(string name, float x, float y, string tag = "Enemy") where T : PlatformerEnemy
+    {
+        GameObject enemy = Make(name, x, y, null, tag);
+        enemy.AddComponent<Animator>();
+        Box(enemy, 1f, 2f).offset = new Vector2(0f, 1f);
+        enemy.AddComponent<Rigidbody2D>().isKinematic = true;
+        enemy.AddComponent<DamageStatus>();
+        GameObject character = Make("Character", 0f, 0f, enemy.transform);
+        character.AddComponent<SpriteRenderer>();
+        foreach (string child in new[] { "GroundCheck", "CeilingCheck", "Hand" })
+            Make(child, 0f, child == "Hand" ? 1f : 0f, character.transform);
+        Box(Make("EnemyHitZone", 0f, 1f, character.transform, "Enemy"), 1f, 2f, true);
+        foreach (Transform t in character.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
+        return Add<T>(enemy, ("collisionMask", (LayerMask)((1 << Ground) | (1 << Walls))));
+    }
+
     // A coin placed in the level (it hops in place): the script on the parent, the "Coin" trigger on a child.
     public static CoinPickup Coin(string name, float x, float y)
     {
