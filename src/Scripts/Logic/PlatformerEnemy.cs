@@ -2275,7 +2275,7 @@ public class PlatformerEnemy : RaycastController
                     }
                     if (m_BlocksFromBack)
                     {
-                        if (collision.transform.position.x >= transform.position.x + m_FrontTolerance)
+                        if (collision.transform.position.x >= transform.position.x + m_BackTolerance)
                         {
                             badHit = false;
                         }
@@ -2292,7 +2292,7 @@ public class PlatformerEnemy : RaycastController
                     }
                     if (m_BlocksFromBack)
                     {
-                        if (collision.transform.position.x <= transform.position.x - m_FrontTolerance)
+                        if (collision.transform.position.x <= transform.position.x - m_BackTolerance)
                         {
                             badHit = false;
                         }
@@ -2342,7 +2342,7 @@ public class PlatformerEnemy : RaycastController
                         }
                         if (m_BlocksFromBack)
                         {
-                            if (collision.transform.position.x >= transform.position.x + m_FrontTolerance)
+                            if (collision.transform.position.x >= transform.position.x + m_BackTolerance)
                             {
                                 badHit = false;
                             }
@@ -2359,7 +2359,7 @@ public class PlatformerEnemy : RaycastController
                         }
                         if (m_BlocksFromBack)
                         {
-                            if (collision.transform.position.x <= transform.position.x - m_FrontTolerance)
+                            if (collision.transform.position.x <= transform.position.x - m_BackTolerance)
                             {
                                 badHit = false;
                             }
