@@ -153,7 +153,7 @@ public static class Level
     }
 
     // The level: GameMaster (kept across loads), Maddi and Fritzy, ground, walls, a jump-through platform, spikes, coins, a weapon pickup,
-    // a camera with the screen fader, the pause menu, and a door at the right wall to the second scene.
+    // a camera with the screen fader, the pause menu, a door at the right wall to the second scene, and a skeleton turtle on top of the left wall.
     public static void Build()
     {
         Master();
@@ -174,6 +174,7 @@ public static class Level
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
         Host.Set(maddi, "m_PauseMenu", pauseMenu);
         Door(19.5f, Second, 1, Cam(maddi));
+        Turtle(-10.5f, 7f, maddi.gameObject);
 
         for (int i = 0; i < 3; i++) Coin("Coin" + i, 3f + i, 0.5f);
         GameObject wepPickup = (GameObject)Object.Instantiate(Resources.Load("Pickups/WepPickup2"), new Vector3(12f, 0.5f, 0f), Quaternion.identity);
@@ -262,6 +263,18 @@ public static class Level
         Box(Make("EnemyHitZone", 0f, 1f, character.transform, "Enemy"), 1f, 2f, true);
         foreach (Transform t in character.GetComponentsInChildren<Transform>(true)) t.gameObject.SetActive(true);
         return Add<T>(enemy, ("collisionMask", (LayerMask)((1 << Ground) | (1 << Walls))));
+    }
+
+    // A skeleton turtle, in its shell (the sprite on its root, which tells it when it is on screen) until it is on screen
+    // and on the ground; then it comes out, walks slowly and hunts the player.
+    public static SkeleTurtle1Input Turtle(float x, float y, GameObject player)
+    {
+        PlatformerEnemy body = Enemy<PlatformerEnemy>("SkeleTurtle1", x, y);
+        body.gameObject.AddComponent<SpriteRenderer>();
+        Set(body, ("moveSpeed", 2f), ("m_HP", 2));
+        var turtle = Add<SkeleTurtle1Input>(body.gameObject, ("m_Player", player), ("m_Hunt_Player", true));
+        body.gameObject.SetActive(true);
+        return turtle;
     }
 
     // A coin placed in the level (it hops in place): the script on the parent, the "Coin" trigger on a child.

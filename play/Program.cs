@@ -10,6 +10,8 @@ public static class Program
 {
     // The host's part for Maddi's Animator (her controller asset in Unity), in frames of the start's choosing.
     const int AttackThrowFrame = 6, AttackFrames = 18, DieFrames = 40;
+    // and for the skeleton turtle's.
+    const int ShellFrames = 30, TurtleAttackFrames = 30;
 
     static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, pause, wait N, quit" };
 
@@ -71,12 +73,13 @@ public static class Program
         Step(Math.Max(0, frames - 1));
     }
 
-    // Runs frames, after each playing Maddi's attack and death states as her animator controller would.
+    // Runs frames, after each playing Maddi's attack and death states and the skeleton turtles' shell and attack states as their animator controllers would.
     public static void Step(int frames)
     {
         for (int i = 0; i < frames; i++)
         {
             Host.Step();
+            foreach (SkeleTurtle1Input turtle in UnityEngine.Object.FindObjectsOfType<SkeleTurtle1Input>()) Turtle(turtle.GetComponent<PlatformerEnemy>());
             GameObject maddiObj = GameObject.FindWithTag("Player");
             Platformer maddi = maddiObj == null ? null : maddiObj.GetComponent<Platformer>();
             if (maddi == null) continue;
@@ -101,6 +104,28 @@ public static class Program
             }
             else if (state.IsName("shootRegular") && frame >= AttackThrowFrame) Host.Set(maddi, "m_Can_Throw", true);
         }
+    }
+
+    // The skeleton turtle's animator: it comes out of its shell and goes back in (finishing at the end), and attacks.
+    static void Turtle(PlatformerEnemy turtle)
+    {
+        Animator anim = turtle.GetComponent<Animator>();
+        AnimatorStateInfo state = anim.GetCurrentAnimatorStateInfo(0);
+        int frame = Mathf.RoundToInt(state.normalizedTime * 60f);
+        string shell = anim.GetBool("EnterShell") ? "enterShell" : anim.GetBool("LeaveShell") ? "leaveShell" : null;
+        if (shell != null && !state.IsName(shell))
+        {
+            anim.Play(shell);
+            Host.Set(turtle, "m_Anim_Finished", false);
+        }
+        else if (shell != null && frame >= ShellFrames) Host.Set(turtle, "m_Anim_Finished", true);
+        else if (shell == null && state.IsName("leaveShell"))
+        {
+            anim.Play("Idle");
+            Host.Set(turtle, "m_Anim_Finished", false);
+        }
+        else if (anim.GetBool("Attack") && !state.IsTag("atk")) Enter(anim, "attack", "atk");
+        else if (state.IsName("attack") && frame >= TurtleAttackFrames) anim.Play("Idle");
     }
 
     static void Enter(Animator anim, string state, string tag)

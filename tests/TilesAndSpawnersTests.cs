@@ -32,19 +32,19 @@ public class TilesAndSpawnersTests : MaddiTest
     // A prefab (kept out of the scene) and a shared pool of it.
     static void Pool(string prefab, string pool, int size)
     {
-        var p = new GameObject(prefab) { tag = "Enemy" };
+        var p = new GameObject(prefab) { tag = "Skele" };
         Resources.Add("Test/" + prefab, p);
         EZObjectPool.CreateObjectPool(p, pool, size, false, true, true);
     }
 
-    // An arena of its number of enemies (those tagged "Enemy"), with spawners that spawn at their intervals.
+    // An arena of its number of enemies (those tagged "Skele", its default pool tag), with spawners that spawn at their intervals.
     static ArenaFrenzy Arena(int enemies, out List<GenericSpawner> spawners, params float[] intervals)
     {
         Pool("Skele", "Skele1", 8);
         spawners = new List<GenericSpawner>();
         foreach (float interval in intervals) spawners.Add(Level.Add<PeekSpawner>(Level.Make("Spawner", 8f, 0.5f), ("m_Interval", interval)));
         GameObject arena = Level.Make("Arena", 0f, 0f);
-        var script = Level.Add<ArenaFrenzy>(arena, ("m_Spawners", spawners), ("m_NumEnemies", enemies), ("m_EnemyPoolTag", "Enemy"));
+        var script = Level.Add<ArenaFrenzy>(arena, ("m_Spawners", spawners), ("m_NumEnemies", enemies));
         arena.SetActive(true);
         return script;
     }
