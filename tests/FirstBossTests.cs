@@ -16,9 +16,7 @@ public class FirstBossTests : MaddiTest
     // on its head, on a kinematic body of its own, so what touches it reaches the boss only through firstBossWeakpoint.
     void Boss(float x, float y, params (string field, object value)[] fields)
     {
-        PlatformerEnemy skele = Level.Enemy<PlatformerEnemy>("Skele1", 0f, 0f, "Skele");
-        skele.gameObject.AddComponent<SkeleZomb1Input>();
-        Resources.Add("Enemies/Skele1", skele.gameObject);
+        SkeletonPrefab();
         boss = Level.Enemy<firstBoss>("Boss", x, y);
         Level.Set(boss, ("m_HP", 10));
         for (int i = 0; i < 3; i++)

@@ -69,6 +69,14 @@ public abstract class MaddiTest : HeardTest
         Host.Step();
     }
 
+    // The skeleton prefab the coffin spawners and the boss's coffins pool ("Enemies/Skele1"): the enemy motor with its brain, its root tagged "Skele".
+    protected static void SkeletonPrefab()
+    {
+        PlatformerEnemy skele = Level.Enemy<PlatformerEnemy>("Skele1", 0f, 0f, "Skele");
+        skele.gameObject.AddComponent<SkeleZomb1Input>();
+        Resources.Add("Enemies/Skele1", skele.gameObject);
+    }
+
     // The live copies a pool has handed out (the pool's own object carries its name too).
     protected static GameObject[] Live(string pool)
     {

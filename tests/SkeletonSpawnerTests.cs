@@ -10,13 +10,7 @@ public class SkeletonSpawnerTests : MaddiTest
 {
     const int PeekFrames = 30;
 
-    // The skeleton prefab the spawners pool: the enemy motor with its brain, its root tagged "Skele".
-    public SkeletonSpawnerTests()
-    {
-        PlatformerEnemy skele = Level.Enemy<PlatformerEnemy>("Skele1", 0f, 0f, "Skele");
-        skele.gameObject.AddComponent<SkeleZomb1Input>();
-        Resources.Add("Enemies/Skele1", skele.gameObject);
-    }
+    public SkeletonSpawnerTests() { SkeletonPrefab(); }
 
     // A coffin spawner standing on the ground as its prefab is laid out: its sprite, animator, trigger, DamageStatus
     // and the "SpawnOff" point at its foot, then the script with Maddi as its player and its fields.
