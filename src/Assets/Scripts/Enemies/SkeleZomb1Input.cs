@@ -86,11 +86,9 @@ public class SkeleZomb1Input : MonoBehaviour {
         m_PlayerScript = m_Player.GetComponent<Platformer>();
 
         if (transform.position.x < m_Player.transform.position.x) {
-            m_Start_Dir = 1.0f;
             dir = 1.0f;
         }
         else {
-            m_Start_Dir = -1.0f;
             dir = -1.0f;
         }
     }
