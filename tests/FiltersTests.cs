@@ -76,6 +76,20 @@ public class FiltersTests : SceneTest
     }
 
     [Fact]
+    public void ApplyHueAndApplyContrastMultiplyIntoWhatTheFilterShows()
+    {
+        var sprite = Make("Ghost").AddComponent<SpriteRenderer>();
+        var filter = Add<ColorMatrixFilter>(sprite.gameObject);
+        Host.Step();
+        filter.ApplyHue(1f);
+        Vector4 red = sprite.sharedMaterial.GetVector("_MatR");
+        Assert.Equal(0.3086f - 0.6914f, red.x, 4);   // a half turn: red's own weight goes negative
+        filter.ApplyContrast(1f);
+        Assert.Equal(2f * red.x, sprite.sharedMaterial.GetVector("_MatR").x);
+        Assert.Equal(-0.5f, sprite.sharedMaterial.GetFloat("_Offset_R"), 4);
+    }
+
+    [Fact]
     public void ColorMatrixMatricesTransformAColourAsTheirNamesSay()
     {
         var m = ColorMatrix4x5.Identity();

@@ -100,10 +100,13 @@ public class InteractionTriggerTests : DialogueTest
     }
 
     [Fact]
-    public void ItFiresAfterItsDelayAndRepeatsItsNumberOfTimes()
+    public void ItFiresAfterItsDelayAndRepeatsItsNumberOfTimesOrOnceIfOneTime()
     {
         Zone("Chime", 0f, ("m_DelayEffectTime", 0.5f), ("m_RepeatsEffect", true), ("m_RepeatsNTimes", 2), ("m_RepeatEveryNSeconds", 1f));
-        Assert.Equal(new List<int> { 30, 91, 152 }, Heard(300)["Chime"]);
+        Zone("Bell", 0f, ("m_DelayEffectTime", 0.5f), ("m_OneTime", true));
+        Dictionary<string, List<int>> heardAt = Heard(300);
+        Assert.Equal(new List<int> { 30, 91, 152 }, heardAt["Chime"]);
+        Assert.Equal(new List<int> { 30 }, heardAt["Bell"]);
     }
 
     [Fact]

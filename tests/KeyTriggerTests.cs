@@ -156,6 +156,15 @@ public class KeyTriggerTests : DialogueTest
     }
 
     [Fact]
+    public void AnActionSettingOnlyQuestBoolsFindsMaddiAndSavesThem()
+    {
+        Door(("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { setQuestBools = true, questBoolNames = { "MetChest" }, saveBoolsToDisk = true } }));
+        HoldUp(65);
+        Assert.True(master.getQuestBool("MetChest"));
+        Assert.Contains("MetChest,True", AppMaster.loadLines("bpm.rom"));
+    }
+
+    [Fact]
     public void AnActionSwitchesAndMovesObjectsSetsAnimatorBoolsBreaksTilesAndMakesATownspersonTalk()
     {
         GameObject on = Make("On"), off = Make("Off"), crate = Make("Crate"), post = Make("Post", 7f, 2f);

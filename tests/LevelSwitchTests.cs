@@ -44,6 +44,16 @@ public class LevelSwitchTests : MaddiTest
     }
 
     [Fact]
+    public void ADoorToASceneNameThatIsNotThereLeavesMaddiInTheCurrentScene()
+    {
+        Host.Step(62);
+        Level.Set(Level.Door(At.x, "stgae1", 1, Fader), ("m_LevelStartDelay", 0f));
+        Host.Step(70);
+        Assert.Equal(Level.Name, Scene);
+        Assert.Same(maddi, Next);
+    }
+
+    [Fact]
     public void TheStartsLevelFadesInAndItsDoorAtTheRightWallLeadsToTheSecondSceneAndBack()
     {
         Assert.Equal(1f, Alpha);

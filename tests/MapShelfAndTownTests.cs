@@ -252,7 +252,7 @@ public class TownFolkTests : DialogueTest
     }
 
     [Fact]
-    public void PressingUpBesideATownspersonShowsItsLines()
+    public void PressingUpBesideATownspersonShowsItsLinesWhichJumpPagesWithoutMaddiJumping()
     {
         TownFolk folk = Folk(0.5f, -2f, 3f, Stage("Hello", "Hello, Maddi.", "Lovely night."));
         Host.Step();
@@ -264,8 +264,13 @@ public class TownFolkTests : DialogueTest
         Host.Step(30);
         Assert.Equal(stood, folk.transform.position);
         Assert.True(folk.GetComponent<Animator>().GetBool("Stand"));
+        float ground = At.y;
+        Sounds();
         ReadsThrough("Hello, Maddi.", "Lovely night.");
         Assert.False(folk.isTalk());
+        Host.Step(20);
+        Assert.DoesNotContain("MaddiJump", Sounds());
+        Assert.Equal(ground, At.y, 2);
     }
 
     [Fact]

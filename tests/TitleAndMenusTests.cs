@@ -14,6 +14,7 @@ public abstract class TitleTest : HeardTest
     {
         Host.Scene(Title.Name, Title.Build);
         Host.Scene(Level.Name, Level.Build);
+        Host.Scene(Map.Name, Map.Build);
         Title.Prefabs();
         Level.Prefabs();
     }
@@ -86,7 +87,7 @@ public class TitleScreenTests : TitleTest
     }
 
     [Fact]
-    public void MainMenuMovesOneItemAPressAndExitSavesAndQuits()
+    public void MainMenuMovesOneItemAPressStopsAtExitAndExitSavesAndQuits()
     {
         Open();
         Program.Press("Jump", 2);
@@ -95,6 +96,9 @@ public class TitleScreenTests : TitleTest
         AssertOn(Field<RectTransform>("rectMainMenuPatcher"), Field<RectTransform>("rectDebugMenu"));
         Tap("Vertical", -1f);
         AssertOn(Field<RectTransform>("rectMainMenuPatcher"), Field<RectTransform>("rectExitButton"));
+        Sounds();
+        Tap("Vertical", -1f);
+        Assert.DoesNotContain("TitleMenuChangeSelect", Sounds());
         Tap("Vertical", 1f);
         AssertOn(Field<RectTransform>("rectMainMenuPatcher"), Field<RectTransform>("rectDebugMenu"));
 
@@ -177,7 +181,11 @@ public class TitleScreenTests : TitleTest
 // The screens before the title: choosing the soundtrack, and the info screens that move on.
 public class SoundtrackAndInfoScreenTests : TitleTest
 {
-    static CutsceneLevelSwitch Next(string scene) { return Level.Switch("GoTo" + scene, scene, null); }
+    static CutsceneLevelSwitch Next(string scene)
+    {
+        Host.Scene(scene, () => { });
+        return Level.Switch("GoTo" + scene, scene, null);
+    }
 
     SelectSoundtrack Select()
     {
@@ -256,6 +264,12 @@ public class SoundtrackAndInfoScreenTests : TitleTest
 // The level's pause menu (play/Level.cs), opened by Maddi's Pause.
 public class PauseMenuTests : MaddiTest
 {
+    public PauseMenuTests()
+    {
+        Host.Scene(Title.Name, Title.Build);
+        Host.Scene(Map.Name, Map.Build);
+    }
+
     GameObject Menu { get { return (GameObject)Get(maddi, "m_PauseMenu"); } }
     RectTransform Rect(string field) { return (RectTransform)Get(Menu.GetComponent<PauseMenu>(), field); }
 

@@ -755,7 +755,7 @@ public class InteractionTrigger : MonoBehaviour
         // Run checks at end of update (also, IsRepeat still works if WasTriggered!).
         if (m_IsTriggered)
         {
-            if ((m_OneTime && !m_IsRepeat) || (m_StopOnTriggeredLeave && m_OrigTriggerLeft))
+            if ((m_OneTime && !m_IsRepeat && !m_DelayedTrigger) || (m_StopOnTriggeredLeave && m_OrigTriggerLeft))
             {
                 m_IsTriggered = false;
             }

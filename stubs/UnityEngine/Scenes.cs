@@ -38,11 +38,16 @@ namespace UnityEngine.SceneManagement
         // Every object not kept by DontDestroyOnLoad goes, the scene's builder runs, then OnLevelWasLoaded.
         internal static void Load(string name)
         {
+            int index = Builders.FindIndex(b => b.Key == name);
+            if (index < 0)
+            {
+                Debug.LogError("Scene '" + name + "' couldn't be loaded: no scene was registered under that name");
+                return;
+            }
             foreach (GameObject go in World.Objects.ToArray())
                 if (go.transform.m_Parent == null && !go.m_KeepOnLoad && !go.m_Inert) go.DestroyNow();
-            int index = Builders.FindIndex(b => b.Key == name);
             s_Active = new Scene { name = name, buildIndex = index };
-            if (index >= 0) Builders[index].Value();
+            Builders[index].Value();
             World.Broadcast("OnLevelWasLoaded", index);
         }
 

@@ -565,7 +565,7 @@ public class ActionGeneric
         if (maddiScript == null)
         {
             //if any of these items are true, then we will need a maddi script to use for these functions
-            if (addHP || addMP || setWeapon || setArmor || giveKey || giveDoll || dogeHoldObj != null)
+            if (addHP || addMP || setWeapon || setArmor || giveKey || giveDoll || setQuestBools || dogeHoldObj != null)
             {
                 //find Maddi, and get her script
                 GameObject maddi = GameObject.FindWithTag("Player");

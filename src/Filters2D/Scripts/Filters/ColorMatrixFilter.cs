@@ -68,16 +68,18 @@ namespace DorviRo.Filters2D
         {
             ColorMatrix4x5 hueMatrix = ColorMatrix4x5.Identity();
             ColorMatrix4x5.createHueMatrix(value, hueMatrix);
-            ColorMatrix4x5.Multiply(hueMatrix, colorMatrix);
-            ForceUpdate();
+            colorMatrix = ColorMatrix4x5.Multiply(hueMatrix, colorMatrix);
+            colorMatrixDirty = true;
+            UpdateShader();
         }
 
         public void ApplyContrast(float value = 0)
         {
             ColorMatrix4x5 contrastMatrix = ColorMatrix4x5.Identity();
             ColorMatrix4x5.createContrastMatrix(value, contrastMatrix);
-            ColorMatrix4x5.Multiply(contrastMatrix, colorMatrix);
-            ForceUpdate();
+            colorMatrix = ColorMatrix4x5.Multiply(contrastMatrix, colorMatrix);
+            colorMatrixDirty = true;
+            UpdateShader();
         }
 
         public void ForceUpdate()

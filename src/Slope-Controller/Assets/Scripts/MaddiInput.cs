@@ -19,9 +19,9 @@ public class MaddiInput : MonoBehaviour
 
     void Update()
     {
-        // While the game is paused (or was last frame: the pause menu, read first, may have just closed), the menu has the buttons.
+        // While the game is paused or in a cutscene (or was last frame: the pause menu or dialogue box, read first, may have just closed), they have the buttons.
         bool wasPaused = m_WasPaused;
-        m_WasPaused = EZObjectPool.isPaused();
+        m_WasPaused = EZObjectPool.isPaused() || EZObjectPool.isCutscene();
         if (wasPaused)
         {
             return;

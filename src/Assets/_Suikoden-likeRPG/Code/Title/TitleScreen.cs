@@ -219,7 +219,7 @@ public class TitleScreen : MonoBehaviour
             if (!m_GameMenu.activeInHierarchy) m_GameMenu.SetActive(true);
             if (m_Options.activeInHierarchy) m_Options.SetActive(false);
             //Use D-Pad to select menu items
-            if (m_input.y < 0f && itemSelected < 3)
+            if (m_input.y < 0f && itemSelected < 2)
             {
                 itemSelected++;
                 coolDown = m_InputCooldown;
