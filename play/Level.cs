@@ -186,7 +186,7 @@ public static class Level
     }
 
     // The scene behind the door: GameMaster, ground, Maddi and Fritzy at spawn point 1, the camera with the fader,
-    // and a door back to the level's spawn point 2 beside its door.
+    // a door back to the level's spawn point 2 beside its door, and the stage's end near the far right.
     public static void BuildSecond()
     {
         Master();
@@ -195,7 +195,19 @@ public static class Level
         DogeScript fritzy = Fritzy(out GameObject keyHud);
         Platformer maddi = Maddi(0f, 0f, fritzy, keyHud);
         Door(-4f, Name, 2, Cam(maddi));
+        StageEnd(12f);
         maddi.gameObject.SetActive(true);
+    }
+
+    // The end of stage 1: a key trigger Maddi holds up in, whose action sets the stage's quest bool and saves it.
+    static void StageEnd(float x)
+    {
+        GameObject end = Make("Stage1End", x, 1f);
+        Box(end, 2f, 2f, true);
+        Add<KeyTrigger>(end, ("m_CheckForTags", new System.Collections.Generic.List<string> { "Player" }), ("m_ButtonsHeld", new System.Collections.Generic.List<string> { "UP" }), ("m_LevelStartDelay", 0f),
+            ("m_GenericActions", new System.Collections.Generic.List<ActionGeneric> { new ActionGeneric { setQuestBools = true,
+                questBoolNames = { "Stg1-1Cmplt" }, questBoolValues = { true }, saveBoolsToDisk = true } }));
+        end.SetActive(true);
     }
 
     // A spawn point: Maddi, come in with its number, appears there.

@@ -1,13 +1,19 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Builds objects the way a scene would, for the tests.
+// Builds objects the way a scene would, for the tests, each with a fresh save folder (never the user's).
 public abstract class SceneTest
 {
-    protected SceneTest() { Host.Reset(); }
+    protected SceneTest()
+    {
+        Host.Reset();
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "maddi-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+    }
 
     protected static GameObject Make(string name, float x = 0f, float y = 0f, Transform parent = null)
     {

@@ -4,7 +4,7 @@ using System.Linq;
 using EZObjectPools;
 using UnityEngine;
 
-// A fresh save folder, and the sounds the stand-in prints kept for the test to read.
+// The sounds the stand-in prints kept for the test to read.
 public abstract class HeardTest : SceneTest, IDisposable
 {
     protected readonly StringWriter heard = new StringWriter();
@@ -12,8 +12,6 @@ public abstract class HeardTest : SceneTest, IDisposable
 
     protected HeardTest()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "maddi-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
         Console.SetOut(heard);
     }
 

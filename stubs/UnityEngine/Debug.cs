@@ -23,9 +23,10 @@ namespace UnityEngine
         {
             get
             {
+                // As in Unity, one folder per product that outlasts the run: here named after the running program.
                 if (s_PersistentDataPath == null)
                 {
-                    s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin-" + Guid.NewGuid().ToString("N"));
+                    s_PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), AppDomain.CurrentDomain.FriendlyName);
                     Directory.CreateDirectory(s_PersistentDataPath);
                 }
                 return s_PersistentDataPath;
