@@ -92,8 +92,6 @@ public class ServicesTests : SceneTest
     [Fact]
     public void AppMasterSavesLinesAndReadsAMissingFileAsEmpty()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "save-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
         Assert.Empty(AppMaster.loadLines("bpm.rom"));
         AppMaster.saveLines(new List<string> { "HasDoll1,True", "Coins,5" }, "bpm.rom");
         Assert.Equal(new[] { "HasDoll1,True", "Coins,5" }, AppMaster.loadLines("bpm.rom"));
