@@ -74,6 +74,47 @@ public class MaddiAttacksAndMasterTests : MaddiTest
         Assert.True(shot.transform.position.x > x + 1f, "flew right to " + shot.transform.position.x);
     }
 
+    // One of the first wand's shots, handed out by its pool at (x, y), nothing set yet.
+    static Projectile WandShot(float x, float y)
+    {
+        EZObjectPool.GetSharedPool("Wand1Projectile").TryGetNextObject(new Vector3(x, y, 0f), Quaternion.identity, out GameObject shot);
+        return shot.GetComponent<Projectile>();
+    }
+
+    [Fact]
+    public void AWandShotBreaksOnceOnAWallAndNotAtAllWhenItLeavesTheScreen()
+    {
+        Level.Block("Pillar", 4.5f, 2f, 1f, 4f, Level.Walls);
+        Host.Step();
+        WandShot(1f, 1f).setDir(0);
+        Host.Step(10);
+        Assert.Single(Live("WeaponHit"));
+        Sounds();
+        Projectile up = WandShot(-3f, 1f);
+        up.setDir(2);
+        Host.Step(20);
+        Assert.False(up.gameObject.activeSelf);
+        Assert.Single(Live("WeaponHit"));
+        Assert.DoesNotContain("WeaponBreak", Sounds());
+    }
+
+    [Fact]
+    public void AShotConfiguredAsThePoolHandsItOutFliesAsToldAndKeepsItsMagic()
+    {
+        Host.Step();
+        Projectile left = WandShot(0f, 3f), lob = WandShot(0f, 3f), angled = WandShot(0f, 3f);
+        left.configProjectile(1, 1);
+        lob.configProjectile(new Vector3(2f, 2f, 0f), new Vector3(4f, -4f, 0f), isMagic: true, capYOff: true, yCap: -1f);
+        angled.configProjectile(1, true, 45f, isMagic: true);
+        Assert.True(lob.isMagic());
+        Assert.True(angled.isMagic());
+        Host.Step(10);
+        Assert.True(left.transform.position.x < -3f, "flew left to " + left.transform.position.x);
+        Assert.True(lob.transform.position.y > 3.2f, "rose to " + lob.transform.position.y);
+        Host.Step(40);
+        Assert.Equal(2f, lob.transform.position.y, 3); // its fall held at the cap, 1 below its start
+    }
+
     [Fact]
     public void AMeleeSwingIsArmedWhileSheAttacksAndKillsTheEnemyItTouches()
     {

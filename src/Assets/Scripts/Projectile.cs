@@ -172,7 +172,7 @@ public class Projectile : MonoBehaviour
 					}
 				}
 				else{
-					if(moveY < -1 * m_YOffLimit){
+					if(moveY < m_YOffLimit){
 						moveY = m_YOffLimit;
 					}
 				}
@@ -236,6 +236,9 @@ public class Projectile : MonoBehaviour
 		}
 		transform.localScale = temp;
 
+		if(m_Sprite == null){
+			m_Sprite = GetComponent<SpriteRenderer>();
+		}
 		if(m_Dir == 0){
 			transform.localRotation = Quaternion.Euler(0,0,0);
 			m_Sprite.flipY = false;
@@ -276,7 +279,7 @@ public class Projectile : MonoBehaviour
 			parentKillScript.GotKilled();
 		}
 
-		if(wasVisible && brokePool != null && !specialMagicNoHitMarker){
+		if(wasVisible && brokePool != null && !specialMagicNoHitMarker && !m_SpawnedBorkObj){
 			if(m_HitPoint != null){
 				brokePool.TryGetNextObject(m_HitPoint.position, Quaternion.identity);
 			}
@@ -479,6 +482,7 @@ public class Projectile : MonoBehaviour
 		m_MaxSpeed = maxSpd;
 		m_DestroyOnGround = destroyGround;
 		m_DestroyOnWalls = destroyWall;
+		m_IsMagic = isMagic;
 
 		midOffset = moff;
 		endOffset = eoff;
@@ -502,6 +506,7 @@ public class Projectile : MonoBehaviour
 		m_MaxSpeed = maxSpd;
 		m_DestroyOnGround = destroyGround;
 		m_DestroyOnWalls = destroyWall;
+		m_IsMagic = isMagic;
 		m_Angle = angle;
 		m_UseFastSine = fastSine;
 		m_UseHighPrecision = highPrecSine;
