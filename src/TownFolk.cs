@@ -82,9 +82,9 @@ public class TownFolk : MonoBehaviour {
 	}
 
 	void OnEnable(){
-		dir = 0;
+		dir = m_Start_Dir;
 		xSpd = 0;
-		randDirCoolDown = 0;
+		randDirCoolDown = m_Random_Dir_Changes ? Random.Range( m_Random_Dir_Wait_Min, m_Random_Dir_Wait_Max ) : 0;
 		if ( m_Start_On_Screen && m_Started_Yet ) {
 			m_Started_Yet = false;
 		}

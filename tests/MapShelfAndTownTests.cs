@@ -252,6 +252,19 @@ public class TownFolkTests : DialogueTest
     }
 
     [Fact]
+    public void ATownspersonPutAwayAndBroughtBackWalksAgain()
+    {
+        TownFolk folk = Folk(4f, 2f, 6f);
+        Host.Step(30);
+        folk.gameObject.SetActive(false); // as a pool puts it away and hands it out again
+        Host.Step();
+        folk.gameObject.SetActive(true);
+        float x = folk.transform.position.x;
+        Host.Step(30);
+        Assert.True(folk.transform.position.x > x + 0.5f, "walked from " + x + " to " + folk.transform.position.x);
+    }
+
+    [Fact]
     public void PressingUpBesideATownspersonShowsItsLinesWhichJumpPagesWithoutMaddiJumping()
     {
         TownFolk folk = Folk(0.5f, -2f, 3f, Stage("Hello", "Hello, Maddi.", "Lovely night."));

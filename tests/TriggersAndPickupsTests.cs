@@ -138,10 +138,18 @@ public class TriggersAndPickupsTests : SceneTest
         Assert.True(sword.activeSelf);
         Host.Step(60);
         Assert.False(sword.activeSelf);
+
+        sword.SetActive(true); // handed out again, as a pool reuses it
+        Host.Step(125);
+        Assert.Equal(0f, sprite.color.a);
+        sword.SetActive(false); // put away while flashed out
+        sword.SetActive(true);
+        Host.Step();
+        Assert.Equal(1f, sprite.color.a);
     }
 
     [Fact]
-    public void CoinPickupScattersFallsAndIsRemovedWithAnExplosion()
+    public void CoinPickupScattersFallsIsRemovedWithAnExplosionAndJumpsAgainWhenReused()
     {
         Make("Camera", 0f, 4f).AddComponent<Camera>().orthographicSize = 10f;
         Pool("Puff", "pickupExplode1", 2);
@@ -166,6 +174,13 @@ public class TriggersAndPickupsTests : SceneTest
         Host.Step();
         Assert.False(coinObj.activeSelf);
         Near(coinObj.transform.position, Assert.Single(Live("Puff")).transform.position);
+
+        coinObj.transform.position = new Vector3(0f, 0.75f, 0f); // handed out again, as a pool reuses it
+        coinObj.SetActive(true);
+        anim.Play("default");
+        Host.Step();
+        Assert.Equal(10f, body.velocity.y, 3);
+        Assert.InRange(body.velocity.x, -2f, 2f);
     }
 
     // The snowflake prefab the storms load: a WeatherFXObj with its "sprite" child.

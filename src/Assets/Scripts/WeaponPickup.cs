@@ -23,6 +23,9 @@ public class WeaponPickup : MonoBehaviour {
 		if(m_Rigidbody != null){
 			m_Rigidbody.isKinematic = false;
 		}
+		if(m_Sprite != null){
+			m_Sprite.color = new Color(m_Sprite.color.r, m_Sprite.color.g, m_Sprite.color.b, 1);
+		}
 		transform.gameObject.layer = LayerMask.NameToLayer("PhysicsGroundCheck");
 	}
 

@@ -71,10 +71,10 @@ public class CoinPickup : MonoBehaviour
 
         m_Anim_Finished = false;
         m_Fall = false;
-        m_HorizMoveSpd = 0.0f;
+        m_HorizMoveSpd = (Random.Range(-1.0f, 1.0f)) * SpawnMaxVel.x;
 
-        m_JumpStr = 0f;
-        m_FallTime = 0f;
+        m_JumpStr = InitialJumpStr;
+        m_FallTime = WaitToFall;
         m_IsVisible = false;
         m_OnGround = false;
         if (animLoaded && m_Anim.isInitialized)
