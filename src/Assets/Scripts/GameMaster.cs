@@ -852,7 +852,10 @@ public class GameMaster : MonoBehaviour
     {
         List<GameObject> sortedList = SortObjsByDistanceToPos(objs, _x, _y, _z, useZ);
 
-        return sortedList[sortedList.Count - 1];
+        if (sortedList.Count > 0)
+            return sortedList[sortedList.Count - 1];
+        else
+            return null;
 
     }
 

@@ -175,7 +175,10 @@ public class ProjectileShooter : MonoBehaviour {
 			if (m_ResetAfterCooldown) {
 				resetCooldown = m_ResetTime;
 			}
-			haveFired = true;
+			if (drainsMP && !actuallyFired) {
+				m_Doge.addLifeMeter(m_MPCost);
+			}
+			haveFired = actuallyFired;
 		}
 
 	}

@@ -348,6 +348,9 @@ public class GukInput : MonoBehaviour {
 												m_Doing_Fall_Attack = true;
 											}
 										}
+										if (m_Jump && m_Jump_Cooldown) {
+											jumpCoolDown	= m_Jump_Cooldown_Time;
+										}
 									} else {
 										if (m_Character.collisions.onladder) {
 											m_Jump 	= true;
@@ -404,6 +407,9 @@ public class GukInput : MonoBehaviour {
 								if (!m_Doing_Fall_Attack) {
 									m_Doing_Fall_Attack = true;
 								}
+							}
+							if (m_Jump && m_Jump_Cooldown) {
+								jumpCoolDown	= m_Jump_Cooldown_Time;
 							}
 						} else {
 							if (m_Character.collisions.onladder) {
@@ -499,6 +505,7 @@ public class GukInput : MonoBehaviour {
 		if (m_Disable_Control || disablecontrol || !m_Started_Yet) {
 			xSpd = 0f;
 			ySpd = 0f;
+			inputDir = Vector2.zero;
 		}
 		
 		// perform input
@@ -547,7 +554,7 @@ public class GukInput : MonoBehaviour {
 					if (maddiScript.onGround() && !maddiScript.isOnLadder()) {
 						transform.position				= m_Player.transform.position + m_TPOffset;
 						if (tpEffectPool != null) {
-							tpEffectPool.TryGetNextObject(transform.position + m_TPOffset, Quaternion.identity);
+							tpEffectPool.TryGetNextObject(transform.position + m_TPEffectOffset, Quaternion.identity);
 						}
 						offScreenTimer					= m_OffScreenTime;
 						AppMaster.OnNamedAudioEvent("GUKTPTOMADDI", "SOUND");

@@ -22,7 +22,7 @@ public class MaddiInput : MonoBehaviour
         // While the game is paused or in a cutscene (or was last frame: the pause menu or dialogue box, read first, may have just closed), they have the buttons.
         bool wasPaused = m_WasPaused;
         m_WasPaused = EZObjectPool.isPaused() || EZObjectPool.isCutscene();
-        if (wasPaused)
+        if (wasPaused || m_WasPaused)
         {
             return;
         }
