@@ -51,6 +51,24 @@ public class EnemyMotorTests : MaddiTest
         Assert.Equal(0f, at.position.y, 2);
     }
 
+    // A scene with no GameMaster (nor Maddi, who makes it): the enemy the camera sees still falls, lands and dies in a pit, the one off screen sleeps.
+    [Fact]
+    public void WithNoGameMasterInTheSceneAnEnemyOnScreenStillMovesAndDiesAndOneOffScreenSleeps()
+    {
+        Host.Reset();
+        Level.Block("Ground", 0f, -0.5f, 60f, 1f, Level.Ground);
+        Level.Make("Main Camera", 0f, 1f, null, "MainCamera").AddComponent<Camera>().gameObject.SetActive(true);
+        PlatformerEnemy seen = Foe(2f, 3f, false), away = Foe(20f, 3f, false);
+        for (int i = 0; i < 30; i++) { seen.Input(Vector2.zero); away.Input(Vector2.zero); Host.Step(); } // as their brains would
+        Assert.True(seen.isGrounded());
+        Assert.Equal(0f, seen.transform.position.y, 2);
+        Assert.Equal(3f, away.transform.position.y, 2);
+        Level.Box(Level.Make("Pit", 2f, 0.5f, null, "KillZone"), 2f, 1f, true).gameObject.SetActive(true);
+        for (int i = 0; i < 2; i++) { seen.Input(Vector2.zero); Host.Step(); }
+        Assert.False(seen.gameObject.activeSelf); // dies there, with no explosion to ask the GameMaster for
+        Assert.DoesNotContain("Exception", heard.ToString());
+    }
+
     [Fact]
     public void HerThrownWeaponAndWandShotHurtItWithAFlashAndTheLastHitKillsItWithSoulsTreasureAndScoreAfterItsDeathTime()
     {

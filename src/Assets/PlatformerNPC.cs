@@ -612,11 +612,11 @@ public class PlatformerNPC : RaycastController
             }
         }
 
-        if (maddiTrans == null)
+        if (maddiTrans == null && masterScript != null)
             maddiTrans = masterScript.getPlayerTransform();
 
         if (m_Sprite.isVisible || m_SleepAwayFromMaddi == false || 
-            Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x &&
+            maddiTrans != null && Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x &&
             Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
         {
             isSleep = false;

@@ -758,7 +758,7 @@ public class PlatformerEnemy : RaycastController
             }
         }
 
-        if (maddiTrans == null)
+        if (maddiTrans == null && masterScript != null)
         { //  We store this so that we don't indefinitely call the FindMaddi() method.
             maddiTrans = masterScript.getPlayerTransform();
         }
@@ -769,7 +769,7 @@ public class PlatformerEnemy : RaycastController
         }
         else
         {
-            if (Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x && Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
+            if (maddiTrans != null && Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x && Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
             {
                 isSleep = false;
             }
@@ -1691,7 +1691,7 @@ public class PlatformerEnemy : RaycastController
 
                 if (dethSplodeTime <= 0f)
                 {
-                    if (m_ExplodesOnDeath)
+                    if (m_ExplodesOnDeath && gameMaster != null)
                     {
                         masterScript.spawnExplode1(m_DeathSizeX, m_DeathSizeY, transform.position);
                     }
