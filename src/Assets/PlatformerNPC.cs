@@ -409,7 +409,8 @@ public class PlatformerNPC : RaycastController
 
             Vector2 rawInput = new Vector2(input.x, input.y);
 
-            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref velocityXSmoothing, accelerationTimeAirborne);
+            float targetVelocityXSmoothing = velocityXSmoothing;
+            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref targetVelocityXSmoothing, accelerationTimeAirborne);
             int wallDirX = (collisions.left) ? -1 : 1; // Collisions (left and right) passed to the controller through move() are false for these checks.
 
             if (input.y > skinWidth) // ladders

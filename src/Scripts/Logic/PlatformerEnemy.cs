@@ -535,7 +535,8 @@ public class PlatformerEnemy : RaycastController
                 input.y = 0f;
             }
 
-            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref velocityXSmoothing, accelerationTimeAirborne);
+            float targetVelocityXSmoothing = velocityXSmoothing;
+            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref targetVelocityXSmoothing, accelerationTimeAirborne);
             int wallDirX = (collisions.left) ? -1 : 1;
             if (input.y > skinWidth || playerInput.y > skinWidth) // Moving UP... if so, don't want to do some things below
             {

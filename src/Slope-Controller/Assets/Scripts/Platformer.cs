@@ -885,7 +885,8 @@ public class Platformer : RaycastController {
 
             Vector2 origInput = new Vector2(input.x, input.y);
 
-            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref velocityXSmoothing, accelerationTimeAirborne);
+            float targetVelocityXSmoothing = velocityXSmoothing;
+            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref targetVelocityXSmoothing, accelerationTimeAirborne);
 
             int wallDirX = (collisions.left) ? -1 : 1;
 
