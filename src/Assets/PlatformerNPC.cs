@@ -658,7 +658,7 @@ public class PlatformerNPC : RaycastController
             }
             else
             {
-                stairRayOrigin += Vector2.left * vel.x;
+                stairRayOrigin += Vector2.left * Mathf.Abs(vel.x);
             }
 
             RaycastHit2D stairHit = Physics2D.Raycast(stairRayOrigin, Vector2.down, raySize, bridgeMask);

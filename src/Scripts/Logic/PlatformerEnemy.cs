@@ -822,7 +822,7 @@ public class PlatformerEnemy : RaycastController
             }
             else
             {
-                HorizontalOrigin += Vector2.left * vel.x;
+                HorizontalOrigin += Vector2.left * Mathf.Abs(vel.x);
             }
 
             // FIRE RAY

@@ -1289,7 +1289,7 @@ public class Platformer : RaycastController {
             }
             else
             {
-                rayOriginb += Vector2.left * vel.x;
+                rayOriginb += Vector2.left * Mathf.Abs(vel.x);
             }
 
             RaycastHit2D hitb = Physics2D.Raycast(rayOriginb, Vector2.down, bridgeCheckLengthY, (int)bridgeMask);
