@@ -157,7 +157,7 @@ namespace UnityStandardAssets._2D
             m_Grounded = false;
             m_JustJumped = false;
 
-            if (m_JustDropped && gameObject.transform.position.y <= startDropY - heightDrop || gameObject.transform.position.y >= startDropY + heightDrop + .1f && !onLadder)
+            if (m_JustDropped && (gameObject.transform.position.y <= startDropY - heightDrop || gameObject.transform.position.y >= startDropY + heightDrop + .1f && !onLadder))
             {
                 gameObject.transform.gameObject.layer = m_Layer;
                 m_JustDropped = false;

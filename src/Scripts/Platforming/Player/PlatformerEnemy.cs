@@ -114,7 +114,7 @@ namespace UnityStandardAssets._2D
             m_JustJumped = false;
 
             //after ladder liftoff, check if left platforming layer
-            if (m_JustDropped && this.gameObject.transform.position.y <= (startDropY - heightDrop) || this.gameObject.transform.position.y >= (startDropY + heightDrop + 0.1f) && !onLadder)
+            if (m_JustDropped && (this.gameObject.transform.position.y <= (startDropY - heightDrop) || this.gameObject.transform.position.y >= (startDropY + heightDrop + 0.1f) && !onLadder))
             {
                 this.transform.gameObject.layer = m_Layer;
                 m_JustDropped = false;
