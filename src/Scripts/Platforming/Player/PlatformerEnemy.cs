@@ -235,17 +235,20 @@ namespace UnityStandardAssets._2D
             if (knockbackTime > 0 && m_Knocked_Back )
             {
                 flashTimePassed += Time.deltaTime;
-                if (flashHidden)
+                if (flashTimePassed >= m_FlashDelay)
                 {
-                    m_Sprite.color = new Color(m_Sprite.color.r, m_Sprite.color.g, m_Sprite.color.b, 255);
-                    flashHidden = false;
+                    if (flashHidden)
+                    {
+                        m_Sprite.color = new Color(m_Sprite.color.r, m_Sprite.color.g, m_Sprite.color.b, 255);
+                        flashHidden = false;
+                    }
+                    else
+                    {
+                        m_Sprite.color = new Color(m_Sprite.color.r, m_Sprite.color.g, m_Sprite.color.b, 0);
+                        flashHidden = true;
+                    }
+                    flashTimePassed = 0f;
                 }
-                else
-                {
-                    m_Sprite.color = new Color(m_Sprite.color.r, m_Sprite.color.g, m_Sprite.color.b, 0);
-                    flashHidden = true;
-                }
-                flashTimePassed = 0f;
             }
             else
             {
