@@ -1539,7 +1539,7 @@ public class PlatformerEnemy : RaycastController
                 if (m_Status.getChomped())
                 {
                     m_HP -= m_Status.getChompDmg();
-                    if (m_HP < 0)
+                    if (m_HP <= 0)
                     {
                         m_HP = 0;
                     }
