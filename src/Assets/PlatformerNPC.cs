@@ -409,7 +409,8 @@ public class PlatformerNPC : RaycastController
 
             Vector2 rawInput = new Vector2(input.x, input.y);
 
-            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref velocityXSmoothing, accelerationTimeAirborne);
+            float targetVelocityXSmoothing = velocityXSmoothing;
+            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref targetVelocityXSmoothing, accelerationTimeAirborne);
             int wallDirX = (collisions.left) ? -1 : 1; // Collisions (left and right) passed to the controller through move() are false for these checks.
 
             if (input.y > skinWidth) // ladders
@@ -612,11 +613,11 @@ public class PlatformerNPC : RaycastController
             }
         }
 
-        if (maddiTrans == null)
+        if (maddiTrans == null && masterScript != null)
             maddiTrans = masterScript.getPlayerTransform();
 
         if (m_Sprite.isVisible || m_SleepAwayFromMaddi == false || 
-            Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x &&
+            maddiTrans != null && Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x &&
             Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
         {
             isSleep = false;
@@ -657,7 +658,7 @@ public class PlatformerNPC : RaycastController
             }
             else
             {
-                stairRayOrigin += Vector2.left * vel.x;
+                stairRayOrigin += Vector2.left * Mathf.Abs(vel.x);
             }
 
             RaycastHit2D stairHit = Physics2D.Raycast(stairRayOrigin, Vector2.down, raySize, bridgeMask);

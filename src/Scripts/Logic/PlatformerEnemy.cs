@@ -535,7 +535,8 @@ public class PlatformerEnemy : RaycastController
                 input.y = 0f;
             }
 
-            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref velocityXSmoothing, accelerationTimeAirborne);
+            float targetVelocityXSmoothing = velocityXSmoothing;
+            float targetVelocityX = Mathf.SmoothDamp(velocity.x, input.x * moveSpeed, ref targetVelocityXSmoothing, accelerationTimeAirborne);
             int wallDirX = (collisions.left) ? -1 : 1;
             if (input.y > skinWidth || playerInput.y > skinWidth) // Moving UP... if so, don't want to do some things below
             {
@@ -758,7 +759,7 @@ public class PlatformerEnemy : RaycastController
             }
         }
 
-        if (maddiTrans == null)
+        if (maddiTrans == null && masterScript != null)
         { //  We store this so that we don't indefinitely call the FindMaddi() method.
             maddiTrans = masterScript.getPlayerTransform();
         }
@@ -769,7 +770,7 @@ public class PlatformerEnemy : RaycastController
         }
         else
         {
-            if (Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x && Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
+            if (maddiTrans != null && Mathf.Abs(transform.position.x - maddiTrans.position.x) < m_SleepDistance.x && Mathf.Abs(transform.position.y - maddiTrans.position.y) < m_SleepDistance.y)
             {
                 isSleep = false;
             }
@@ -821,7 +822,7 @@ public class PlatformerEnemy : RaycastController
             }
             else
             {
-                HorizontalOrigin += Vector2.left * vel.x;
+                HorizontalOrigin += Vector2.left * Mathf.Abs(vel.x);
             }
 
             // FIRE RAY
@@ -1538,7 +1539,7 @@ public class PlatformerEnemy : RaycastController
                 if (m_Status.getChomped())
                 {
                     m_HP -= m_Status.getChompDmg();
-                    if (m_HP < 0)
+                    if (m_HP <= 0)
                     {
                         m_HP = 0;
                     }
@@ -1691,7 +1692,7 @@ public class PlatformerEnemy : RaycastController
 
                 if (dethSplodeTime <= 0f)
                 {
-                    if (m_ExplodesOnDeath)
+                    if (m_ExplodesOnDeath && gameMaster != null)
                     {
                         masterScript.spawnExplode1(m_DeathSizeX, m_DeathSizeY, transform.position);
                     }
