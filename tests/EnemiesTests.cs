@@ -230,6 +230,52 @@ public class EnemiesTests : MaddiTest
         Assert.True(wall.gameObject.activeSelf);
     }
 
+    // Puts her sword (a trigger tagged "Weapon", on a body) or a shot of her wand on the foe for a frame, takes it away and waits out
+    // the foe's flash: the foe's HP after.
+    static int HitOnce(Component foe, string name, bool shot, bool magic = false)
+    {
+        Vector3 at = foe.transform.position;
+        GameObject hit = shot ? (GameObject)Object.Instantiate(Resources.Load("Wand2Projectile"), at, Quaternion.identity)
+            : Level.Box(Level.Make(name, at.x, at.y, null, "Weapon"), 1f, 0.5f, true).gameObject;
+        if (shot) hit.GetComponent<Projectile>().setMagic(magic);
+        else hit.AddComponent<Rigidbody2D>().isKinematic = true; // as on her body
+        hit.SetActive(true);
+        Host.Step();
+        hit.SetActive(false);
+        Host.Step(60);
+        return (int)Get(foe, "m_HP");
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ASwordOrShotHittingTheGhostOnceCostsItOneHPAndNoMoreOnceItsFlashEnds(bool shot)
+    {
+        var ghost = Foe<MovingDamageEnemy>("Ghost", 3.5f, 1f, null, ("m_HP", 3), ("m_HasMoveSine", false), ("m_Flash_Time", 0.5f));
+        Host.Set(ghost.GetComponent<MoveAngle>(), "m_Speed", 0f);
+        Host.Step();
+        Assert.Equal(2, HitOnce(ghost, "Sword", shot));
+        Assert.Equal(1, HitOnce(ghost, "Sword", shot));
+    }
+
+    [Theory]
+    [InlineData(typeof(MovingDamageEnemy), null)]
+    [InlineData(typeof(RegularFlyer), "LaunchOffset")]
+    public void OnlyHerMagicShotOrMagicSwordHurtsAFoeOnlyMagicHurtsAndHerOtherShotsAndThrownWeaponArePutAway(Type type, string child)
+    {
+        Component foe = Foe(type, "Ghost", 3.5f, 1f, child, ("m_HP", 3), ("m_OnlyMagicHurts", true), ("m_Flash_Time", 0.5f));
+        if (foe is MovingDamageEnemy) { Host.Set(foe, "m_HasMoveSine", false); Host.Set(foe.GetComponent<MoveAngle>(), "m_Speed", 0f); }
+        Host.Step();
+        Throw();
+        Host.Step(15);
+        Assert.Equal(3, Get(foe, "m_HP"));
+        Assert.Empty(Live("ThrowWep" + maddi.getWeapon()));
+        Assert.Equal(3, HitOnce(foe, "Sword", false));
+        Assert.Equal(3, HitOnce(foe, null, true));
+        Assert.Equal(2, HitOnce(foe, null, true, magic: true));
+        Assert.Equal(1, HitOnce(foe, "MagicSword", false));
+    }
+
     [Fact]
     public void DeathRewardsOnceAfterItsTimeAFlyerLeavingHerRangeGoesWithoutRewardAndAOneHitEnemyWaitsForItsReset()
     {

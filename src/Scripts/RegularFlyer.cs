@@ -517,7 +517,11 @@ public class RegularFlyer : MonoBehaviour
     {
         if (collision.tag == "Weapon" || collision.tag == "WeaponThrown")
         {
-            m_overlapBad = true;
+            if ((m_OnlyMagicHurts == true && collision.name.Contains("Magic")) || m_OnlyMagicHurts == false)
+            {
+                m_overlapBad = true;
+                wasHitByMagic = true;
+            }
 
             if (collision.tag == "WeaponThrown")
             {
@@ -539,7 +543,11 @@ public class RegularFlyer : MonoBehaviour
                 if (proj.isEnemy() == false)
                 {
                     projDamage = proj.getDmg();
-                    m_overlapBad = true;
+                    if ((m_OnlyMagicHurts == true && proj.isMagic()) || m_OnlyMagicHurts == false)
+                    {
+                        m_overlapBad = true;
+                        wasHitByMagic = true;
+                    }
                     lastProjectileHitMe = collision.gameObject;
                 }
             }

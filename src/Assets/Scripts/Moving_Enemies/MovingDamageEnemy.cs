@@ -291,6 +291,7 @@ public class MovingDamageEnemy : MonoBehaviour {
                     lastProjectileHitMe = null;
                     wasHitByMagic = false;
                 }
+                m_overlapBad = false;
             }
         }
 
@@ -381,7 +382,11 @@ public class MovingDamageEnemy : MonoBehaviour {
 
         if (collision.tag == "Weapon" || collision.tag == "WeaponThrown")
         {
-            m_overlapBad = true;
+            if ((m_OnlyMagicHurts && collision.name.Contains("Magic")) || !m_OnlyMagicHurts)
+            {
+                m_overlapBad = true;
+                wasHitByMagic = true;
+            }
             if (collision.tag == "WeaponThrown")
             {
                 wasThrown = true;
@@ -399,7 +404,11 @@ public class MovingDamageEnemy : MonoBehaviour {
             Projectile temp = collision.gameObject.GetComponent<Projectile>();
             if( ( temp != null ) && (!temp.isEnemy()) ){
                 projDamage = temp.getDmg();
-                m_overlapBad = true;
+                if ((m_OnlyMagicHurts && temp.isMagic()) || !m_OnlyMagicHurts)
+                {
+                    m_overlapBad = true;
+                    wasHitByMagic = true;
+                }
                 lastProjectileHitMe = collision.gameObject;
             }
         }
