@@ -277,6 +277,28 @@ public class EnemiesTests : MaddiTest
     }
 
     [Fact]
+    public void ASwoopingFlyerGoesWithoutRewardAsItsSwoopEnds()
+    {
+        var bat = Foe<SwoopingFlyer>("Bat", 5f, 1f, "LaunchOffset", ("m_LaunchTime", 0.05f), ("m_SwoopTime", 0.5f), ("m_DeathTime", 0.1f));
+        Animator anim = bat.GetComponent<Animator>();
+        Host.Step(2);
+        Assert.True(anim.GetBool("Awake"));
+        anim.Play("launch");
+        Host.Step(5);
+        anim.Play("fly");
+        Host.Step();
+        int score = maddi.getScore();
+        Sounds();
+        Host.Step(32); // its swoop time, 0.5 s
+        Assert.Equal(-35f, bat.transform.position.x, 3); // at the end of its curve
+        Assert.True(anim.GetBool("Death"));
+        Host.Step(7);
+        Assert.False(bat.gameObject.activeSelf);
+        Assert.Equal(score, maddi.getScore());
+        Assert.Empty(Sounds());
+    }
+
+    [Fact]
     public void DeathRewardsOnceAfterItsTimeAFlyerLeavingHerRangeGoesWithoutRewardAndAOneHitEnemyWaitsForItsReset()
     {
         var bat = Foe<RegularFlyer>("Bat", 5f, 1f, "LaunchOffset", ("m_DeathTime", 0.5f));

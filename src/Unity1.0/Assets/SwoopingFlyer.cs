@@ -212,7 +212,7 @@ public class SwoopingFlyer : MonoBehaviour
                     transform.position = new Vector3(pos.x, pos.y, pos.z);
                 }
 
-                if (m_QarpTime >= 5f)
+                if (m_QarpTime >= 1f)
                 {
                     if (m_DestroyAtEnd)
                     {
