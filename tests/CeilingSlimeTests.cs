@@ -19,7 +19,7 @@ public class CeilingSlimeTests : MaddiTest
         body.isKinematic = false;
         body.gravityScale = 0f;
         go.transform.eulerAngles = new Vector3(0f, 0f, 180f);
-        var slime = Level.Add<CeilingSlimeInput>(go, ("m_Start_On_Screen", false), ("m_Move_Velocity_X", 120f)); // 2 units a second
+        var slime = Level.Add<CeilingSlimeInput>(go, ("m_Start_On_Screen", false), ("m_Move_Velocity_X", 2f)); // 2 units a second
         Level.Set(slime, fields);
         go.SetActive(true);
         return slime;
@@ -57,6 +57,15 @@ public class CeilingSlimeTests : MaddiTest
         Assert.Equal(-2f, Crawl(slime), 3);
         Assert.True(OnCeiling(slime));
         Assert.Equal(4f, slime.transform.position.y);
+    }
+
+    [Fact]
+    public void CrawlsItsMoveVelocityInUnitsASecond()
+    {
+        var slime = Slime(12f, ("m_Move_Velocity_X", 1f), ("m_Drop_Within_Distance_X", 1f)); // hunting her, on its left
+        Host.Step(61);
+        Assert.Equal(-1f, Crawl(slime), 3);
+        Assert.Equal(11f, slime.transform.position.x, 2);
     }
 
     [Fact]

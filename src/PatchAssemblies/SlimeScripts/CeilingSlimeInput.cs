@@ -102,7 +102,7 @@ public class CeilingSlimeInput : MonoBehaviour
                         }
                     }
                 }
-                float velX = m_Move_Velocity_X * dir * EZObjectPool.getObjDelta();
+                float velX = m_Move_Velocity_X * dir;
                 m_RigidBody.velocity = new Vector2(velX, m_RigidBody.velocity.y);
                 dirCooldown = Mathf.Max(0.0f, dirCooldown - (1.0f * EZObjectPool.getObjDelta()));
             }
