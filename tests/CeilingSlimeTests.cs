@@ -39,10 +39,10 @@ public class CeilingSlimeTests : MaddiTest
     [Fact]
     public void CrawlsAlongTheCeilingTurningWhenItStopsAndTowardMaddiWithinItsHuntDistance()
     {
-        var slime = Slime(12f, ("m_Hunt_Within_Distance_X", 6f), ("m_Drop_Within_Distance_X", 1f));
+        var slime = Slime(12f, ("m_Hunt_Within_Distance_X", 6f), ("m_Drop_Within_Distance_X", 1f), ("m_Start_Dir", -1f));
         Rigidbody2D body = slime.GetComponent<Rigidbody2D>();
         Host.Step();
-        Assert.Equal(-2f, Crawl(slime), 3); // at rest on its first frame, so turned from its start direction
+        Assert.Equal(-2f, Crawl(slime), 3); // its start direction, kept at rest on its first frame
         Host.Step(30);
         body.velocity = Vector2.zero; // stopped, as a wall would
         Host.Step();

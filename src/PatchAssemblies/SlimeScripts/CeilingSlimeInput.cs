@@ -50,6 +50,7 @@ public class CeilingSlimeInput : MonoBehaviour
                 m_Started_Yet = false;
         }
         dir = m_Start_Dir;
+        dirCooldown = m_DirChangeCooldown;
         if (m_Player == null)
         {
             m_Player = GameObject.FindWithTag("Player");
