@@ -173,7 +173,7 @@ public class RegularFlyer : MonoBehaviour
                     m_Angle = 0;
                 }
 
-                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_SpawnPos.z);
+                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_LaunchOffset.z);
                 m_Launched = true;
             }
             else if (m_Launched == true && m_Flying == false)
@@ -399,7 +399,7 @@ public class RegularFlyer : MonoBehaviour
             {
                 heldByDog = false;
 
-                if (m_MoveSine != null)
+                if (m_MoveSine != null && m_ActivateMoveSine == true && m_Dead == false)
                 {
                     m_MoveSine.enabled = true;
                 }

@@ -159,7 +159,7 @@ public class SwoopingFlyer : MonoBehaviour
                     m_LaunchOffset.x = m_LaunchOffset.x * -1f;
                     m_X_QARP = m_X_QARP * -1f;
                 }
-                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_SpawnPos.z);
+                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_LaunchOffset.z);
                 m_Launched = true;
             }
             // now we can do the actual process
