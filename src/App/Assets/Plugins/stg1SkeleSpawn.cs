@@ -50,7 +50,7 @@ public class stg1SkeleSpawn : GenericSpawner {
     void Awake() {
 
         string diePoolName = string.Empty;
-        if (m_enemyName.IndexOf("b") == m_enemyName.Length - 1) {
+        if (m_enemyName.LastIndexOf("b") == m_enemyName.Length - 1) {
             diePoolName = "b";
         }
 
@@ -376,9 +376,9 @@ public class stg1SkeleSpawn : GenericSpawner {
 
     override public void spawnerSetup(GameObject _player, string enemyName, bool destroyOnSpawn = true) {
         m_Anim = GetComponent<Animator>();
+        m_peekAnim = 3;
         m_Anim.SetInteger("PeekNum", m_peekAnim);
         spawnPoint = transform.Find("SpawnOff");
-        m_peekAnim = 3;
         m_spawnWaitTime = 0f;
         m_randSpawnWait = 1.5f;
         m_SpawnTimer = m_spawnWaitTime + UnityEngine.Random.Range(0f, m_randSpawnWait);

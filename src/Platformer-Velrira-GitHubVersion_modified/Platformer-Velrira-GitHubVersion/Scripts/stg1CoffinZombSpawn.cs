@@ -365,9 +365,9 @@ public class stg1CoffinZombSpawn : GenericSpawner {
 
     public override void spawnerSetup(GameObject _player, string enemyName, bool destroyOnSpawn = true) {
         m_Anim = GetComponent <Animator>();
+        m_peekAnim = 3;
         m_Anim.SetInteger("PeekNum", m_peekAnim);
         spawnPoint = transform.Find("SpawnOff");
-        m_peekAnim = 3;
         m_spawnWaitTime = 0;
         m_randSpawnWait = 1.5f;
         m_SpawnTimer = m_spawnWaitTime + Random.Range(0, m_randSpawnWait);
