@@ -293,7 +293,7 @@ public class SkeleTurtle1Input : MonoBehaviour {
                                                         m_Attk = true;
                                                         attkCoolDown = m_Attack_Cooldown_Time;
 
-                                                        m_DigTime = Random.Range(m_Random_Dir_Wait_Min, m_Random_Dir_Wait_Max);
+                                                        m_DigTime = Random.Range(m_RandDigMin, m_RandDigMax);
 
                                                         
 
