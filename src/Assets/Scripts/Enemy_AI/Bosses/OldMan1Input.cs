@@ -189,18 +189,18 @@ public class OldMan1Input : MonoBehaviour
                 float closestSqrMag = 9999.0f;
                 float closestSign = 1.0f;
                 GameObject closestObj = null;
-                foreach (GameObject obj in Enemies)
+                foreach (GameObject obj in Enemies.ToArray())
                 {
                     // Remove null or inactive entries
                     if (obj == null)
                     {
                         Enemies.Remove(obj);
-                        break;
+                        continue;
                     }
                     else if (!obj.activeInHierarchy)
                     {
                         Enemies.Remove(obj);
-                        break;
+                        continue;
                     }
                     Vector3 comp = transform.position - obj.transform.position;
                     float sqrM = comp.sqrMagnitude;
