@@ -8,7 +8,7 @@ public class firstBossWeakpoint : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        
+        bossScript = transform.root.gameObject.GetComponent<firstBoss>();
     }
 
     // Update is called once per frame
