@@ -114,7 +114,7 @@ public class EnemyProjectile : MonoBehaviour
                 }
             }
         }
-        if ((m_WeaponType == 1) && (m_Dir == 4))       // Z angle
+        if (((m_WeaponType == 1) || ((m_WeaponType == 8) && (!m_WasCrouch))) && (m_Dir == 4))       // Z angle
         {
             moveX = m_MaxSpeed * EZObjectPool.getObjDelta() * FastSine.GetCos(angChk * Mathf.Deg2Rad, m_UseFastSine, m_UseHighPrecision);
             moveY = m_MaxSpeed * EZObjectPool.getObjDelta() * FastSine.GetSin(angChk * Mathf.Deg2Rad, m_UseFastSine, m_UseHighPrecision);
@@ -253,6 +253,10 @@ public class EnemyProjectile : MonoBehaviour
                     if (angle >= 180.0f)
                     {
                         m_Sprite.flipY = true;
+                    }
+                    else
+                    {
+                        m_Sprite.flipY = false;
                     }
                 }
             }
