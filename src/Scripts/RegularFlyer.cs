@@ -173,7 +173,7 @@ public class RegularFlyer : MonoBehaviour
                     m_Angle = 0;
                 }
 
-                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_SpawnPos.z);
+                m_LaunchPos = m_SpawnPos + new Vector3(m_LaunchOffset.x, m_LaunchOffset.y, m_LaunchOffset.z);
                 m_Launched = true;
             }
             else if (m_Launched == true && m_Flying == false)
@@ -399,7 +399,7 @@ public class RegularFlyer : MonoBehaviour
             {
                 heldByDog = false;
 
-                if (m_MoveSine != null)
+                if (m_MoveSine != null && m_ActivateMoveSine == true && m_Dead == false)
                 {
                     m_MoveSine.enabled = true;
                 }
@@ -517,7 +517,11 @@ public class RegularFlyer : MonoBehaviour
     {
         if (collision.tag == "Weapon" || collision.tag == "WeaponThrown")
         {
-            m_overlapBad = true;
+            if ((m_OnlyMagicHurts == true && collision.name.Contains("Magic")) || m_OnlyMagicHurts == false)
+            {
+                m_overlapBad = true;
+                wasHitByMagic = true;
+            }
 
             if (collision.tag == "WeaponThrown")
             {
@@ -539,7 +543,11 @@ public class RegularFlyer : MonoBehaviour
                 if (proj.isEnemy() == false)
                 {
                     projDamage = proj.getDmg();
-                    m_overlapBad = true;
+                    if ((m_OnlyMagicHurts == true && proj.isMagic()) || m_OnlyMagicHurts == false)
+                    {
+                        m_overlapBad = true;
+                        wasHitByMagic = true;
+                    }
                     lastProjectileHitMe = collision.gameObject;
                 }
             }

@@ -50,6 +50,7 @@ public class CeilingSlimeInput : MonoBehaviour
                 m_Started_Yet = false;
         }
         dir = m_Start_Dir;
+        dirCooldown = m_DirChangeCooldown;
         if (m_Player == null)
         {
             m_Player = GameObject.FindWithTag("Player");
@@ -102,7 +103,7 @@ public class CeilingSlimeInput : MonoBehaviour
                         }
                     }
                 }
-                float velX = m_Move_Velocity_X * dir * EZObjectPool.getObjDelta();
+                float velX = m_Move_Velocity_X * dir;
                 m_RigidBody.velocity = new Vector2(velX, m_RigidBody.velocity.y);
                 dirCooldown = Mathf.Max(0.0f, dirCooldown - (1.0f * EZObjectPool.getObjDelta()));
             }
