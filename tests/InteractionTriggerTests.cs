@@ -161,7 +161,8 @@ public class InteractionTriggerTests : DialogueTest
         Zone("NotAllTrue", 0f, Conds(Cond(new[] { "A" }, allTrue: true), Cond(new[] { "A", "B" }, allTrue: true)));
         Zone("NoneExist", 0f, Conds(Cond(new[] { "C" }, noneExist: true)));
         Zone("SomeExist", 0f, Conds(Cond(new[] { "C", "B" }, noneExist: true)));
-        Zone("OrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true)));
+        Zone("OrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true), Cond(new[] { "A" }, allTrue: true, or: true)));
+        Zone("NoOrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true), Cond(new[] { "A", "B" }, allTrue: true, or: true)));
         Zone("NoSetter", 0f, Conds(new ConditionalQuestBool { m_OnAllBoolsTrue = true }));
         Zone("HP", 0f, Gens(0, 1));
         Zone("NotHP", 0f, Gens(0, 50));
@@ -251,11 +252,14 @@ public class InteractionTriggerTests : DialogueTest
     {
         string[] Fired() { return Heard(40).Keys.Where(k => !k.StartsWith("Maddi")).OrderBy(k => k).ToArray(); } // timers' sounds only
         var locked = new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "A" }), m_OnAllBoolsTrue = true };
+        var orLocked = new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "C" }), m_OnAllBoolsTrue = true, m_OrBlock = true },
+            new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "A" }), m_OnAllBoolsTrue = true, m_OrBlock = true } };
         Timer("Always", 0.5f, 0.5f);
         Timer("Once", 0.5f, 0.5f, ("m_TriggerOnce", true));
         Timer("NoCutscene", 0.5f, 0.5f, ("m_PlayDuringCutscene", false));
         Timer("NoEnemyPause", 0.5f, 0.5f, ("m_PlayDuringEnemyPause", false));
         Timer("Locked", 0.5f, 0.5f, ("m_ConditionalBools", new List<ConditionalQuestBool> { locked }));
+        Timer("OrLocked", 0.5f, 0.5f, ("m_ConditionalBools", orLocked)); // either C or A
         EZObjectPool.setCutscene(true);
         EZObjectPool.setEnemyPaused(true);
         Assert.Equal(new[] { "Always", "Once" }, Fired());
@@ -266,6 +270,6 @@ public class InteractionTriggerTests : DialogueTest
         EZObjectPool.setPaused(false);
         Assert.Equal(new[] { "Always", "NoCutscene", "NoEnemyPause" }, Fired());
         master.setQuestBool("A", true);
-        Assert.Contains("Locked", Fired());
+        Assert.Equal(new[] { "Always", "Locked", "NoCutscene", "NoEnemyPause", "OrLocked" }, Fired());
     }
 }

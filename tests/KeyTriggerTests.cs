@@ -295,13 +295,15 @@ public class KeyTriggerTests : DialogueTest
         var failed = new ConditionalGeneric { allowedWeapons = { weapon + 1 } };
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_GenericTriggers", Counted(and)));
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_CondGenIsOR", true), ("m_GenericTriggers", Counted(or)));
-        int[] quest = { 0 };
+        int[] quest = { 0 }, orQuest = { 0 };
         Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "LeverPulled" }, true), m_OnAllBoolsTrue = true } }),
             ("m_GenericTriggers", Counted(quest)));
+        Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "GateOpen" }), m_OnAllBoolsTrue = true, m_OrBlock = true },
+            new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "LeverPulled" }), m_OnAllBoolsTrue = true, m_OrBlock = true } }), ("m_GenericTriggers", Counted(orQuest)));
         HoldUp(90);
-        Assert.Equal((0, 1, 0), (and[0], or[0], quest[0]));
+        Assert.Equal((0, 1, 0, 0), (and[0], or[0], quest[0], orQuest[0]));
         master.setQuestBool("LeverPulled", true);
         HoldUp(2);
-        Assert.Equal(1, quest[0]);
+        Assert.Equal((1, 1), (quest[0], orQuest[0]));
     }
 }

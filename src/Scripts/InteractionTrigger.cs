@@ -331,11 +331,19 @@ public class InteractionTrigger : MonoBehaviour
         if (performed && m_ConditionalBools.Count > 0)
         {
             bool anyQuestAdded = false;
+            bool anyOrBlock = false, orBlockHeld = false;
             foreach (ConditionalQuestBool checkBool in m_ConditionalBools)
             {
                 if (checkBool.m_CheckAgainstBools != null)
                 {
                     anyQuestAdded = true;
+                    // OR blocks pass together when any one of them holds.
+                    if (checkBool.m_OrBlock)
+                    {
+                        anyOrBlock = true;
+                        orBlockHeld |= checkBool.checkResult();
+                    }
+
                     // Enhance checks by adding in checks for true and false bools!
                     if (checkBool.m_OnAnyBoolsTrue &&
                         !checkBool.m_CheckAgainstBools.getWasAnyTrue() && !checkBool.m_OrBlock)
@@ -382,8 +390,8 @@ public class InteractionTrigger : MonoBehaviour
                 }
             }
 
-            // If no quest bools were assigned at all, don't perform.
-            if (!anyQuestAdded)
+            // If no quest bools were assigned at all, or none of the OR blocks holds, don't perform.
+            if (!anyQuestAdded || (anyOrBlock && !orBlockHeld))
             {
                 performed = false;
             }
@@ -996,4 +1004,12 @@ public class ConditionalQuestBool
     public bool m_OrBlock = false;
 
     #endregion --------------------------------------
+
+    // True when every check this block is set to make holds.
+    public bool checkResult()
+    {
+        return (!m_OnAnyBoolsTrue || m_CheckAgainstBools.getWasAnyTrue()) && (!m_OnAnyBoolsFalse || m_CheckAgainstBools.getWasAnyFalse())
+            && (!m_OnAllBoolsTrue || m_CheckAgainstBools.getWasAllTrue()) && (!m_OnAllBoolsFalse || m_CheckAgainstBools.getWasAllFalse())
+            && (!m_OnAllBoolsExist || m_CheckAgainstBools.getWasAllExist()) && (!m_OnNoBoolsExist || !m_CheckAgainstBools.getWasAnyExist());
+    }
 }

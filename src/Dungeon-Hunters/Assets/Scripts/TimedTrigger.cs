@@ -112,12 +112,19 @@ public class TimedTrigger : MonoBehaviour
         if(m_ConditionalBools.Count > 0)
         {
             bool failedAnyRequire = false;
+            bool anyOrBlock = false, orBlockHeld = false;
 
             foreach (ConditionalQuestBool condQuestBool in m_ConditionalBools)
             {
                 if (condQuestBool.m_CheckAgainstBools != null)
                 {
                     failedAnyRequire = true;
+                    //OR blocks pass together when any one of them holds
+                    if (condQuestBool.m_OrBlock)
+                    {
+                        anyOrBlock = true;
+                        orBlockHeld |= condQuestBool.checkResult();
+                    }
                     if (condQuestBool.m_OnAnyBoolsTrue && !condQuestBool.m_CheckAgainstBools.getWasAnyTrue()
                         && !condQuestBool.m_OrBlock)
                     {
@@ -156,7 +163,7 @@ public class TimedTrigger : MonoBehaviour
                 }
             }
 
-            if (!failedAnyRequire)
+            if (!failedAnyRequire || (anyOrBlock && !orBlockHeld))
             {
                 conditionsAreMet = false;
             }
