@@ -140,13 +140,13 @@ public class KeyTriggerTests : DialogueTest
         GameObject bone = Make("Bone");
         new ActionGeneric { addHP = true, minAddHP = 1, maxAddHP = 1, addMP = true, minAddMP = -1f, maxAddMP = -1f,
             setWeapon = true, randomWeapon = { 3 }, setArmor = true, randomArmor = { 2 }, giveKey = true, giveDoll = true,
-            setQuestBools = true, questBoolNames = { "GateOpen", "MetGuk" }, questBoolValues = { false }, dogeHoldObj = bone }.performAction();
+            setQuestBools = true, questBoolNames = { "GateOpen", "MetGuk", "SawGuk" }, questBoolValues = { false }, dogeHoldObj = bone }.performAction();
         Assert.Equal(2, maddi.getHP());
         Assert.Equal(mp - 1f, maddi.getMP());
         Assert.Equal(3, maddi.getWeapon());
         Assert.Equal(2, maddi.getArmor());
         Assert.True(master.getQuestBool("HasDoll1"));
-        Assert.True(master.questBoolExists("GateOpen") && !master.getQuestBool("GateOpen") && master.getQuestBool("MetGuk"));
+        Assert.True(master.questBoolExists("GateOpen") && !master.getQuestBool("GateOpen") && master.getQuestBool("MetGuk") && master.getQuestBool("SawGuk"));
         Assert.Equal(bone.GetInstanceID(), maddi.getDogeHoldID());
         Assert.False(maddi.hasKey());
         Anim.Play("armorOn");

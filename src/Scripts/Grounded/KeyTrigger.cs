@@ -611,7 +611,7 @@ public class ActionGeneric
             {
                 if (questBoolValues.Count < questBoolNames.Count)
                 {
-                    for (int i = 0; i < questBoolNames.Count - questBoolValues.Count; i++)
+                    for (int i = questBoolValues.Count; i < questBoolNames.Count; i++)
                     {
                         questBoolValues.Add(true);
                     }
