@@ -215,13 +215,15 @@ public class InteractionTriggerTests : DialogueTest
         int[] calls = { 0 };
         Animator lever = Lever("Lever", 30f).GetComponent<Animator>();
         Timer("Tick", 1f, 2f, ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
-            ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f) }), ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
+            ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f), Zone("Gong", 30f, ("m_OnTagsOverlap", Tags()), ("m_SkipTags", true)) }),
+            ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
         Dictionary<string, List<int>> heard = Heard(301);
         List<int> ticks = heard["Tick"];
         Assert.InRange(ticks.Count, 2, 5);
         Assert.All(ticks.Zip(ticks.Prepend(0), (later, earlier) => later - earlier), wait => Assert.InRange(wait, 60, 122));
         Assert.Equal(ticks.Count, calls[0]);
         Assert.Equal(ticks.Count(t => t < 300), heard["Bell"].Count); // the zone, made first, is forced to fire on its next frame
+        Assert.Equal(heard["Bell"], heard["Gong"]); // a zone that skips tags fires only when forced, with its effects
         Assert.True(lever.enabled);
     }
 

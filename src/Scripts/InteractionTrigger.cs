@@ -204,13 +204,13 @@ public class InteractionTrigger : MonoBehaviour
             this.gameObject.SetActive(false);
         }
 
-        else if (m_SkipTags)
-        {
-            m_OnTagsOverlap.Add("NULLZ");
-        }
-
         else
         {
+            if (m_SkipTags)
+            {
+                m_OnTagsOverlap.Add("NULLZ");
+            }
+
             // check for obj pools
             if (m_SpawnFromSharedPool != string.Empty && m_SpawnFromSharedPool != null)
             {
