@@ -114,6 +114,7 @@ public class InteractionTriggerTests : DialogueTest
     {
         var repeat = new (string, object)[] { ("m_RepeatsEffect", true), ("m_InfiniteRepeat", true), ("m_RepeatEveryNSeconds", 0.5f) };
         Zone("Door", -4f);
+        Zone("First", -4f, ("m_PickFirstObject", true));
         Zone("Plain", -4f, repeat);
         Zone("Once", -4f, repeat.Append(("m_OneTime", true)).ToArray());
         Zone("OnceStop", -4f, repeat.Concat(new (string, object)[] { ("m_OneTime", true), ("m_PickFirstObject", true), ("m_StopOnTriggeredLeave", true) }).ToArray());
@@ -124,7 +125,9 @@ public class InteractionTriggerTests : DialogueTest
         WalkOut();
         Assert.Equal(new[] { "Once" }, Heard(60).Keys);
         WalkIn();
-        Assert.Single(Sounds(), "Door");
+        string[] again = Sounds();
+        Assert.Single(again, "Door");
+        Assert.Single(again, "First");
     }
 
     [Fact]

@@ -695,6 +695,7 @@ public class InteractionTrigger : MonoBehaviour
             m_DelayedTrigger = false;
             m_IsRepeat = false;
             m_OrigTriggerLeft = false;
+            m_FirstDetectedObj = null;
 
             m_WasTriggered = false;
         }
