@@ -256,11 +256,13 @@ public class TriggersAndPickupsTests : SceneTest
         Pool("Bat", "Bats", 10, body: true);
         var once = Add<TriggerSpawn>(Make("Once", 0f, 0f), ("m_SpawnFromSharedPool", "Bats"));
         var again = Add<TriggerSpawn>(Make("Again", 50f, 0f), ("m_SpawnFromSharedPool", "Bats"), ("m_TriggerOnce", false));
+        var chest = Add<TriggerMultiSpawn>(Make("Chest", 100f, 0f), ("m_SpawnFromSharedPools", new List<string> { "Bats" }), ("m_SpawnRandomly", false));
         Host.Step();
         for (int i = 0; i < 3; i++)
         {
             once.Trigger();
             again.Trigger();
+            chest.Trigger();
             Host.Step();
         }
         Assert.Single(Live("Bat"), b => b.transform.position.x == 0f);
@@ -275,6 +277,11 @@ public class TriggersAndPickupsTests : SceneTest
         once.Trigger();
         Host.Step();
         Assert.Equal(3, Live("Bat").Count(b => b.transform.position.x == 0f));
+        once.Trigger(true); // told to ignore its trigger-once, each spawns again
+        chest.Trigger(true);
+        Host.Step();
+        Assert.Equal(4, Live("Bat").Count(b => b.transform.position.x == 0f));
+        Assert.Equal(2, Live("Bat").Count(b => b.transform.position.x == 100f));
     }
 
     [Fact]

@@ -180,6 +180,9 @@ public class TriggerSpawn : MonoBehaviour {
 	public void Trigger(bool ignoreTriggerOnce = false) { //alternative - may want to trigger more than once without overriding the inspector
 		if (ignoreTriggerOnce || !wasTriggered || !m_TriggerOnce) {
 			m_TriggerSpawn = true;
+			if (ignoreTriggerOnce) {
+				wasTriggered = false; //so Update spawns again, even if it triggers once
+			}
 		}
 	}
 
