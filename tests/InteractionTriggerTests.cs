@@ -11,7 +11,7 @@ public class InteractionTriggerTests : DialogueTest
 {
     public InteractionTriggerTests()
     {
-        Host.Step(); // the triggers find Maddi through the GameMaster from their second frame
+        Host.Step(); // Maddi's first frame: her Start hands her to the GameMaster the triggers find her through
         Sounds();
     }
 

@@ -829,7 +829,7 @@ public class InteractionTrigger : MonoBehaviour
         }
 
         // Guaranteed once the gameMaster Exists... Maddi also exists.
-        else if (maddiScript == null)
+        if (masterScript != null && maddiScript == null)
         {
             maddiScript = masterScript.getPlayerScript();
         }

@@ -79,7 +79,8 @@ public class TriggerAnimation : MonoBehaviour {
 			{
 				masterScript = gameMaster.GetComponent<GameMaster> ();
 			}
-		} else if (maddiScript == null) 
+		}
+		if (masterScript != null && maddiScript == null) 
 		{
 			maddiScript = masterScript.getPlayerScript ();
 		}

@@ -889,7 +889,7 @@ public class KeyTrigger : MonoBehaviour
                 masterScript = gameMaster.GetComponent<GameMaster>();
             }
         }
-        else
+        if (masterScript != null)
         {
             if (maddiScript == null)
                 maddiScript = masterScript.getPlayerScript();
