@@ -335,7 +335,7 @@ public class TriggersAndPickupsTests : SceneTest
         Assert.Empty(heard);
         Assert.Single(Output(() => Host.Step()));
         door.ActivateTrigger();
-        Assert.Single(Output(() => Host.Step())); // the cooldown starts at zero: the first re-arm is at once
+        Assert.Empty(Output(() => Host.Step())); // the cooldown runs from the first trigger too
         door.ActivateTrigger();
         Assert.Empty(Output(() => Host.Step(20)));
         Assert.Equal(new[] { "Creak" }, Output(() => Host.Step(20)));

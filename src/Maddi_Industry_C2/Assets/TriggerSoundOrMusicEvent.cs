@@ -22,7 +22,7 @@ public class TriggerSoundOrMusicEvent : MonoBehaviour
 	//use this for initialization
 	void Start()
 	{
-
+		coolDown = m_Cooldown;
 	}
 	
 	//update is called once per frame
