@@ -197,7 +197,7 @@ public class TriggerMultiSpawn : MonoBehaviour {
 	Vector3 randomizeOffset(Vector3 maxVals)
 	{
 		Vector3 tempEnd = new Vector3 (0, 0, 0);
-		if (maxVals.x + maxVals.y + maxVals.z != 0) //if not all zeros
+		if (maxVals != Vector3.zero) //if not all zeros
 		{
 			Vector3 tempVect = new Vector3 (Mathf.Abs (maxVals.x),
 				               Mathf.Abs (maxVals.y),

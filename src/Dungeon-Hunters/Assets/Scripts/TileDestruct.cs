@@ -360,7 +360,7 @@ public class TileDestruct : MonoBehaviour
     {
         Vector3 toRandomize = new Vector3(0f, 0f, 0f);
 
-        if (maxVals.x + maxVals.y + maxVals.z != 0f)
+        if (maxVals != Vector3.zero)
         {
             Vector3 positiveMax = new Vector3(Mathf.Abs(maxVals.x), Mathf.Abs(maxVals.y), Mathf.Abs(maxVals.z));
 
