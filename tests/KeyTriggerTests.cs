@@ -9,7 +9,7 @@ using Xunit;
 // zones and events it sets off.
 public class KeyTriggerTests : DialogueTest
 {
-    // A door around Maddi: hold up in it for half a second, after half a second of her standing there.
+    // A door around Maddi: hold up in it for half a second, after its start delay of half a second.
     KeyTrigger Door(params (string field, object value)[] fields)
     {
         GameObject door = Make("Door", 0f, 1f);

@@ -1221,6 +1221,11 @@ public class KeyTrigger : MonoBehaviour
                 coolDown = Mathf.Max(0f, coolDown - EZObjectPool.getMaddiDelta());
             }
         }
+        else
+        {
+            //the start delay and cooldown run down while Maddi is away too
+            coolDown = Mathf.Max(0f, coolDown - EZObjectPool.getMaddiDelta());
+        }
     }
 
     private void OnTriggerExit2D(Collider2D collision)
