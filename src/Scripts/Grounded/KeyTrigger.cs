@@ -577,7 +577,7 @@ public class ActionGeneric
         {
             if (addHP)
             {
-                maddiScript.addHP(UnityEngine.Random.Range(minAddHP, maxAddHP));
+                maddiScript.addHP(UnityEngine.Random.Range(minAddHP, maxAddHP + 1)); //+1, since the int range leaves out its max
             }
 
             if (addMP)
