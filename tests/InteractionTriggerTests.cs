@@ -11,7 +11,7 @@ public class InteractionTriggerTests : DialogueTest
 {
     public InteractionTriggerTests()
     {
-        Host.Step(); // the triggers find Maddi through the GameMaster from their second frame
+        Host.Step(); // Maddi's first frame: her Start hands her to the GameMaster the triggers find her through
         Sounds();
     }
 
@@ -114,6 +114,7 @@ public class InteractionTriggerTests : DialogueTest
     {
         var repeat = new (string, object)[] { ("m_RepeatsEffect", true), ("m_InfiniteRepeat", true), ("m_RepeatEveryNSeconds", 0.5f) };
         Zone("Door", -4f);
+        Zone("First", -4f, ("m_PickFirstObject", true));
         Zone("Plain", -4f, repeat);
         Zone("Once", -4f, repeat.Append(("m_OneTime", true)).ToArray());
         Zone("OnceStop", -4f, repeat.Concat(new (string, object)[] { ("m_OneTime", true), ("m_PickFirstObject", true), ("m_StopOnTriggeredLeave", true) }).ToArray());
@@ -124,7 +125,9 @@ public class InteractionTriggerTests : DialogueTest
         WalkOut();
         Assert.Equal(new[] { "Once" }, Heard(60).Keys);
         WalkIn();
-        Assert.Single(Sounds(), "Door");
+        string[] again = Sounds();
+        Assert.Single(again, "Door");
+        Assert.Single(again, "First");
     }
 
     [Fact]
@@ -161,7 +164,8 @@ public class InteractionTriggerTests : DialogueTest
         Zone("NotAllTrue", 0f, Conds(Cond(new[] { "A" }, allTrue: true), Cond(new[] { "A", "B" }, allTrue: true)));
         Zone("NoneExist", 0f, Conds(Cond(new[] { "C" }, noneExist: true)));
         Zone("SomeExist", 0f, Conds(Cond(new[] { "C", "B" }, noneExist: true)));
-        Zone("OrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true)));
+        Zone("OrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true), Cond(new[] { "A" }, allTrue: true, or: true)));
+        Zone("NoOrBlock", 0f, Conds(Cond(new[] { "B" }, allTrue: true, or: true), Cond(new[] { "A", "B" }, allTrue: true, or: true)));
         Zone("NoSetter", 0f, Conds(new ConditionalQuestBool { m_OnAllBoolsTrue = true }));
         Zone("HP", 0f, Gens(0, 1));
         Zone("NotHP", 0f, Gens(0, 50));
@@ -214,13 +218,15 @@ public class InteractionTriggerTests : DialogueTest
         int[] calls = { 0 };
         Animator lever = Lever("Lever", 30f).GetComponent<Animator>();
         Timer("Tick", 1f, 2f, ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
-            ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f) }), ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
+            ("m_InteractionTriggers", new List<InteractionTrigger> { Zone("Bell", 30f), Zone("Gong", 30f, ("m_OnTagsOverlap", Tags()), ("m_SkipTags", true)) }),
+            ("m_AnimationTriggers", new List<TriggerAnimation> { lever.GetComponent<TriggerAnimation>() }));
         Dictionary<string, List<int>> heard = Heard(301);
         List<int> ticks = heard["Tick"];
         Assert.InRange(ticks.Count, 2, 5);
         Assert.All(ticks.Zip(ticks.Prepend(0), (later, earlier) => later - earlier), wait => Assert.InRange(wait, 60, 122));
         Assert.Equal(ticks.Count, calls[0]);
         Assert.Equal(ticks.Count(t => t < 300), heard["Bell"].Count); // the zone, made first, is forced to fire on its next frame
+        Assert.Equal(heard["Bell"], heard["Gong"]); // a zone that skips tags fires only when forced, with its effects
         Assert.True(lever.enabled);
     }
 
@@ -251,11 +257,14 @@ public class InteractionTriggerTests : DialogueTest
     {
         string[] Fired() { return Heard(40).Keys.Where(k => !k.StartsWith("Maddi")).OrderBy(k => k).ToArray(); } // timers' sounds only
         var locked = new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "A" }), m_OnAllBoolsTrue = true };
+        var orLocked = new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "C" }), m_OnAllBoolsTrue = true, m_OrBlock = true },
+            new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "A" }), m_OnAllBoolsTrue = true, m_OrBlock = true } };
         Timer("Always", 0.5f, 0.5f);
         Timer("Once", 0.5f, 0.5f, ("m_TriggerOnce", true));
         Timer("NoCutscene", 0.5f, 0.5f, ("m_PlayDuringCutscene", false));
         Timer("NoEnemyPause", 0.5f, 0.5f, ("m_PlayDuringEnemyPause", false));
         Timer("Locked", 0.5f, 0.5f, ("m_ConditionalBools", new List<ConditionalQuestBool> { locked }));
+        Timer("OrLocked", 0.5f, 0.5f, ("m_ConditionalBools", orLocked)); // either C or A
         EZObjectPool.setCutscene(true);
         EZObjectPool.setEnemyPaused(true);
         Assert.Equal(new[] { "Always", "Once" }, Fired());
@@ -266,6 +275,6 @@ public class InteractionTriggerTests : DialogueTest
         EZObjectPool.setPaused(false);
         Assert.Equal(new[] { "Always", "NoCutscene", "NoEnemyPause" }, Fired());
         master.setQuestBool("A", true);
-        Assert.Contains("Locked", Fired());
+        Assert.Equal(new[] { "Always", "Locked", "NoCutscene", "NoEnemyPause", "OrLocked" }, Fired());
     }
 }

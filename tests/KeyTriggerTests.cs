@@ -9,7 +9,7 @@ using Xunit;
 // zones and events it sets off.
 public class KeyTriggerTests : DialogueTest
 {
-    // A door around Maddi: hold up in it for half a second, after half a second of her standing there.
+    // A door around Maddi: hold up in it for half a second, after its start delay of half a second.
     KeyTrigger Door(params (string field, object value)[] fields)
     {
         GameObject door = Make("Door", 0f, 1f);
@@ -140,13 +140,13 @@ public class KeyTriggerTests : DialogueTest
         GameObject bone = Make("Bone");
         new ActionGeneric { addHP = true, minAddHP = 1, maxAddHP = 1, addMP = true, minAddMP = -1f, maxAddMP = -1f,
             setWeapon = true, randomWeapon = { 3 }, setArmor = true, randomArmor = { 2 }, giveKey = true, giveDoll = true,
-            setQuestBools = true, questBoolNames = { "GateOpen", "MetGuk" }, questBoolValues = { false }, dogeHoldObj = bone }.performAction();
+            setQuestBools = true, questBoolNames = { "GateOpen", "MetGuk", "SawGuk" }, questBoolValues = { false }, dogeHoldObj = bone }.performAction();
         Assert.Equal(2, maddi.getHP());
         Assert.Equal(mp - 1f, maddi.getMP());
         Assert.Equal(3, maddi.getWeapon());
         Assert.Equal(2, maddi.getArmor());
         Assert.True(master.getQuestBool("HasDoll1"));
-        Assert.True(master.questBoolExists("GateOpen") && !master.getQuestBool("GateOpen") && master.getQuestBool("MetGuk"));
+        Assert.True(master.questBoolExists("GateOpen") && !master.getQuestBool("GateOpen") && master.getQuestBool("MetGuk") && master.getQuestBool("SawGuk"));
         Assert.Equal(bone.GetInstanceID(), maddi.getDogeHoldID());
         Assert.False(maddi.hasKey());
         Anim.Play("armorOn");
@@ -295,13 +295,15 @@ public class KeyTriggerTests : DialogueTest
         var failed = new ConditionalGeneric { allowedWeapons = { weapon + 1 } };
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_GenericTriggers", Counted(and)));
         Door(("m_ConditionalGenerics", new List<ConditionalGeneric> { failed, held }), ("m_CondGenIsOR", true), ("m_GenericTriggers", Counted(or)));
-        int[] quest = { 0 };
+        int[] quest = { 0 }, orQuest = { 0 };
         Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "LeverPulled" }, true), m_OnAllBoolsTrue = true } }),
             ("m_GenericTriggers", Counted(quest)));
+        Door(("m_ConditionalBools", new List<ConditionalQuestBool> { new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "GateOpen" }), m_OnAllBoolsTrue = true, m_OrBlock = true },
+            new ConditionalQuestBool { m_CheckAgainstBools = Bools(new[] { "LeverPulled" }), m_OnAllBoolsTrue = true, m_OrBlock = true } }), ("m_GenericTriggers", Counted(orQuest)));
         HoldUp(90);
-        Assert.Equal((0, 1, 0), (and[0], or[0], quest[0]));
+        Assert.Equal((0, 1, 0, 0), (and[0], or[0], quest[0], orQuest[0]));
         master.setQuestBool("LeverPulled", true);
         HoldUp(2);
-        Assert.Equal(1, quest[0]);
+        Assert.Equal((1, 1), (quest[0], orQuest[0]));
     }
 }

@@ -577,7 +577,7 @@ public class ActionGeneric
         {
             if (addHP)
             {
-                maddiScript.addHP(UnityEngine.Random.Range(minAddHP, maxAddHP));
+                maddiScript.addHP(UnityEngine.Random.Range(minAddHP, maxAddHP + 1)); //+1, since the int range leaves out its max
             }
 
             if (addMP)
@@ -611,7 +611,7 @@ public class ActionGeneric
             {
                 if (questBoolValues.Count < questBoolNames.Count)
                 {
-                    for (int i = 0; i < questBoolNames.Count - questBoolValues.Count; i++)
+                    for (int i = questBoolValues.Count; i < questBoolNames.Count; i++)
                     {
                         questBoolValues.Add(true);
                     }
@@ -889,7 +889,7 @@ public class KeyTrigger : MonoBehaviour
                 masterScript = gameMaster.GetComponent<GameMaster>();
             }
         }
-        else
+        if (masterScript != null)
         {
             if (maddiScript == null)
                 maddiScript = masterScript.getPlayerScript();
@@ -1027,6 +1027,7 @@ public class KeyTrigger : MonoBehaviour
                         {
                             //flag to track if we checked the list
                             bool checkedList = false;
+                            bool anyOrBlock = false, orBlockHeld = false;
 
                             //succeed on a successful group check
                             foreach (ConditionalQuestBool condBool in m_ConditionalBools)
@@ -1035,6 +1036,13 @@ public class KeyTrigger : MonoBehaviour
                                 {
                                     //flag that we checked the list
                                     checkedList = true;
+
+                                    //OR blocks pass together when any one of them holds
+                                    if (condBool.m_OrBlock)
+                                    {
+                                        anyOrBlock = true;
+                                        orBlockHeld |= condBool.checkResult();
+                                    }
 
                                     //check to see if we are doing an OR
                                     if (condBool.m_OnAnyBoolsTrue && !condBool.m_CheckAgainstBools.getWasAnyTrue() && !condBool.m_OrBlock)
@@ -1080,8 +1088,8 @@ public class KeyTrigger : MonoBehaviour
                                 }
                             }
 
-                            //reset to false if we didn't check anything
-                            if (!checkedList)
+                            //reset to false if we didn't check anything, or none of the OR blocks checked to true
+                            if (!checkedList || (anyOrBlock && !orBlockHeld))
                             {
                                 checkAct = false;
                             }
@@ -1212,6 +1220,11 @@ public class KeyTrigger : MonoBehaviour
             {
                 coolDown = Mathf.Max(0f, coolDown - EZObjectPool.getMaddiDelta());
             }
+        }
+        else
+        {
+            //the start delay and cooldown run down while Maddi is away too
+            coolDown = Mathf.Max(0f, coolDown - EZObjectPool.getMaddiDelta());
         }
     }
 
