@@ -49,6 +49,7 @@ public class InteractionTriggerTests : DialogueTest
     [Fact]
     public void ATaggedOverlapFiresItsEffects()
     {
+        AppMaster.SetIfArcadeMusic(false);
         Pool("Spark");
         var other = Make("Bridge").AddComponent<Animator>();
         var multi = Make("Lamp").AddComponent<Animator>();

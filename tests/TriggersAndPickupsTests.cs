@@ -323,12 +323,12 @@ public class TriggersAndPickupsTests : SceneTest
     }
 
     [Fact]
-    public void TriggerMultiSpawnRandomlySpawnsFromMinimumToBelowMaximum()
+    public void TriggerMultiSpawnRandomlySpawnsFromMinimumToMaximum()
     {
         Pool("Coin", "Coins", 10, body: true);
         Pool("Gem", "Gems", 10, body: true);
         var chest = Add<TriggerMultiSpawn>(Make("Chest"), ("m_SpawnFromSharedPools", new List<string> { "Coins", "Gems" }),
-            ("m_MinimumSpawn", 3), ("m_MaximumSpawn", 4));
+            ("m_MinimumSpawn", 3), ("m_MaximumSpawn", 3));
         Host.Step();
         chest.Trigger();
         Host.Step();

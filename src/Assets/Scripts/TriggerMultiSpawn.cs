@@ -116,7 +116,7 @@ public class TriggerMultiSpawn : MonoBehaviour {
 
 					if (m_SpawnRandomly && m_Pools.Count > 0) 
 					{
-						int amount = Random.Range (m_MinimumSpawn, m_MaximumSpawn);
+						int amount = Random.Range (m_MinimumSpawn, m_MaximumSpawn + 1); //+1, since the int range leaves out its max
 						if (amount > 0) 
 						{
 							for (int a = 0; a < amount; a++) 

@@ -223,7 +223,7 @@ public class MovingDamageEnemy : MonoBehaviour {
             {
 
                 m_HP -= m_Status.getChompDmg();
-                if (m_HP < 0)
+                if (m_HP <= 0)
                 {
                     m_HP = 0;
                 }
