@@ -89,6 +89,27 @@ public class FiltersTests : SceneTest
         Assert.Equal(-0.5f, sprite.sharedMaterial.GetFloat("_Offset_R"), 4);
     }
 
+    // A filter that makes its material in Setup and keeps AFilter's own Start.
+    class TintFilter : AFilter
+    {
+        protected override void Setup() { base.Setup(); SetupSpriteCustomMaterial(Shader.Find("Tint")); }
+        protected override void UpdateShader() { }
+        public override void CopyEffect(AFilter from) { }
+    }
+
+    [Fact]
+    public void AFiltersOwnStartPutsTheMaterialOnTheSpriteOnce()
+    {
+        var sprite = Make("Ghost").AddComponent<SpriteRenderer>();
+        Add<TintFilter>(sprite.gameObject);
+        Host.Step();
+        Assert.Equal("Tint", sprite.sharedMaterial.shader.name);
+        sprite.gameObject.SetActive(false);
+        Assert.NotEqual("Tint", sprite.sharedMaterial.shader.name);
+        sprite.gameObject.SetActive(true);
+        Assert.Equal("Tint", sprite.sharedMaterial.shader.name);
+    }
+
     [Fact]
     public void ColorMatrixMatricesTransformAColourAsTheirNamesSay()
     {

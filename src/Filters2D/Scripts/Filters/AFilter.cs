@@ -54,6 +54,7 @@ namespace DorviRo.Filters2D
             if (!_started)
             {
                 Setup();
+                _started = true;
 
                 if (!_isCameraFilter)
                 {
@@ -63,8 +64,6 @@ namespace DorviRo.Filters2D
                 {
                     SetupCameraMaterial();
                 }
-
-                _started = true;
             }
         }
 
