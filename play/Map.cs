@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public static class Map
 {
     public const string Name = "map";
-    public const string BridgeQuest = "STAGE1CLEAR"; // the quest bool that unlocks the bridge
+    public const string BridgeQuest = "Stg1-1Cmplt"; // the quest bool that unlocks the bridge
 
     // A map node under the holder (inactive until the map is laid out).
     static MapNode Node(GameObject holder, string name, int number, float x, float y)

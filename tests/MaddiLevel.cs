@@ -25,6 +25,16 @@ public abstract class HeardTest : SceneTest, IDisposable
     }
 
     public void Dispose() { Console.SetOut(console); }
+
+    // Loads stage1b and walks Maddi to its end, where holding up completes stage 1 and saves it.
+    protected static void ClearStage1()
+    {
+        Host.Scene(Level.Second, Level.BuildSecond);
+        Host.Load(Level.Second);
+        Program.Step(60);
+        Program.Hold("Horizontal", 1f, 90);
+        Program.Hold("Vertical", 1f, 70);
+    }
 }
 
 // Loads the start's level (play/Level.cs) for a test and holds on to Maddi, as the start joins her.

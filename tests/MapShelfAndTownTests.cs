@@ -77,6 +77,17 @@ public class MapTests : MaddiTest
     }
 
     [Fact]
+    public void TheEndOfStage1UnlocksTheBridge()
+    {
+        ClearStage1();
+        Host.Load(Map.Name);
+        Host.Step();
+        Go("Horizontal", 1f, 100);
+        Go("Vertical", 1f, 70);
+        Assert.Equal(new Vector3(4f, 4f, 0f), Cursor);
+    }
+
+    [Fact]
     public void ComingBackFromAnUnlistedSceneOpensOnTheGameMastersLastNode()
     {
         master.setLastMapNode(4);

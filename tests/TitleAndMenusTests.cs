@@ -164,11 +164,7 @@ public class TitleScreenTests : TitleTest
     [Fact]
     public void TheEndOfStage1bSavesStage1CompleteAndStoryThenGoesToTheMap()
     {
-        Host.Scene(Level.Second, Level.BuildSecond);
-        Host.Load(Level.Second);
-        Program.Step(60);
-        Program.Hold("Horizontal", 1f, 90);
-        Program.Hold("Vertical", 1f, 70);
+        ClearStage1();
         Assert.Contains("Stg1-1Cmplt,True", File.ReadAllLines(Save));
         Open();
         Program.Press("Jump", 2);
