@@ -224,6 +224,22 @@ public class SoundtrackAndInfoScreenTests : TitleTest
         Assert.Equal("next", Scene);
     }
 
+    [Theory]
+    [InlineData(0f, "Arcade")]
+    [InlineData(1f, "Orchestral")]
+    public void TheChosenSoundtrackPlaysAtOnce(float right, string soundtrack)
+    {
+        AppMaster.SetIfArcadeMusic(right != 0f);   // the other one, from before
+        MasterWith();
+        Select();
+        Host.Step();
+        Tap("Horizontal", right);
+        Program.Press("Jump", 2);
+        Sounds();
+        AppMaster.OnNamedAudioEvent("next", "MUSIC");
+        Assert.Equal(new[] { "next-" + soundtrack }, Sounds());
+    }
+
     [Fact]
     public void AChosenSoundtrackIsNotAskedAgain()
     {

@@ -138,6 +138,7 @@ public class SelectSoundtrack : MonoBehaviour
                     arcadeMusic = false;
                 }
                 masterScript.setQuestBool(m_MusicBool, arcadeMusic);
+                AppMaster.SetIfArcadeMusic(arcadeMusic);
 
                 masterScript.saveRam();
 
