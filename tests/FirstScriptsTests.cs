@@ -192,6 +192,19 @@ public class FirstScriptsTests : SceneTest
     }
 
     [Fact]
+    public void FGBlurDestroysItsMaterialWhenDisabledAndMakesANewOneWhenEnabled()
+    {
+        var main = Make("MainCamera");
+        var blur = Add<FGBlur>(main, ("shader", Shader.Find("Hidden/FGBlur")));
+        var first = (Material)Get(blur, "mat");
+        blur.enabled = false;
+        Host.Step();
+        Assert.True(first == null);
+        blur.enabled = true;
+        Assert.True((Material)Get(blur, "mat") != null);
+    }
+
+    [Fact]
     public void FPSDisplayShowsItsLabel()
     {
         Add<FPSDisplay>(Make("FPS"));

@@ -10,7 +10,7 @@ public class FGBlur : MonoBehaviour {
         mat = new Material(shader);
     }
  
-    void Disable () {
+    void OnDisable () {
         Destroy(mat);
     }
  
