@@ -59,6 +59,7 @@ public class HiResScreenShots : MonoBehaviour {
 				RenderTexture.active = null; // added to avoid errors
 				Destroy(rt);
 				byte[] bytes = screenShot.EncodeToPNG();
+				Destroy(screenShot);
 				string filename = ScreenShotName(resWidth, resHeight);
 				File.WriteAllBytes(filename, bytes);
 				Debug.Log(string.Format("[HiResScreenShot] Took screenshot to: {0}", filename));
