@@ -142,6 +142,25 @@ public class MotionAndLifetimeTests : SceneTest
     }
 
     [Fact]
+    public void Parallax2DRepositionedOnANewTrackedObjectScrollsFromWhereBothAre()
+    {
+        Clock();
+        var cam = Make("Camera");
+        var hills = Make("Hills", 10f, 2f);
+        var parallax = Add<Parallax2D>(hills, ("m_Scroll_With", cam), ("m_Scroll_X_Ratio", 0.25f), ("m_Scroll_Y_Ratio", 1f));
+        Host.Step();
+        cam.transform.position = new Vector3(8f, 0f, 0f);
+        Host.Step();
+        var boss = Make("BossCamera", 40f, 0f);
+        parallax.NewTrackObj(boss, true);
+        Host.Step();
+        Assert.Equal(16f, hills.transform.position.x, 4);
+        boss.transform.position = new Vector3(44f, 0f, 0f);
+        Host.Step();
+        Assert.Equal(19f, hills.transform.position.x, 4);
+    }
+
+    [Fact]
     public void DestroyAfterTimeDeactivatesAfterItsTimeAndExplodes()
     {
         Clock();

@@ -133,6 +133,8 @@ public class Parallax2D : MonoBehaviour {
 			//Reposition with curr pos
 			internalX = gameObject.transform.position.x;
 			internalY = gameObject.transform.position.y;
+			startTrackX = track.transform.position.x;
+			startTrackY = track.transform.position.y;
 		}
 	}
 
