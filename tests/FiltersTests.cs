@@ -123,6 +123,9 @@ public class FiltersTests : SceneTest
         AssertColor(c, Apply(ColorMatrix4x5.createInvertMatrix(false, m), c));
         AssertColor(new Color(-0.1f, 0.3f, 0.7f, 1f), Apply(ColorMatrix4x5.createContrastMatrix(1f, m), c));
         AssertColor(new Color(luma, luma, luma, 1f), Apply(ColorMatrix4x5.createSaturationMatrix(-1f, m), c));
+        AssertColor(new Color(luma, luma, luma, 1f), Apply(ColorMatrix4x5.createGreyscaleMatrix(true, m), c));
+        AssertColor(new Color(luma, luma, luma, 0.5f), Apply(ColorMatrix4x5.createGreyscaleMatrix(true, m), new Color(c.r, c.g, c.b, 0.5f)));
+        AssertColor(c, Apply(ColorMatrix4x5.createGreyscaleMatrix(false, m), c));
         AssertColor(new Color(luma, 0f, 0f, 1f), Apply(ColorMatrix4x5.createTintMatrix(Color.red, m), c));
         AssertColor(Color.red, Apply(ColorMatrix4x5.createSolidColorMatrix(Color.red, m), c));
         AssertColor(c, Apply(ColorMatrix4x5.createHueMatrix(0f, m), c));

@@ -471,18 +471,18 @@ namespace DorviRo.Filters2D
 
             if (active)
             {
-                matrix.matArray[0] = 0.3f;
-                matrix.matArray[1] = 0.3f;
-                matrix.matArray[2] = 0.3f;
-                matrix.matArray[3] = 0.3f;
-                matrix.matArray[5] = 0.5f;
-                matrix.matArray[6] = 0.5f;
-                matrix.matArray[7] = 0.5f;
-                matrix.matArray[8] = 0.5f;
-                matrix.matArray[10] = 0.5f;
-                matrix.matArray[11] = 0.5f;
-                matrix.matArray[12] = 0.5f;
-                matrix.matArray[13] = 0.5f;
+                matrix.matArray[0] = ColorMatrix4x5.LUMA_R;
+                matrix.matArray[1] = ColorMatrix4x5.LUMA_G;
+                matrix.matArray[2] = ColorMatrix4x5.LUMA_B;
+                matrix.matArray[3] = 0;
+                matrix.matArray[5] = ColorMatrix4x5.LUMA_R;
+                matrix.matArray[6] = ColorMatrix4x5.LUMA_G;
+                matrix.matArray[7] = ColorMatrix4x5.LUMA_B;
+                matrix.matArray[8] = 0;
+                matrix.matArray[10] = ColorMatrix4x5.LUMA_R;
+                matrix.matArray[11] = ColorMatrix4x5.LUMA_G;
+                matrix.matArray[12] = ColorMatrix4x5.LUMA_B;
+                matrix.matArray[13] = 0;
                 matrix.matArray[15] = 0;
                 matrix.matArray[16] = 0;
                 matrix.matArray[17] = 0;
