@@ -82,7 +82,7 @@ public class PauseMenu : MonoBehaviour
 
 		if (coolDown > 0.0f)
 		{
-			if (clearNoInputDir == true && (dir.x + dir.y) == 0.0f)
+			if (clearNoInputDir == true && dir.x == 0.0f && dir.y == 0.0f)
 			{
 				coolDown = 0.0f;
 				clearNoInputDir = false;

@@ -75,7 +75,7 @@ public class SelectSoundtrack : MonoBehaviour
 
         if (coolDown > 0)
         {
-            if (clearNoInputDir && m_input.x + m_input.y == 0f)
+            if (clearNoInputDir && m_input.x == 0f && m_input.y == 0f)
             {
                 coolDown = 0;
                 clearNoInputDir = false;
