@@ -176,7 +176,13 @@ namespace DorviRo.Filters2D
 
         public override void CopyEffect(AFilter from)
         {
-            this.adjustments = (from as ColorMatrixFilter).adjustments;
+            this.adjustments = new List<ColorMatrixFilterAdjustment>();
+            ColorMatrixPreset.CloneAdjustmentsList((from as ColorMatrixFilter).adjustments, this.adjustments);
+
+            if (_started)
+            {
+                ForceUpdate();
+            }
         }
     }
 }
