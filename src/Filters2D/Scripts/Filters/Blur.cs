@@ -63,7 +63,7 @@ namespace DorviRo.Filters2D
             {
                 lodValue = 0;
             }
-            else if (lodValue > 0 && _renderer is SpriteRenderer && (_renderer as SpriteRenderer).sprite.texture.mipmapCount == 1)
+            else if (lodValue > 0 && _renderer is SpriteRenderer && (_renderer as SpriteRenderer).sprite != null && (_renderer as SpriteRenderer).sprite.texture.mipmapCount == 1)
             {
                 Debug.LogWarning("Make sure you have enabled mip mapping on your sprite to use the LOD value.");
             }
@@ -94,6 +94,11 @@ namespace DorviRo.Filters2D
                 return;
             }
 
+            if (!(_renderer is SpriteRenderer) || (_renderer as SpriteRenderer).sprite == null)
+            {
+                return;
+            }
+
             Sprite sprite = (_renderer as SpriteRenderer).sprite;
 
             rect = new Vector4(sprite.rect.x / sprite.texture.width, sprite.rect.y / sprite.texture.height,
@@ -109,7 +114,8 @@ namespace DorviRo.Filters2D
 
         public override void CopyEffect(AFilter from)
         {
-            this.intensity = (from as Blur).intensity;
+            this.Intensity = (from as Blur).intensity;
+            this.LODValue = (from as Blur).lodValue;
         }
     }
 }
