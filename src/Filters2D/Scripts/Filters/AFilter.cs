@@ -180,7 +180,7 @@ namespace DorviRo.Filters2D
             cameraMaterial = new Material(shader);
             cameraMaterial.hideFlags = HideFlags.DontSave;
             cameraMaterial.SetInt("_Cull", 0);
-            cameraMaterial.SetInt("_ZWrite", -6000);
+            cameraMaterial.SetInt("_ZWrite", 0);
             cameraMaterial.SetInt("_ZTest", 8);
         }
 
