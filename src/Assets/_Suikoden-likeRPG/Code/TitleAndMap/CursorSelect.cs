@@ -135,6 +135,10 @@ public class CursorSelect : MonoBehaviour
         {
             m_Character.velocity = new Vector2(m_input.x * m_CursorSpeed, m_input.y * m_CursorSpeed);
         }
+        else
+        {
+            m_Character.velocity = Vector2.zero;
+        }
         SimulateMaddiInput();
 
         if (menuOpen){
