@@ -53,7 +53,7 @@ public class SnowStormFXOLD : MonoBehaviour {
 				mycRY -= i * lyrMod;
 
 				if (m_Fast_Fall) {
-					mycX += m_Fast_Shrink_X;
+					mycX = transform.position.x - m_Left_X + m_Fast_Shrink_X;
 				}
 
 				int numOf = UnityEngine.Random.Range (6, 16);
