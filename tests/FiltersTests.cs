@@ -89,6 +89,27 @@ public class FiltersTests : SceneTest
         Assert.Equal(-0.5f, sprite.sharedMaterial.GetFloat("_Offset_R"), 4);
     }
 
+    // A filter that makes its material in Setup and keeps AFilter's own Start.
+    class TintFilter : AFilter
+    {
+        protected override void Setup() { base.Setup(); SetupSpriteCustomMaterial(Shader.Find("Tint")); }
+        protected override void UpdateShader() { }
+        public override void CopyEffect(AFilter from) { }
+    }
+
+    [Fact]
+    public void AFiltersOwnStartPutsTheMaterialOnTheSpriteOnce()
+    {
+        var sprite = Make("Ghost").AddComponent<SpriteRenderer>();
+        Add<TintFilter>(sprite.gameObject);
+        Host.Step();
+        Assert.Equal("Tint", sprite.sharedMaterial.shader.name);
+        sprite.gameObject.SetActive(false);
+        Assert.NotEqual("Tint", sprite.sharedMaterial.shader.name);
+        sprite.gameObject.SetActive(true);
+        Assert.Equal("Tint", sprite.sharedMaterial.shader.name);
+    }
+
     [Fact]
     public void ColorMatrixMatricesTransformAColourAsTheirNamesSay()
     {
@@ -102,6 +123,9 @@ public class FiltersTests : SceneTest
         AssertColor(c, Apply(ColorMatrix4x5.createInvertMatrix(false, m), c));
         AssertColor(new Color(-0.1f, 0.3f, 0.7f, 1f), Apply(ColorMatrix4x5.createContrastMatrix(1f, m), c));
         AssertColor(new Color(luma, luma, luma, 1f), Apply(ColorMatrix4x5.createSaturationMatrix(-1f, m), c));
+        AssertColor(new Color(luma, luma, luma, 1f), Apply(ColorMatrix4x5.createGreyscaleMatrix(true, m), c));
+        AssertColor(new Color(luma, luma, luma, 0.5f), Apply(ColorMatrix4x5.createGreyscaleMatrix(true, m), new Color(c.r, c.g, c.b, 0.5f)));
+        AssertColor(c, Apply(ColorMatrix4x5.createGreyscaleMatrix(false, m), c));
         AssertColor(new Color(luma, 0f, 0f, 1f), Apply(ColorMatrix4x5.createTintMatrix(Color.red, m), c));
         AssertColor(Color.red, Apply(ColorMatrix4x5.createSolidColorMatrix(Color.red, m), c));
         AssertColor(c, Apply(ColorMatrix4x5.createHueMatrix(0f, m), c));

@@ -164,11 +164,7 @@ public class TitleScreenTests : TitleTest
     [Fact]
     public void TheEndOfStage1bSavesStage1CompleteAndStoryThenGoesToTheMap()
     {
-        Host.Scene(Level.Second, Level.BuildSecond);
-        Host.Load(Level.Second);
-        Program.Step(60);
-        Program.Hold("Horizontal", 1f, 90);
-        Program.Hold("Vertical", 1f, 70);
+        ClearStage1();
         Assert.Contains("Stg1-1Cmplt,True", File.ReadAllLines(Save));
         Open();
         Program.Press("Jump", 2);
@@ -226,6 +222,22 @@ public class SoundtrackAndInfoScreenTests : TitleTest
         Assert.False(master.getQuestBool("UseArcadeMusic"));
         Assert.Contains("UseArcadeMusic,False", File.ReadAllLines(Save));
         Assert.Equal("next", Scene);
+    }
+
+    [Theory]
+    [InlineData(0f, "Arcade")]
+    [InlineData(1f, "Orchestral")]
+    public void TheChosenSoundtrackPlaysAtOnce(float right, string soundtrack)
+    {
+        AppMaster.SetIfArcadeMusic(right != 0f);   // the other one, from before
+        MasterWith();
+        Select();
+        Host.Step();
+        Tap("Horizontal", right);
+        Program.Press("Jump", 2);
+        Sounds();
+        AppMaster.OnNamedAudioEvent("next", "MUSIC");
+        Assert.Equal(new[] { "next-" + soundtrack }, Sounds());
     }
 
     [Fact]
