@@ -715,7 +715,7 @@ namespace UnityStandardAssets._2D
                     if (jump)
                     {
                         bool proceed = false;
-                        bool new_1 = true;
+                        bool notClimbing = true;
 
                         if (!down || !m_CanJumpThrough || m_BlockDownJump)
                         {
@@ -723,11 +723,11 @@ namespace UnityStandardAssets._2D
                         }
                         if (m_A.IsName("endClimb") || m_A.IsName("climb") || m_A.IsName("startclimb"))
                         {
-                            new_1 = false;
+                            notClimbing = false;
                         }
 
                         // Jump normally if on ground
-                        if (m_Grounded && m_Anim.GetBool("Ground") && proceed && new_1)
+                        if (m_Grounded && m_Anim.GetBool("Ground") && proceed && notClimbing)
                         {
                             m_Grounded = false;
                             m_JustJumped = true;
@@ -735,7 +735,7 @@ namespace UnityStandardAssets._2D
                             // Add a vertical force to the player
                             m_Rigidbody2D.AddForce(new Vector2(0f, m_JumpForce));
                         }
-                        if (m_Grounded && m_Anim.GetBool("Ground") && down && m_CanJumpThrough && !touchLadderTop && !touchLadderBottom && new_1)
+                        if (m_Grounded && m_Anim.GetBool("Ground") && down && m_CanJumpThrough && !touchLadderTop && !touchLadderBottom && notClimbing)
                         {
                             m_Grounded = false;
                             m_JustJumped = true;
@@ -749,7 +749,7 @@ namespace UnityStandardAssets._2D
                             m_Box.enabled = false;
                         }
 
-                        if (!m_inDoubleJump && m_DoubleJump && !m_JustJumped && new_1)
+                        if (!m_inDoubleJump && m_DoubleJump && !m_JustJumped && notClimbing)
                         {
                             m_inDoubleJump = true;
                             m_Rigidbody2D.velocity = new Vector2(m_Rigidbody2D.velocity.x, 0);
