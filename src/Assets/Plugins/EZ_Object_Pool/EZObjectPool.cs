@@ -65,7 +65,7 @@ namespace EZObjectPools
 
         private GameObject AddObject()
         {
-            GameObject obj = (GameObject)Instantiate(template);
+            GameObject obj = Instantiate(template);
             obj.name = template.name;
             obj.SetActive(false);
             objects.Add(obj);
