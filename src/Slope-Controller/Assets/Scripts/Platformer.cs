@@ -1292,7 +1292,7 @@ public class Platformer : RaycastController {
                 rayOriginb += Vector2.left * Mathf.Abs(vel.x);
             }
 
-            RaycastHit2D hitb = Physics2D.Raycast(rayOriginb, Vector2.down, bridgeCheckLengthY, (int)bridgeMask);
+            RaycastHit2D hitb = Physics2D.Raycast(rayOriginb, Vector2.down, bridgeCheckLengthY, bridgeMask);
             Debug.DrawRay(rayOriginb, Vector2.down * bridgeCheckLengthY, Color.magenta);
 
             if (hitb && hitb.collider.tag == "Bridge")
@@ -1315,7 +1315,7 @@ public class Platformer : RaycastController {
         for (int iter = 0; iter < maxHorRays; iter++) {
 			Vector2 horRayOrigin = (directionX == -1) ? raycastOrigins.bottomLeft : raycastOrigins.bottomRight;
 			horRayOrigin += Vector2.up * (horizontalRaySpacing * iter);
-			RaycastHit2D hit = Physics2D.Raycast (horRayOrigin, Vector2.right * directionX, rayLength, (int)collisionMask);
+			RaycastHit2D hit = Physics2D.Raycast (horRayOrigin, Vector2.right * directionX, rayLength, collisionMask);
 			
 			Debug.DrawRay(horRayOrigin, Vector2.right * directionX * rayLength, Color.red);
 
@@ -1432,7 +1432,7 @@ public class Platformer : RaycastController {
 
 			rayOrigin += Vector2.right * (verticalRaySpacing * i + vel.x);
 
-			RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up * directionY, rayLength, (int)collisionMask);
+			RaycastHit2D hit = Physics2D.Raycast(rayOrigin, Vector2.up * directionY, rayLength, collisionMask);
 
 			Debug.DrawRay(rayOrigin, Vector2.up * directionY * rayLength, Color.red);
 
