@@ -270,8 +270,8 @@ public class stg1SkeleSpawn : GenericSpawner {
                     GameObject whoDat;
                     myPool.TryGetNextObject(spawnPoint.position, Quaternion.identity, out whoDat);
                     if (whoDat != null) {
-                        SkeleZomb1Input skelTest = whoDat.GetComponent<SkeleZomb1Input>();
-                        skelTest.setPlayer(m_Player);
+                        SkeleZomb1Input skeleInput = whoDat.GetComponent<SkeleZomb1Input>();
+                        skeleInput.setPlayer(m_Player);
                         if (m_Arena != null) {
                             m_Arena.haveSpawned();
                             m_Arena = null;
@@ -300,8 +300,8 @@ public class stg1SkeleSpawn : GenericSpawner {
                 GameObject whoDat;
                 myPool.TryGetNextObject(spawnPoint.position, Quaternion.identity, out whoDat);
                 if (whoDat != null) {
-                    SkeleZomb1Input skelTest = whoDat.GetComponent<SkeleZomb1Input>();
-                    skelTest.setPlayer(m_Player);
+                    SkeleZomb1Input skeleInput = whoDat.GetComponent<SkeleZomb1Input>();
+                    skeleInput.setPlayer(m_Player);
                 }
                 m_trySpawn = false;
                 m_HaveSpawnedBefore = true;
