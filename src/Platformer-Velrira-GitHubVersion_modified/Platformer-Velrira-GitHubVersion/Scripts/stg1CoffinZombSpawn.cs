@@ -251,8 +251,8 @@ public class stg1CoffinZombSpawn : GenericSpawner {
                     myPool.TryGetNextObject(spawnPoint.position, Quaternion.identity, out spawnGuy);
 
                     if (spawnGuy != null) {
-                        SkeleZomb1Input myCode = spawnGuy.GetComponent<SkeleZomb1Input>();
-                        myCode.setPlayer(m_Player);
+                        SkeleZomb1Input skeleInput = spawnGuy.GetComponent<SkeleZomb1Input>();
+                        skeleInput.setPlayer(m_Player);
                         if (m_Arena != null) {
                             m_Arena.haveSpawned();
                             m_Arena = null;
@@ -281,8 +281,8 @@ public class stg1CoffinZombSpawn : GenericSpawner {
             GameObject spawnGuy;
             myPool.TryGetNextObject(spawnPoint.position, Quaternion.identity, out spawnGuy);
             if (spawnGuy != null) {
-                SkeleZomb1Input myCode = spawnGuy.GetComponent<SkeleZomb1Input>();
-                myCode.setPlayer(m_Player);
+                SkeleZomb1Input skeleInput = spawnGuy.GetComponent<SkeleZomb1Input>();
+                skeleInput.setPlayer(m_Player);
             }
             m_HaveSpawnedBefore = true;
             m_Anim.SetBool("DoPeek", false);
