@@ -104,7 +104,7 @@ public class DieAnimEndOrDamage : MonoBehaviour
                     }
                     if (m_IsEnemy)
                     {
-                        AppMaster.OnEnemyDie(((GameObject)gameObject).name);
+                        AppMaster.OnEnemyDie(gameObject.name);
                     }
                     if (m_ExplodeWhenDie)
                     {
@@ -138,7 +138,7 @@ public class DieAnimEndOrDamage : MonoBehaviour
             }
             if (m_IsEnemy)
             {
-                AppMaster.OnEnemyDie(((GameObject)gameObject).name);
+                AppMaster.OnEnemyDie(gameObject.name);
             }
             if (m_ExplodeWhenDie)
             {
