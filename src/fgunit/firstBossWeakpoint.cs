@@ -16,8 +16,7 @@ public class firstBossWeakpoint : MonoBehaviour
     {
         if (bossScript == null)
         {
-            GameObject go = transform.root.gameObject;
-            bossScript = go.GetComponent<firstBoss>();
+            bossScript = transform.root.gameObject.GetComponent<firstBoss>();
         }
     }
 
