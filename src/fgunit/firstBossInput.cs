@@ -273,17 +273,17 @@ public class firstBossInput : MonoBehaviour
             {
                 bool reAction = false;
                 bool doubleSpawn = false;
-                bool stupidEdgeStuff = false;
+                bool atEdge = false;
 
                 // Don't hop/stomp past the boundaries
 
                 if (transform.position.x <= m_MinHopStompX && playerX <= m_MinHopStompX+m_EdgeStompGrace)
                 {
-                    stupidEdgeStuff = true;
+                    atEdge = true;
                 }
                 if (transform.position.x >= m_MaxHopStompX && playerX >= m_MaxHopStompX-m_EdgeStompGrace)
                 {
-                    stupidEdgeStuff = true;
+                    atEdge = true;
                 }
 
                 if (EZObjectPool.GetNumByPoolTag("skele") <= 1 && !m_ForceStomp)
@@ -309,7 +309,7 @@ public class firstBossInput : MonoBehaviour
                 else if ((playerX >= transform.position.x - m_StompMaxDist && playerX <= transform.position.x + m_StompMaxDist) || m_ForceStomp)
                 {
                     // no double spawn, and not at the edge
-                    if (!stupidEdgeStuff)
+                    if (!atEdge)
                     {
                         // stomping has priority
                         m_Stomp = true;
@@ -344,7 +344,7 @@ public class firstBossInput : MonoBehaviour
 
                 // don't react and not at edge, then conditions are met to try
                 //  to hop towards the player if far enough away
-                if (!reAction && !stupidEdgeStuff)
+                if (!reAction && !atEdge)
                 {
                     // hop as a fallback
                     if (playerX < transform.position.x - m_MinHopDist || playerX > transform.position.x + m_MinHopDist)
