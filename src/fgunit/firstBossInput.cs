@@ -105,9 +105,8 @@ public class firstBossInput : MonoBehaviour
             for (int i = 0; i < m_SpawnCoffins; i++)
             {
                 Transform trans = this.transform.Find("Coffin" + i);
-                GameObject cty = trans.gameObject;
 
-                coffinDropSpawn cs = cty.GetComponent<coffinDropSpawn>();
+                coffinDropSpawn cs = trans.gameObject.GetComponent<coffinDropSpawn>();
 
                 coffinScripts.Add(cs);
                 coffins.Add(trans);
@@ -211,9 +210,7 @@ public class firstBossInput : MonoBehaviour
             {
                 foreach (UnityEngine.Transform trans in coffins)
                 {
-                    float minX = m_MinCoffinX;
-                    float maxX = m_MaxCoffinX;
-                    trans.position = new Vector3(UnityEngine.Random.Range(minX, maxX), transform.position.y, transform.position.z);
+                    trans.position = new Vector3(UnityEngine.Random.Range(m_MinCoffinX, m_MaxCoffinX), transform.position.y, transform.position.z);
                 }
 
                 foreach (coffinDropSpawn cds in coffinScripts)
