@@ -439,9 +439,9 @@ public class stg1Worm : MonoBehaviour
     private void Flip()
     {
         m_FacingRight = !m_FacingRight;
-        Vector3 reFligmere = transform.localScale;
-        reFligmere.x *= -1;
-        transform.localScale = reFligmere;
+        Vector3 theScale = transform.localScale;
+        theScale.x *= -1;
+        transform.localScale = theScale;
     }
 
 
