@@ -401,10 +401,10 @@ public class MovingDamageEnemy : MonoBehaviour {
         else if (collision.tag == "Projectile" && !m_overlapBad)
         {
             // test to see if it's an enemy shot first
-            Projectile temp = collision.gameObject.GetComponent<Projectile>();
-            if( ( temp != null ) && (!temp.isEnemy()) ){
-                projDamage = temp.getDmg();
-                if ((m_OnlyMagicHurts && temp.isMagic()) || !m_OnlyMagicHurts)
+            Projectile projScript = collision.gameObject.GetComponent<Projectile>();
+            if( ( projScript != null ) && (!projScript.isEnemy()) ){
+                projDamage = projScript.getDmg();
+                if ((m_OnlyMagicHurts && projScript.isMagic()) || !m_OnlyMagicHurts)
                 {
                     m_overlapBad = true;
                     wasHitByMagic = true;
