@@ -195,13 +195,11 @@ public class MovingDamageEnemy : MonoBehaviour {
                 heldByDog = true;
                 if (m_HasMoveSine)
                 {
-                    MoveSine m_s = GetComponent<MoveSine>();
-                    m_s.enabled = false;
+                    GetComponent<MoveSine>().enabled = false;
                 }
                 if (m_HasAngleSine)
                 {
-                    AngleSine a_s = GetComponent<AngleSine>();
-                    a_s.enabled = false;
+                    GetComponent<AngleSine>().enabled = false;
                 }
             }
             else if (heldByDog)
@@ -209,13 +207,11 @@ public class MovingDamageEnemy : MonoBehaviour {
                 heldByDog = false;
                 if (m_HasMoveSine)
                 {
-                    MoveSine m_s = GetComponent<MoveSine>();
-                    m_s.enabled = true;
+                    GetComponent<MoveSine>().enabled = true;
                 }
                 if (m_HasAngleSine)
                 {
-                    AngleSine a_s = GetComponent<AngleSine>();
-                    a_s.enabled = true;
+                    GetComponent<AngleSine>().enabled = true;
                 }
             }
 
@@ -319,15 +315,13 @@ public class MovingDamageEnemy : MonoBehaviour {
 
             if (m_HasMoveSine)
             {
-                MoveSine m_s = GetComponent<MoveSine>();
-                m_s.enabled = false;
+                GetComponent<MoveSine>().enabled = false;
                 m_HasMoveSine = false;
             }
 
             if (m_HasAngleSine)
             {
-                AngleSine a_s = GetComponent<AngleSine>();
-                a_s.enabled = false;
+                GetComponent<AngleSine>().enabled = false;
                 m_HasAngleSine = false;
             }
             
