@@ -42,8 +42,7 @@ public class PlanterShooter1 : MonoBehaviour
     {
         m_Character = null;
         m_Character = GetComponent<StaticShooter>();
-        EZObjectPools.EZObjectPool temp = EZObjectPools.EZObjectPool.CreateObjectPool( (GameObject) Resources.Load("stg1PlantShot"), "stg1PlantShot", 24, false, true, true);
-        m_Character.SetWepPool(temp);
+        m_Character.SetWepPool(EZObjectPools.EZObjectPool.CreateObjectPool( (GameObject) Resources.Load("stg1PlantShot"), "stg1PlantShot", 24, false, true, true));
         
         if (m_Start_On_Screen)
         {
