@@ -51,15 +51,15 @@ namespace UnityStandardAssets._2D
         {
             timePassed += Time.deltaTime;
 
-            float enemyX = m_Player.transform.position.x;
-            float enemyY = m_Player.transform.position.y;
+            float playerX = m_Player.transform.position.x;
+            float playerY = m_Player.transform.position.y;
             bool beyondDistance = false;
 
             // If we are to disable when player goes past a set distance... 
             if (m_Disable_At_Distance)
             {
                 Vector2 enemy = new Vector2(transform.position.x, transform.position.y);
-                Vector2 player = new Vector2(enemyX, enemyY);
+                Vector2 player = new Vector2(playerX, playerY);
                 float distance = Vector2.Distance(enemy,player);
 
                 if (distance >= m_Sleep_Distance) {beyondDistance = true;}
@@ -83,7 +83,7 @@ namespace UnityStandardAssets._2D
                     // dir should stay fairly constant since there is a tiny bit of delta change between enemy & player.
                     // dir will only change if randomness is set, or if m_Hunt_Player is true, for continous direction change.
                     
-                    if (transform.position.x < enemyX){ dir = 1;}
+                    if (transform.position.x < playerX){ dir = 1;}
                     else { dir = -1;}
 
                     
@@ -95,11 +95,11 @@ namespace UnityStandardAssets._2D
                     randDirCoolDown = UnityEngine.Random.Range(m_Random_Dir_Wait_Min, m_Random_Dir_Wait_Max);
                 }
 
-                if ((transform.position.x > enemyX - 3) && (transform.position.x < enemyX + 3))
+                if ((transform.position.x > playerX - 3) && (transform.position.x < playerX + 3))
                 {
-                    if (transform.position.y < enemyY + 1.6f) 
+                    if (transform.position.y < playerY + 1.6f) 
                     {
-                        if (transform.position.y > enemyY - 1.6f)
+                        if (transform.position.y > playerY - 1.6f)
                         {
                             if (attkCoolDown <= 0) 
                             { 
@@ -110,11 +110,11 @@ namespace UnityStandardAssets._2D
                     }
                 }
 
-                if ((transform.position.x > enemyX - 3.2f) && (transform.position.x < enemyX + 3.2f))
+                if ((transform.position.x > playerX - 3.2f) && (transform.position.x < playerX + 3.2f))
                 {
-                    if (transform.position.y > enemyY + 1.6f) 
+                    if (transform.position.y > playerY + 1.6f) 
                     {
-                        if (transform.position.y <= enemyY + 9.6f)
+                        if (transform.position.y <= playerY + 9.6f)
                         {
                             if (!m_Attk && m_Character.onJumpThrough())
                             {
