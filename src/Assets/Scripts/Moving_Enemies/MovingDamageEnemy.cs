@@ -195,13 +195,11 @@ public class MovingDamageEnemy : MonoBehaviour {
                 heldByDog = true;
                 if (m_HasMoveSine)
                 {
-                    MoveSine m_s = GetComponent<MoveSine>();
-                    m_s.enabled = false;
+                    GetComponent<MoveSine>().enabled = false;
                 }
                 if (m_HasAngleSine)
                 {
-                    AngleSine a_s = GetComponent<AngleSine>();
-                    a_s.enabled = false;
+                    GetComponent<AngleSine>().enabled = false;
                 }
             }
             else if (heldByDog)
@@ -209,13 +207,11 @@ public class MovingDamageEnemy : MonoBehaviour {
                 heldByDog = false;
                 if (m_HasMoveSine)
                 {
-                    MoveSine m_s = GetComponent<MoveSine>();
-                    m_s.enabled = true;
+                    GetComponent<MoveSine>().enabled = true;
                 }
                 if (m_HasAngleSine)
                 {
-                    AngleSine a_s = GetComponent<AngleSine>();
-                    a_s.enabled = true;
+                    GetComponent<AngleSine>().enabled = true;
                 }
             }
 
@@ -319,15 +315,13 @@ public class MovingDamageEnemy : MonoBehaviour {
 
             if (m_HasMoveSine)
             {
-                MoveSine m_s = GetComponent<MoveSine>();
-                m_s.enabled = false;
+                GetComponent<MoveSine>().enabled = false;
                 m_HasMoveSine = false;
             }
 
             if (m_HasAngleSine)
             {
-                AngleSine a_s = GetComponent<AngleSine>();
-                a_s.enabled = false;
+                GetComponent<AngleSine>().enabled = false;
                 m_HasAngleSine = false;
             }
             
@@ -401,10 +395,10 @@ public class MovingDamageEnemy : MonoBehaviour {
         else if (collision.tag == "Projectile" && !m_overlapBad)
         {
             // test to see if it's an enemy shot first
-            Projectile temp = collision.gameObject.GetComponent<Projectile>();
-            if( ( temp != null ) && (!temp.isEnemy()) ){
-                projDamage = temp.getDmg();
-                if ((m_OnlyMagicHurts && temp.isMagic()) || !m_OnlyMagicHurts)
+            Projectile projScript = collision.gameObject.GetComponent<Projectile>();
+            if( ( projScript != null ) && (!projScript.isEnemy()) ){
+                projDamage = projScript.getDmg();
+                if ((m_OnlyMagicHurts && projScript.isMagic()) || !m_OnlyMagicHurts)
                 {
                     m_overlapBad = true;
                     wasHitByMagic = true;
