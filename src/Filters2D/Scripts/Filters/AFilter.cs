@@ -100,7 +100,7 @@ namespace DorviRo.Filters2D
 
             if (!_isCameraFilter)
             {
-                if (!(bool)defaultSpriteShader)
+                if (!defaultSpriteShader)
                 {
                     defaultSpriteShader = Shader.Find("Sprites/Default");
                 }
@@ -156,7 +156,7 @@ namespace DorviRo.Filters2D
         {
             if (!_isCameraFilter)
             {
-                if ((bool)_maskableGraphic || (bool)_renderer)
+                if (_maskableGraphic || _renderer)
                 {
                     if (_isUIElement)
                     {
