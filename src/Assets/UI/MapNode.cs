@@ -84,8 +84,8 @@ public class MapNode : MonoBehaviour {
 		if(m_UnlockIfQuestBools.Count <= 0) {
 			canDoIt = false;
 		}
-		foreach(string sceneName in m_UnlockIfQuestBools) {
-			if(!masterScript.getQuestBool(sceneName)) {
+		foreach(string questBool in m_UnlockIfQuestBools) {
+			if(!masterScript.getQuestBool(questBool)) {
 				canDoIt = false;
 				break;
 			}
@@ -98,8 +98,8 @@ public class MapNode : MonoBehaviour {
 		if(m_StopAutoIfQuestBools.Count <= 0) {
 			isClear = true;
 		}
-		foreach(string sceneName in m_StopAutoIfQuestBools) {
-			if(!masterScript.getQuestBool(sceneName)) {
+		foreach(string questBool in m_StopAutoIfQuestBools) {
+			if(!masterScript.getQuestBool(questBool)) {
 				isClear = true;
 				break;
 			}
