@@ -243,7 +243,7 @@ public class CursorMap : MonoBehaviour {
 	}
 
 	Vector3 Vlerp(Vector3 pos1, Vector3 pos2, float lerp) {
-		Vector3 outVect = new Vector3(0, 0, 0);
+		Vector3 outVect = Vector3.zero;
 
 		if(lerp > 1) {
 			lerp = 1;

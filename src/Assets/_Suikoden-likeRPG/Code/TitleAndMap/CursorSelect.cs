@@ -207,7 +207,7 @@ public class CursorSelect : MonoBehaviour
 
     void SimulateMaddiInput()
     {
-        Vector2 m_input = new Vector2(0f, 0f);
+        Vector2 m_input = Vector2.zero;
         bool dropDown = false;
 
         //First, try moving horizontal
