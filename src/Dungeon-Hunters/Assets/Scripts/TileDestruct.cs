@@ -67,10 +67,10 @@ public class TileDestruct : MonoBehaviour
 
 
 
-            Transform fnd = transform.Find(checkName);
-            if (fnd != null)
+            Transform stageSprite = transform.Find(checkName);
+            if (stageSprite != null)
             {
-                m_SpriteObjs.Add(fnd.gameObject);
+                m_SpriteObjs.Add(stageSprite.gameObject);
             }
 
             
