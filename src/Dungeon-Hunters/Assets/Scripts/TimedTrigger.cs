@@ -111,14 +111,14 @@ public class TimedTrigger : MonoBehaviour
 
         if(m_ConditionalBools.Count > 0)
         {
-            bool failedAnyRequire = false;
+            bool anyRequireChecked = false;
             bool anyOrBlock = false, orBlockHeld = false;
 
             foreach (ConditionalQuestBool condQuestBool in m_ConditionalBools)
             {
                 if (condQuestBool.m_CheckAgainstBools != null)
                 {
-                    failedAnyRequire = true;
+                    anyRequireChecked = true;
                     //OR blocks pass together when any one of them holds
                     if (condQuestBool.m_OrBlock)
                     {
@@ -163,7 +163,7 @@ public class TimedTrigger : MonoBehaviour
                 }
             }
 
-            if (!failedAnyRequire || (anyOrBlock && !orBlockHeld))
+            if (!anyRequireChecked || (anyOrBlock && !orBlockHeld))
             {
                 conditionsAreMet = false;
             }
@@ -171,7 +171,7 @@ public class TimedTrigger : MonoBehaviour
 
         if (conditionsAreMet && m_ConditionalGenerics.Count > 0)
         {
-            bool failedAnyGenerics = false;
+            bool passedAnyGeneric = false;
 
             foreach (ConditionalGeneric genericCondition in m_ConditionalGenerics)
             {
@@ -184,13 +184,13 @@ public class TimedTrigger : MonoBehaviour
                 }
                 else if(m_CondGenIsOR && conditionResult)
                 {
-                    failedAnyGenerics = true;
+                    passedAnyGeneric = true;
                     break;
                 }
             }
 
             //OR is not satisfied
-            if(!failedAnyGenerics && m_CondGenIsOR)
+            if(!passedAnyGeneric && m_CondGenIsOR)
             {
                 conditionsAreMet = false;
             }
