@@ -166,14 +166,14 @@ public class LevelSwitch : MonoBehaviour
 
                 if(requiredItemFound && m_ConditionalBools.Count > 0)
                 {
-                    bool failedAnyRequire = false;
+                    bool anyRequireChecked = false;
                     bool anyOrBlock = false, orBlockHeld = false;
 
                     foreach (ConditionalQuestBool condQuestBool in m_ConditionalBools)
                     {
                         if (condQuestBool.m_CheckAgainstBools != null)
                         {
-                            failedAnyRequire = true;
+                            anyRequireChecked = true;
                             //OR blocks pass together when any one of them holds
                             if (condQuestBool.m_OrBlock)
                             {
@@ -219,7 +219,7 @@ public class LevelSwitch : MonoBehaviour
                         
                     }
 
-                    if (!failedAnyRequire || (anyOrBlock && !orBlockHeld))
+                    if (!anyRequireChecked || (anyOrBlock && !orBlockHeld))
                     {
                         requiredItemFound = false;
                     }
@@ -228,7 +228,7 @@ public class LevelSwitch : MonoBehaviour
 
                 if (requiredItemFound && m_ConditionalGenerics.Count > 0)
                 {
-                    bool failedAnyGenerics = false;
+                    bool passedAnyGeneric = false;
 
                     foreach (ConditionalGeneric genericCondition in m_ConditionalGenerics)
                     {
@@ -241,13 +241,13 @@ public class LevelSwitch : MonoBehaviour
                         }
                         else if (m_CondGenIsOR && conditionResult)
                         {
-                            failedAnyGenerics = true;
+                            passedAnyGeneric = true;
                             break;
                         }
                     }
 
                     //OR is not satisfied
-                    if (!failedAnyGenerics && m_CondGenIsOR)
+                    if (!passedAnyGeneric && m_CondGenIsOR)
                     {
                         requiredItemFound = false;
                     }
