@@ -49,15 +49,15 @@ public class TriggerMultiSpawn : MonoBehaviour {
 		{
 			if (m_SpawnFromSharedPools.Count > 0) 
 			{
-				foreach (string i in m_SpawnFromSharedPools) 
+				foreach (string poolName in m_SpawnFromSharedPools) 
 				{
-					EZObjectPool g = EZObjectPool.GetSharedPool (i);
-					if (g != null) 
+					EZObjectPool pool = EZObjectPool.GetSharedPool (poolName);
+					if (pool != null) 
 					{
-						m_Pools.Add(g);
+						m_Pools.Add(pool);
 					} else 
 					{
-						Debug.Log ("ERROR: No existing pool found for " + i);
+						Debug.Log ("ERROR: No existing pool found for " + poolName);
 						validResource = false;
 					}
 				}
