@@ -916,12 +916,12 @@ public class KeyTrigger : MonoBehaviour
                     foreach (string triggerBut in m_ButtonsHeld)
                     {
                         //use this to determine if we use normal buttons for input
-                        bool normalButton = false;
+                        bool joystickDirection = false;
 
                         //check joystick directions first
                         if (triggerBut == "DOWN")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.y < 0f)
                             {
                                 andFlag = true;
@@ -933,7 +933,7 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "UP")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.y > 0f)
                             {
                                 andFlag = true;
@@ -945,7 +945,7 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "LEFT")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.x < 0f)
                             {
                                 andFlag = true;
@@ -957,7 +957,7 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "RIGHT")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.x > 0f)
                             {
                                 andFlag = true;
@@ -969,7 +969,7 @@ public class KeyTrigger : MonoBehaviour
                         }
 
                         //check cross platform input manager
-                        if (!normalButton)
+                        if (!joystickDirection)
                         {
                             if (CrossPlatformInputManager.GetButton(triggerBut))
                             {
