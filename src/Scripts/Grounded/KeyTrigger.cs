@@ -904,7 +904,7 @@ public class KeyTrigger : MonoBehaviour
                 if (!m_OneTime || (m_OneTime && !checkIt))
                 {
                     //determine if the press has to be an AND or OR group
-                    bool andFlag = false;
+                    bool anyButtonHeld = false;
 
                     //flag to track when all individual bools are true
                     bool allBools = true;
@@ -924,7 +924,7 @@ public class KeyTrigger : MonoBehaviour
                             joystickDirection = true;
                             if (joyValue.y < 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -936,7 +936,7 @@ public class KeyTrigger : MonoBehaviour
                             joystickDirection = true;
                             if (joyValue.y > 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -948,7 +948,7 @@ public class KeyTrigger : MonoBehaviour
                             joystickDirection = true;
                             if (joyValue.x < 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -960,7 +960,7 @@ public class KeyTrigger : MonoBehaviour
                             joystickDirection = true;
                             if (joyValue.x > 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -973,7 +973,7 @@ public class KeyTrigger : MonoBehaviour
                         {
                             if (CrossPlatformInputManager.GetButton(triggerBut))
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -983,13 +983,13 @@ public class KeyTrigger : MonoBehaviour
                     }
 
                     //if we are not holding anything, don't even bother with prequels
-                    if (!andFlag)
+                    if (!anyButtonHeld)
                     {
                         allBools = false;
                     }
 
                     //build whether the press can proceed for activation, the button(s) can be held for the time specified
-                    if (allBools || (andFlag && m_HoldAnyButton))
+                    if (allBools || (anyButtonHeld && m_HoldAnyButton))
                     {
                         holdTimer += EZObjectPool.getMaddiDelta();
                     }
