@@ -250,8 +250,7 @@ public class InteractionTrigger : MonoBehaviour
                     // than values size, add a false to values to match the sizes.
                     while (m_AnimBoolNames.Count > m_AnimBoolValues.Count)
                     {
-                        bool falseBool = false;
-                        m_AnimBoolValues.Add(falseBool);
+                        m_AnimBoolValues.Add(false);
                     }
                 }
             }
