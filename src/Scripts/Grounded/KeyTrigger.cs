@@ -904,7 +904,7 @@ public class KeyTrigger : MonoBehaviour
                 if (!m_OneTime || (m_OneTime && !checkIt))
                 {
                     //determine if the press has to be an AND or OR group
-                    bool andFlag = false;
+                    bool anyButtonHeld = false;
 
                     //flag to track when all individual bools are true
                     bool allBools = true;
@@ -916,15 +916,15 @@ public class KeyTrigger : MonoBehaviour
                     foreach (string triggerBut in m_ButtonsHeld)
                     {
                         //use this to determine if we use normal buttons for input
-                        bool normalButton = false;
+                        bool joystickDirection = false;
 
                         //check joystick directions first
                         if (triggerBut == "DOWN")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.y < 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -933,10 +933,10 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "UP")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.y > 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -945,10 +945,10 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "LEFT")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.x < 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -957,10 +957,10 @@ public class KeyTrigger : MonoBehaviour
                         }
                         else if (triggerBut == "RIGHT")
                         {
-                            normalButton = true;
+                            joystickDirection = true;
                             if (joyValue.x > 0f)
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -969,11 +969,11 @@ public class KeyTrigger : MonoBehaviour
                         }
 
                         //check cross platform input manager
-                        if (!normalButton)
+                        if (!joystickDirection)
                         {
                             if (CrossPlatformInputManager.GetButton(triggerBut))
                             {
-                                andFlag = true;
+                                anyButtonHeld = true;
                             }
                             else
                             {
@@ -983,13 +983,13 @@ public class KeyTrigger : MonoBehaviour
                     }
 
                     //if we are not holding anything, don't even bother with prequels
-                    if (!andFlag)
+                    if (!anyButtonHeld)
                     {
                         allBools = false;
                     }
 
                     //build whether the press can proceed for activation, the button(s) can be held for the time specified
-                    if (allBools || (andFlag && m_HoldAnyButton))
+                    if (allBools || (anyButtonHeld && m_HoldAnyButton))
                     {
                         holdTimer += EZObjectPool.getMaddiDelta();
                     }
