@@ -22,7 +22,7 @@ public class EnemiesTests : MaddiTest
         Component c = go.AddComponent(script);
         if (script.GetField("m_Player", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
             Host.Set(c, "m_Player", GameObject.FindWithTag("Player"));
-        foreach (var (field, value) in fields) Host.Set(c, field, value);
+        Level.Set(c, fields);
         go.SetActive(true);
         return c;
     }

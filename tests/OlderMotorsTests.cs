@@ -71,7 +71,7 @@ public class OlderMotorsTests : SceneTest
         Level.Box(Level.Make("EnemyHitZone", 0f, 1f, go.transform, "Enemy"), 1f, 2f, true).gameObject.SetActive(true);
         var enemy = go.AddComponent<PlatformerEnemy2D>();
         Host.Set(enemy, "m_WhatIsGround", (LayerMask)(1 << Level.Ground));
-        foreach (var (field, value) in enemyFields) Host.Set(enemy, field, value);
+        Level.Set(enemy, enemyFields);
         Add<WinterZomb1Control>(go, ("m_Player", hero), ("m_Random_Dir_Changes", false));
         return enemy;
     }

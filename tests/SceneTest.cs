@@ -27,7 +27,7 @@ public abstract class SceneTest
     {
         go.SetActive(false);
         T c = go.AddComponent<T>();
-        foreach (var (field, value) in fields) Host.Set(c, field, value);
+        Level.Set(c, fields);
         go.SetActive(true);
         return c;
     }
