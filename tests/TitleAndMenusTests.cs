@@ -284,7 +284,7 @@ public class SoundtrackAndInfoScreenTests : TitleTest
         Info(("m_AltGoTo", Next("alt")), ("GoToAltIfSoundtrackSelect", true));
         Host.Step(300);
         Assert.Equal("alt", Scene);
-        Assert.False(GameObject.FindWithTag("GameMaster").GetComponent<GameMaster>().enableScanlines());
+        Assert.False(Master.enableScanlines());
     }
 }
 
