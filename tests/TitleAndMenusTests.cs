@@ -151,7 +151,7 @@ public class TitleScreenTests : TitleTest
 
     [Theory]
     [InlineData(false, Level.Name)]
-    [InlineData(true, "map")]
+    [InlineData(true, Map.Name)]
     public void StoryGoesToTheFirstLevelOrOnceItIsCompleteToTheMap(bool stage1Done, string scene)
     {
         Open();
@@ -356,6 +356,6 @@ public class PauseMenuTests : MaddiTest
         TitleTest.AssertOn(Rect("rectPausePatcher"), Rect("rectReturnMap"));
         Host.Step();
         Press("Jump");
-        Assert.Equal("map", SceneManager.GetActiveScene().name);
+        Assert.Equal(Map.Name, SceneManager.GetActiveScene().name);
     }
 }
