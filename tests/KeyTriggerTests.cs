@@ -44,7 +44,7 @@ public class KeyTriggerTests : DialogueTest
         int[] calls = { 0 };
         Door(("m_TrigSpawn", spawn), ("m_InteracTrig", interact), ("m_AnimTrig", anim), ("m_NotifyApMasTrig", notify),
             ("m_RandomSpawner", rats), ("m_FrenzyActivate", frenzy), ("m_ActivateLevelTrigger", exit),
-            ("m_GenericTriggers", new List<GenericTrigger> { Counter(calls) }),
+            ("m_GenericTriggers", Counted(calls)),
             ("m_GenericActions", new List<ActionGeneric> { new ActionGeneric { enableObjects = { gate } } }),
             ("m_SetQuestBools", Bools(new[] { "DoorOpened" }, true)), ("m_PlaySound", true), ("m_SoundToPlay", "DoorOpen"));
         Host.Step();
