@@ -13,7 +13,7 @@ public static class Program
     // and for the skeleton turtle's.
     const int ShellFrames = 30, TurtleAttackFrames = 30;
 
-    static readonly string[] Help = { "commands: right N, left N, up N, down N, jump, attack, pause, wait N, quit" };
+    const string Help = "commands: right N, left N, up N, down N, jump, attack, pause, wait N, quit";
 
     public static void Main()
     {
@@ -29,7 +29,7 @@ public static class Program
         Host.Load(Title.Name);
         Host.Step();
         Console.SetOut(console);
-        Console.WriteLine(Help[0]);
+        Console.WriteLine(Help);
         Report(heard.ToString());
 
         string line;
@@ -51,7 +51,7 @@ public static class Program
                 case "pause": Press("Pause", frames); break;
                 case "wait": Step(frames); break;
                 case "quit": Application.Quit(); break;
-                default: console.WriteLine(Help[0]); break;
+                default: console.WriteLine(Help); break;
             }
             Console.SetOut(console);
             Report(heard.ToString());
