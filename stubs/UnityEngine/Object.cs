@@ -65,7 +65,7 @@ namespace UnityEngine
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
             {
-                Object copy = (Object)original.MemberwiseCloneInternal();
+                Object copy = (Object)original.MemberwiseClone();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -151,8 +151,6 @@ namespace UnityEngine
             }
             return v;
         }
-
-        internal object MemberwiseCloneInternal() { return MemberwiseClone(); }
     }
 
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
