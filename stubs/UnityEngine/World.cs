@@ -97,27 +97,27 @@ namespace UnityEngine
             if (c is Collider2D col) Physics2D.Forget(col);
         }
 
-        static IEnumerable<MonoBehaviour> LiveBehaviours()
+        static IEnumerable<MonoBehaviour> AllBehaviours()
         {
             return Components.OfType<MonoBehaviour>().ToArray();
         }
 
         internal static void Broadcast(string name, params object[] args)
         {
-            foreach (MonoBehaviour b in LiveBehaviours())
+            foreach (MonoBehaviour b in AllBehaviours())
                 if (IsLive(b)) Send(b, name, args);
         }
 
         static void RunStarts()
         {
-            foreach (MonoBehaviour b in LiveBehaviours())
+            foreach (MonoBehaviour b in AllBehaviours())
                 if (!b.m_Started && IsLive(b)) { b.m_Started = true; Send(b, "Start"); }
         }
 
         static void Update(string name)
         {
             RunStarts();
-            foreach (MonoBehaviour b in LiveBehaviours())
+            foreach (MonoBehaviour b in AllBehaviours())
                 if (b.m_Started && IsLive(b)) Send(b, name);
         }
 
