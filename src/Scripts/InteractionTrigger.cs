@@ -330,19 +330,11 @@ public class InteractionTrigger : MonoBehaviour
         if (performed && m_ConditionalBools.Count > 0)
         {
             bool anyQuestAdded = false;
-            bool anyOrBlock = false, orBlockHeld = false;
             foreach (ConditionalQuestBool checkBool in m_ConditionalBools)
             {
                 if (checkBool.m_CheckAgainstBools != null)
                 {
                     anyQuestAdded = true;
-                    // OR blocks pass together when any one of them holds.
-                    if (checkBool.m_OrBlock)
-                    {
-                        anyOrBlock = true;
-                        orBlockHeld |= checkBool.checkResult();
-                    }
-
                     // Enhance checks by adding in checks for true and false bools!
                     if (checkBool.m_OnAnyBoolsTrue &&
                         !checkBool.m_CheckAgainstBools.getWasAnyTrue() && !checkBool.m_OrBlock)
@@ -390,7 +382,7 @@ public class InteractionTrigger : MonoBehaviour
             }
 
             // If no quest bools were assigned at all, or none of the OR blocks holds, don't perform.
-            if (!anyQuestAdded || (anyOrBlock && !orBlockHeld))
+            if (!anyQuestAdded || !ConditionalQuestBool.orBlocksHold(m_ConditionalBools))
             {
                 performed = false;
             }
@@ -1011,5 +1003,23 @@ public class ConditionalQuestBool
         return (!m_OnAnyBoolsTrue || m_CheckAgainstBools.getWasAnyTrue()) && (!m_OnAnyBoolsFalse || m_CheckAgainstBools.getWasAnyFalse())
             && (!m_OnAllBoolsTrue || m_CheckAgainstBools.getWasAllTrue()) && (!m_OnAllBoolsFalse || m_CheckAgainstBools.getWasAllFalse())
             && (!m_OnAllBoolsExist || m_CheckAgainstBools.getWasAllExist()) && (!m_OnNoBoolsExist || !m_CheckAgainstBools.getWasAnyExist());
+    }
+
+    // OR blocks pass together when any one of them holds: false only when the list has OR blocks and none holds.
+    public static bool orBlocksHold(List<ConditionalQuestBool> conditionalBools)
+    {
+        bool anyOrBlock = false;
+        foreach (ConditionalQuestBool condBool in conditionalBools)
+        {
+            if (condBool.m_CheckAgainstBools != null && condBool.m_OrBlock)
+            {
+                anyOrBlock = true;
+                if (condBool.checkResult())
+                {
+                    return true;
+                }
+            }
+        }
+        return !anyOrBlock;
     }
 }

@@ -150,17 +150,11 @@ public class TriggerAnimation : MonoBehaviour {
 		if (colTriggered && m_ConditionalBools.Count > 0)
 		{ //go through the conditional bools and require all and only those to be triggered and no others
 			bool anyFound = false;
-			bool anyOrBlock = false, orBlockHeld = false;
 			foreach (ConditionalQuestBool cb in m_ConditionalBools)
 			{
 				if (cb.m_CheckAgainstBools != null) 
 				{
 					anyFound = true;
-					if (cb.m_OrBlock) 
-					{ //OR blocks pass together when any one of them holds
-						anyOrBlock = true;
-						orBlockHeld |= cb.checkResult ();
-					}
 					if (cb.m_OnAnyBoolsTrue && !cb.m_CheckAgainstBools.getWasAnyTrue () && !cb.m_OrBlock) 
 					{ //if at least one is true and none are false
 						colTriggered = false;
@@ -188,7 +182,7 @@ public class TriggerAnimation : MonoBehaviour {
 					}
 				} 
 			}
-			if (!anyFound || (anyOrBlock && !orBlockHeld)) 
+			if (!anyFound || !ConditionalQuestBool.orBlocksHold(m_ConditionalBools)) 
 			{
 				colTriggered = false;
 			}

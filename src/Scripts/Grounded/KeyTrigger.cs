@@ -1027,7 +1027,6 @@ public class KeyTrigger : MonoBehaviour
                         {
                             //flag to track if we checked the list
                             bool checkedList = false;
-                            bool anyOrBlock = false, orBlockHeld = false;
 
                             //succeed on a successful group check
                             foreach (ConditionalQuestBool condBool in m_ConditionalBools)
@@ -1036,13 +1035,6 @@ public class KeyTrigger : MonoBehaviour
                                 {
                                     //flag that we checked the list
                                     checkedList = true;
-
-                                    //OR blocks pass together when any one of them holds
-                                    if (condBool.m_OrBlock)
-                                    {
-                                        anyOrBlock = true;
-                                        orBlockHeld |= condBool.checkResult();
-                                    }
 
                                     //check to see if we are doing an OR
                                     if (condBool.m_OnAnyBoolsTrue && !condBool.m_CheckAgainstBools.getWasAnyTrue() && !condBool.m_OrBlock)
@@ -1089,7 +1081,7 @@ public class KeyTrigger : MonoBehaviour
                             }
 
                             //reset to false if we didn't check anything, or none of the OR blocks checked to true
-                            if (!checkedList || (anyOrBlock && !orBlockHeld))
+                            if (!checkedList || !ConditionalQuestBool.orBlocksHold(m_ConditionalBools))
                             {
                                 checkAct = false;
                             }

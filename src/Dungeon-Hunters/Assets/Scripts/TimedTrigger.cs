@@ -112,19 +112,12 @@ public class TimedTrigger : MonoBehaviour
         if(m_ConditionalBools.Count > 0)
         {
             bool anyRequireChecked = false;
-            bool anyOrBlock = false, orBlockHeld = false;
 
             foreach (ConditionalQuestBool condQuestBool in m_ConditionalBools)
             {
                 if (condQuestBool.m_CheckAgainstBools != null)
                 {
                     anyRequireChecked = true;
-                    //OR blocks pass together when any one of them holds
-                    if (condQuestBool.m_OrBlock)
-                    {
-                        anyOrBlock = true;
-                        orBlockHeld |= condQuestBool.checkResult();
-                    }
                     if (condQuestBool.m_OnAnyBoolsTrue && !condQuestBool.m_CheckAgainstBools.getWasAnyTrue()
                         && !condQuestBool.m_OrBlock)
                     {
@@ -163,7 +156,7 @@ public class TimedTrigger : MonoBehaviour
                 }
             }
 
-            if (!anyRequireChecked || (anyOrBlock && !orBlockHeld))
+            if (!anyRequireChecked || !ConditionalQuestBool.orBlocksHold(m_ConditionalBools))
             {
                 conditionsAreMet = false;
             }
